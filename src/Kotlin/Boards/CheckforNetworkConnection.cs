@@ -1,0 +1,69 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CheckforNetworkConnection : MonoBehaviour {
+    bool thereIsConnection = false;
+
+    // Start is called before the first frame update
+    void Start() {
+        StartCoroutine(CheckConnectionToMasterServer());
+    }
+
+    // Update is called once per frame
+    void Update() {
+
+    }
+
+    IEnumerator TestConnection()
+    {
+        float time = 0.0f;
+        float timeOut = 2.0f;
+
+        while (true)
+        {
+            Ping myPing = new Ping("www.google.co.in");
+            time = 0.0f;
+
+            while ( !myPing.isDone )
+            {
+                time += Time.deltaTime;
+                if (time > timeOut) {
+
+                    thereIsConnection = false;
+                    break;
+                }
+
+                yield return null;
+            }
+
+            if(time <= timeOut)
+            {
+                thereIsConnection = true;
+            }
+
+            yield return null;
+        }
+    }
+
+    public IEnumerator CheckConnectionToMasterServer()
+    {
+        //it has the code to check if theres a functioning Internet connection
+        Ping myPingas = new Ping("8.8.8.8");
+        Debug.Log(myPingas.ip);
+       
+        float startPingTime = Time.time;
+        // Wait for ping or timeout
+        while (!myPingas.isDone && Time.time < startPingTime + 5.0f)
+            yield return new WaitForSeconds(0.1f);
+
+        if (myPingas.isDone)
+        {
+            Debug.LogError("net Available");
+        }
+        else
+        {
+            Debug.LogError("no net Available");
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PowerUpHandler : MonoBehaviour
+{
+    public static PowerUpHandler instance;
+    [HideInInspector]
+    public PowerUpType powerUpUsed = PowerUpType.NIL;
+    [HideInInspector]
+    public bool whirlpoolAdded = false;
+    [HideInInspector]
+    public bool lineBubbleAdded = false;
+    [HideInInspector]
+    public bool extraMovesAdded = false;
+    public List<GameObject> magicSwapTiles = new List<GameObject>();
+    
+    private void Awake() 
+    {
+        instance = GetComponent<PowerUpHandler>();    
+    }
+    private void OnDisable() 
+    {
+        magicSwapTiles.Clear();
+    }
+    public void ShovelClicked()
+    {
+        if(powerUpUsed != PowerUpType.NIL && powerUpUsed != PowerUpType.SHOVEL)
+        {
+            if(powerUpUsed == PowerUpType.MAGIC_SWITCH)
+                ClearMagicSwap();
+            powerUpUsed = PowerUpType.SHOVEL;
+        }
+        else if(powerUpUsed == PowerUpType.SHOVEL)
+        {
+            powerUpUsed = PowerUpType.NIL;
+        }
+        else
+        {
+            powerUpUsed = PowerUpType.SHOVEL;
+        }
+    }
+    public void MagicSwitchClicked()
+    {
+        if(powerUpUsed != PowerUpType.NIL && powerUpUsed != PowerUpType.MAGIC_SWITCH)
+        {
+            powerUpUsed = PowerUpType.MAGIC_SWITCH;
+        }
+        else if(powerUpUsed == PowerUpType.MAGIC_SWITCH)
+        {
+            ClearMagicSwap();
+            powerUpUsed = PowerUpType.NIL;
+        }
+        else
+        {
+            powerUpUsed = PowerUpType.MAGIC_SWITCH;
+        }
+    }
+    public void CoconutClicked()
+    {
+        if(powerUpUsed != PowerUpType.NIL && powerUpUsed != PowerUpType.COCONUT)
+        {
+            if(powerUpUsed == PowerUpType.MAGIC_SWITCH)
+                ClearMagicSwap();
+            powerUpUsed = PowerUpType.COCONUT;
+        }
+        else if(powerUpUsed == PowerUpType.COCONUT)
+        {
+            powerUpUsed = PowerUpType.NIL;
+        }
+        else
+        {
+            powerUpUsed = PowerUpType.COCONUT;
+        }
+    }
+    public void ExtraMovesClicked()
+    {
+        if(!extraMovesAdded)
+        {
+            extraMovesAdded = true;
+        }
+        else
+        {
+            extraMovesAdded = false;
+        }
+    }
+    public void LineBubbleClicked()
+    {
+        if(!lineBubbleAdded)
+        {
+            lineBubbleAdded = true;
+        }
+        else
+        {
+            lineBubbleAdded = false;
+        }
+    }
+    public void WhirlpoolClicked()
+    {
+        if(!whirlpoolAdded)
+        {
+            whirlpoolAdded = true;
+        }
+        else
+        {
+            whirlpoolAdded = false;
+        }
+    }
+    public void UsePowerUp(GameObject tileClicked)
+    {
+        if(powerUpUsed == PowerUpType.SHOVEL)
+        {
+            StartCoroutine(UseShovel(tileClicked));
+        }
+        else if(powerUpUsed == PowerUpType.COCONUT)
+        {
+            StartCoroutine(UseCoconut(tileClicked));
+        }
+        else if(powerUpUsed == PowerUpType.MAGIC_SWITCH)
+        {
+            StartCoroutine(MagicSwitch(tileClicked));
+        }
+    }
+    public IEnumerator UseShovel(GameObject tile)
+    {
+        if(tile.GetComponent<Tile>().type != TileType.FLOWER && 
+            tile.GetComponent<Tile>().type != TileType.WOOD &&
+            tile.GetComponent<Tile>().type != TileType.HONEYPOT &&
+            tile.GetComponent<Tile>().type != TileType.RABBIT &&
+            tile.GetComponent<Tile>().type != TileType.CARROT)
+        {
+            BoardManager.instance.CheckMatchedTiles(tile,AnimationMatchType.MATCH_THREE_CLEAR);
+            yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
+            yield return null;
+            BoardManager.instance.IsShifting = false;
+            powerUpUsed = PowerUpType.NIL; 
+        }
+    }
+    public IEnumerator UseCoconut(GameObject tile)
+    {
+        if(tile.GetComponent<Tile>().coordY == 0)
+        {
+            yield return StartCoroutine(BoardManager.instance.Coconut(tile));
+            yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
+            yield return null;
+            BoardManager.instance.IsShifting = false;
+            powerUpUsed = PowerUpType.NIL;
+        }        
+    }
+    public IEnumerator MagicSwitch(GameObject tile)
+    {
+        Tile tileClicked = tile.GetComponent<Tile>();
+        if(!tileClicked.isBlocker && tileClicked.type != TileType.RABBIT
+        && tileClicked.type != TileType.CARROT && tileClicked.type != TileType.STONE
+        && tileClicked.type != TileType.NIL && tileClicked.type != TileType.EMPTY_BLOCKER)
+        {
+            SwapHandler.instance.clickedTile = tile;
+            AnimationHandler.instance.clickedTile = tile;
+            AnimationHandler.instance.SetClickedDummy();
+            BoardManager.instance.magicSwicthMode = true;
+            
+            if(tileClicked.coordX - 1 >= 0)
+            {
+                GameObject leftTile = BoardManager.instance.tiles[tileClicked.coordX - 1,tileClicked.coordY];
+                if(!leftTile.GetComponent<Tile>().isBlocker && leftTile.GetComponent<Tile>().type != TileType.RABBIT
+                && leftTile.GetComponent<Tile>().type != TileType.STONE && leftTile.GetComponent<Tile>().type != TileType.NIL
+                && leftTile.GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                {
+                    leftTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = 
+                        AnimationHandler.instance.GetGlowSprite(leftTile.GetComponent<Tile>().type,leftTile.GetComponent<Tile>().color);
+                    leftTile.GetComponent<Tile>().isSwitchable = true;
+                    magicSwapTiles.Add(leftTile);
+                }
+            }
+            if(tile.GetComponent<Tile>().coordX + 1 < BoardManager.instance.xSize)
+            {
+                GameObject rightTile = BoardManager.instance.tiles[tile.GetComponent<Tile>().coordX + 1,tile.GetComponent<Tile>().coordY];
+                if(!rightTile.GetComponent<Tile>().isBlocker && rightTile.GetComponent<Tile>().type != TileType.RABBIT
+                && rightTile.GetComponent<Tile>().type != TileType.STONE && rightTile.GetComponent<Tile>().type != TileType.NIL
+                && rightTile.GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                {
+                    rightTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = 
+                        AnimationHandler.instance.GetGlowSprite(rightTile.GetComponent<Tile>().type,rightTile.GetComponent<Tile>().color);
+                    rightTile.GetComponent<Tile>().isSwitchable = true;
+                    magicSwapTiles.Add(rightTile);
+                }
+            }
+            if(tileClicked.coordY - 1 >= 0)
+            {
+                GameObject bottomTile = BoardManager.instance.tiles[tile.GetComponent<Tile>().coordX,tile.GetComponent<Tile>().coordY - 1];
+                if(!bottomTile.GetComponent<Tile>().isBlocker && bottomTile.GetComponent<Tile>().type != TileType.RABBIT
+                && bottomTile.GetComponent<Tile>().type != TileType.STONE && bottomTile.GetComponent<Tile>().type != TileType.NIL
+                && bottomTile.GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                {
+                    bottomTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = 
+                        AnimationHandler.instance.GetGlowSprite(bottomTile.GetComponent<Tile>().type,bottomTile.GetComponent<Tile>().color);
+                    bottomTile.GetComponent<Tile>().isSwitchable = true;
+                    magicSwapTiles.Add(bottomTile);
+                }
+            }
+            if(tileClicked.coordY + 1 < BoardManager.instance.ySize)
+            {
+                GameObject topTile = BoardManager.instance.tiles[tile.GetComponent<Tile>().coordX,tile.GetComponent<Tile>().coordY + 1];
+                if(!topTile.GetComponent<Tile>().isBlocker && topTile.GetComponent<Tile>().type != TileType.RABBIT
+                && topTile.GetComponent<Tile>().type != TileType.STONE && topTile.GetComponent<Tile>().type != TileType.NIL
+                && topTile.GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                {
+                    topTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = 
+                        AnimationHandler.instance.GetGlowSprite(topTile.GetComponent<Tile>().type,topTile.GetComponent<Tile>().color);
+                    topTile.GetComponent<Tile>().isSwitchable = true;
+                    magicSwapTiles.Add(topTile);
+                }
+            }
+            powerUpUsed = PowerUpType.NIL;
+        }
+        else 
+        {
+            powerUpUsed = PowerUpType.NIL;
+        }
+        yield break;
+    }
+    public void ClearMagicSwap()
+    {
+        for(int i = 0; i < magicSwapTiles.Count; i++)
+        {
+            magicSwapTiles[i].transform.Find("Element").GetComponent<SpriteRenderer>().sprite = 
+                BoardManager.instance.GetTileSprite(magicSwapTiles[i].GetComponent<Tile>().type,magicSwapTiles[i].GetComponent<Tile>().color);
+        }
+        magicSwapTiles.Clear();
+        powerUpUsed = PowerUpType.NIL;
+    }
+}
