@@ -1,0 +1,4 @@
+public enum Direction
+{
+	NIL, LEFT, RIGHT, UP, DOWN
+}

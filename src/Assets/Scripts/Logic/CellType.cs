@@ -1,0 +1,4 @@
+public enum CellType
+{
+	NORMAL, STICKY_HONEYPOT
+}

@@ -1,0 +1,4 @@
+public enum PathDir
+{
+	NIL, LEFT, RIGHT, UP, DOWN
+}

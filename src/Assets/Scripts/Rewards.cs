@@ -1,0 +1,5 @@
+[System.Serializable]
+public class Rewards {
+	public int gold;
+	public int gems;
+}

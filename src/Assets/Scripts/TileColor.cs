@@ -1,0 +1,4 @@
+public enum TileColor
+{
+	NIL, RED, GREEN, BLUE, YELLOW, ORANGE, PURPLE, LIGHTBLUE, MAROON, NONE
+}

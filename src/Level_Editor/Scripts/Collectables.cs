@@ -1,0 +1,4 @@
+public enum Collectables
+{
+	Honeypot = 11, Wood, Flower, Rabbit
+}

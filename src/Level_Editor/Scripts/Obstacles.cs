@@ -1,0 +1,4 @@
+public enum Obstacles
+{
+	Stone = 7, Crystal, Ice, Blocker
+}

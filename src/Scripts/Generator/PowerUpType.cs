@@ -1,0 +1,4 @@
+public enum PowerUpType
+{
+	NIL, SHOVEL, MAGIC_SWITCH, COCONUT
+}

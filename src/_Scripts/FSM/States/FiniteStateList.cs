@@ -1,0 +1,4 @@
+public enum FiniteStateList
+{
+	LobbyScreenState, LevelMapScreenState, MainGamePlayScreenState
+}
