@@ -596,7 +596,7 @@ public partial class BoardManager : MonoBehaviour
             else if (_nonWhirlPool.GetComponent<Tile>().type == TileType.BUTTERFLY)
             {
                 //butterfly and whirlpool
-                _whirlPool.GetComponent<Tile>().StartCoroutine(ButterflyVsWhirlpool(_whirlPool, _nonWhirlPool));
+                _whirlPool.GetComponent<Tile>().StartCoroutine(WhirlpoolButterflyCombo(_whirlPool, _nonWhirlPool));
                 yield return new WaitForSeconds(2f);
             }
             else
@@ -739,7 +739,7 @@ public partial class BoardManager : MonoBehaviour
     /// <param name="matchedTile">matched tile</param>
     /// <param name="aMatchType">Determines which clear animation is played</param>
     /// <param name="createdTile">Tile the matched tiles get pulled into</param>
-    public void CheckMatchedTiles(GameObject matchedTile, AnimationMatchType aMatchType, GameObject createdTile)
+    public void CheckMatchedTiles(GameObject matchedTile, AnimationMatchType aMatchType, GameObject createdTile = null)
     {
         SFXManager.instance.PlaySFX(Clip.Clear);      
 
@@ -884,7 +884,7 @@ public partial class BoardManager : MonoBehaviour
                 List<GameObject> _match = IsRowOrColumnsMatch(swappedTile);
                 _match[0].GetComponent<Tile>().StartCoroutine(MergeTiles(clickedTile, swappedTile, _match));
             }
-            else
+            else if (IsRowOrColumnsMatch(clickedTile) != null)
             {
                 List<GameObject> _match = IsRowOrColumnsMatch(clickedTile);
                 _match[0].GetComponent<Tile>().StartCoroutine(MergeTiles(swappedTile, clickedTile, _match));
@@ -1467,4 +1467,284 @@ public partial class BoardManager : MonoBehaviour
             }
         }
     }
+
+    #region Match and special tile helpers
+    //ends the level as lost once the moves ran out with goals left; a won level is ended by LevelManager.CheckObjectiveCount
+    public void CheckGameState(BoardManager board)
+    {
+        if (GUIManager.instance.MoveCounter <= 0 && LevelManager.instance.objectiveCount > 0)
+        {
+            LevelManager.instance.levelOutcomeHandled = true;
+            LevelManager.instance.curState = LevelState.LEVEL_FAIL_SEQUENCE;
+            board.StartCoroutine(GUIManager.instance.WaitForShifting());
+        }
+    }
+
+    //tiles a blast clears: not the ingredients, the rabbit and its carrot, nor the bubble bombs about to burst
+    private bool IsClearable(GameObject tile)
+    {
+        TileType type = tile.GetComponent<Tile>().type;
+        return tile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite != null && type != TileType.BUBBLE_BOMB_II &&
+            type != TileType.WOOD && type != TileType.FLOWER && type != TileType.HONEYPOT && type != TileType.RABBIT && type != TileType.CARROT;
+    }
+
+    //clears every tile of the given tile's colour (the tile among them), pulling them into it
+    public IEnumerator CandyColor(GameObject colorTile)
+    {
+        TileColor color = colorTile.GetComponent<Tile>().color;
+
+        for (int x = 0; x < xSize; x++)
+        {
+            for (int y = 0; y < ySize; y++)
+            {
+                if (color != TileColor.NIL && tiles[x, y].GetComponent<Tile>().color == color && IsClearable(tiles[x, y]))
+                {
+                    CheckMatchedTiles(tiles[x, y], AnimationMatchType.MATCH_PULL_IN, colorTile);
+                }
+            }
+        }
+
+        yield return new WaitForSeconds(0.5f);
+    }
+
+    //two candy canes: every tile of the board clears, from the given row up
+    public IEnumerator CandyCane(int xSize, int ySize, GameObject[,] tiles, GameObject clickedTile, GameObject swappedTile, int startRow)
+    {
+        clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+
+        for (int y = startRow; y < ySize; y++)
+        {
+            for (int x = 0; x < xSize; x++)
+            {
+                if (IsClearable(tiles[x, y]))
+                {
+                    CheckMatchedTiles(tiles[x, y], AnimationMatchType.MATCH_THREE_CLEAR);
+                }
+            }
+        }
+
+        yield return new WaitForSeconds(0.5f);
+    }
+
+    //candy cane swapped with an ingredient: the candy fires on its own colour and the ingredient drops through the gaps
+    public IEnumerator CandyToIngredient(GameObject candy, GameObject ingredient)
+    {
+        yield return StartCoroutine(CandyHit(candy));
+    }
+
+    //candy cane swapped with a destroyer: the candy's colour turns into bubble bombs or line bombs that fire,
+    //or, with a whirlpool, the whole board takes the candy's colour
+    public IEnumerator CandyToDestroyer(GameObject candy, GameObject destroyer, string destroyerType)
+    {
+        if (destroyerType == "Bubble")
+        {
+            yield return StartCoroutine(CandyVsBubble(candy, destroyer));
+        }
+        else if (destroyerType == "Line")
+        {
+            yield return StartCoroutine(CandyVsLine(candy, destroyer));
+        }
+        else if (destroyerType == "WhirlPool")
+        {
+            yield return StartCoroutine(CandyVsCandy(candy, destroyer));
+        }
+    }
+
+    //two whirlpools: every tile of the board is pulled into the first
+    public IEnumerator Whirlpools(int xSize, int ySize, GameObject[,] tiles, GameObject whirlPool, GameObject otherWhirlPool)
+    {
+        whirlPool.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        otherWhirlPool.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+
+        for (int x = 0; x < xSize; x++)
+        {
+            for (int y = 0; y < ySize; y++)
+            {
+                if (IsClearable(tiles[x, y]))
+                {
+                    CheckMatchedTiles(tiles[x, y], AnimationMatchType.MATCH_PULL_IN, whirlPool);
+                }
+            }
+        }
+
+        yield return new WaitForSeconds(0.5f);
+    }
+
+    //cascade: clears the matches of the refilled board (or the one through the given tile), lets the tiles fall
+    //and refills, until no match is left
+    public IEnumerator CheckMatches(GameObject tile)
+    {
+        bool matched = true;
+
+        while (matched)
+        {
+            matched = false;
+
+            for (int x = 0; x < xSize; x++)
+            {
+                for (int y = 0; y < ySize; y++)
+                {
+                    List<GameObject> match = (tile == null || tile == tiles[x, y]) ? IsRowOrColumnsMatch(tiles[x, y]) : null;
+
+                    if (match != null)
+                    {
+                        matched = true;
+                        yield return StartCoroutine(MergeTiles(tiles[x, y], null, match));
+                    }
+                }
+            }
+
+            if (matched)
+            {
+                yield return new WaitForSeconds(0.3f);
+                yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));
+            }
+
+            tile = null;
+        }
+    }
+
+    //a matched whirlpool counts as picked up, leaves the board and pulls in every tile of a colour the board has
+    public IEnumerator WhirlpoolHit(GameObject whirlpool)
+    {
+        if (LevelManager.instance.pickUpList.Contains(TileType.WHIRLPOOL))
+        {
+            LevelManager.instance.CheckPickUpCounter(whirlpool, false, TileType.WHIRLPOOL);
+        }
+
+        TileColor color = GetAvailableColors();
+        whirlpool.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        AnimationHandler.instance.SetTileAnimation(whirlpool, true);
+        CheckMatchedTiles(whirlpool, AnimationMatchType.MATCH_SCALE_UP);
+
+        for (int x = 0; x < xSize; x++)
+        {
+            for (int y = 0; y < ySize; y++)
+            {
+                if (tiles[x, y].GetComponent<Tile>().color == color && IsClearable(tiles[x, y]))
+                {
+                    CheckMatchedTiles(tiles[x, y], AnimationMatchType.MATCH_PULL_IN, whirlpool);
+                }
+            }
+        }
+
+        yield return new WaitForSeconds(0.5f);
+    }
+
+    //a matched candy cane clears every tile of its colour, itself among them
+    public IEnumerator CandyHit(GameObject candy)
+    {
+        candy.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+
+        yield return StartCoroutine(CandyColor(candy));
+    }
+
+    //the tiles of the given tile's colour lined up with it, 3 or more in its row and/or in its column (the tile first); null when none
+    public List<GameObject> IsRowOrColumnsMatch(GameObject tile)
+    {
+        if (tile == null || tile.GetComponent<Tile>().color == TileColor.NIL || tile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite == null)
+        {
+            return null;
+        }
+
+        Tile t = tile.GetComponent<Tile>();
+        List<GameObject> row = new List<GameObject>();
+        List<GameObject> column = new List<GameObject>();
+        int[,] directions = { { 1, 0 }, { -1, 0 }, { 0, 1 }, { 0, -1 } };
+
+        for (int d = 0; d < 4; d++)
+        {
+            for (int x = t.coordX + directions[d, 0], y = t.coordY + directions[d, 1];
+                x >= 0 && x < xSize && y >= 0 && y < ySize && tiles[x, y].GetComponent<Tile>().color == t.color &&
+                tiles[x, y].transform.Find("Element").GetComponent<SpriteRenderer>().sprite != null;
+                x += directions[d, 0], y += directions[d, 1])
+            {
+                (d < 2 ? row : column).Add(tiles[x, y]);
+            }
+        }
+
+        List<GameObject> match = new List<GameObject>();
+        match.Add(tile);
+
+        if (row.Count >= 2)
+        {
+            match.AddRange(row);
+        }
+        if (column.Count >= 2)
+        {
+            match.AddRange(column);
+        }
+
+        return match.Count >= 3 ? match : null;
+    }
+
+    //merges a match into the swapped tile (else the other swapped tile, else the match's first basic tile): 4 in a row make
+    //a vertical line bomb, 4 in a column a horizontal one, 5 in a line a whirlpool, a row with a column a bubble bomb;
+    //the other tiles clear into it. A match of 3 just clears.
+    public IEnumerator MergeTiles(GameObject mergeTile, GameObject otherTile, List<GameObject> match)
+    {
+        bool inRow = match.TrueForAll(t => t.GetComponent<Tile>().coordY == match[0].GetComponent<Tile>().coordY);
+        bool inColumn = match.TrueForAll(t => t.GetComponent<Tile>().coordX == match[0].GetComponent<Tile>().coordX);
+        TileType special = TileType.BASIC_ELEMENT;
+
+        if (!inRow && !inColumn)
+        {
+            special = TileType.BUBBLE_BOMB_I;
+        }
+        else if (match.Count >= 5)
+        {
+            special = TileType.WHIRLPOOL;
+        }
+        else if (match.Count == 4)
+        {
+            special = inRow ? TileType.V_LINE_BOMB : TileType.H_LINE_BOMB;
+        }
+
+        GameObject target = null;
+
+        if (special != TileType.BASIC_ELEMENT)
+        {
+            target = match.Contains(mergeTile) && mergeTile.GetComponent<Tile>().type == TileType.BASIC_ELEMENT ? mergeTile :
+                match.Contains(otherTile) && otherTile.GetComponent<Tile>().type == TileType.BASIC_ELEMENT ? otherTile :
+                match.Find(t => t.GetComponent<Tile>().type == TileType.BASIC_ELEMENT);
+        }
+        if (target == null)
+        {
+            special = TileType.BASIC_ELEMENT;
+        }
+        else
+        {
+            //the created tile counts for its element but keeps its place
+            target.GetComponent<Tile>().createdTile = true;
+        }
+
+        for (int i = 0; i < match.Count; i++)
+        {
+            CheckMatchedTiles(match[i], GetAnimType(special), target);
+
+            //a special tile of the match fires above and is used up with it
+            if (match[i] != target && match[i].transform.Find("Element").GetComponent<SpriteRenderer>().sprite != null)
+            {
+                match[i].GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+                AnimationHandler.instance.SetTileAnimation(match[i], true);
+                CheckMatchedTiles(match[i], GetAnimType(special), target);
+            }
+        }
+
+        if (target != null)
+        {
+            target.GetComponent<Tile>().createdTile = false;
+            target.GetComponent<Tile>().type = special;
+            if (special == TileType.WHIRLPOOL)
+            {
+                target.GetComponent<Tile>().color = TileColor.NIL;
+            }
+            target.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(special, target.GetComponent<Tile>().color);
+            AnimationHandler.instance.SetTileAnimation(target, false);
+        }
+
+        yield return null;
+    }
+    #endregion
 }

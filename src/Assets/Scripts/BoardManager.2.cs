@@ -4,6 +4,9 @@ using UnityEngine;
 
 public partial class BoardManager : MonoBehaviour
 {
+    // Tiles waiting to be vacated (mystery gifts, whirlpool picks); WhirlPoolEnqueueHandler vacates them.
+    private Queue<GameObject> mysteryGiftVQueue = new Queue<GameObject>();
+
     public GameObject GetRandomValidTile()
     {
         List<GameObject> tileList = new List<GameObject>();
@@ -77,6 +80,30 @@ public partial class BoardManager : MonoBehaviour
                 }
             }
         }
+    }
+
+    // The four tiles around x, y (up, right, down, left); null where the board has no tile.
+    public GameObject[] GetNeightbouringTiles(int x, int y)
+    {
+        GameObject[] neighbors = new GameObject[4];
+        int[] dx = { 0, 1, 0, -1 };
+        int[] dy = { 1, 0, -1, 0 };
+        for (int i = 0; i < 4; i++)
+        {
+            if (x + dx[i] >= 0 && x + dx[i] < xSize && y + dy[i] >= 0 && y + dy[i] < ySize && tiles[x + dx[i], y + dy[i]].GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+            {
+                neighbors[i] = tiles[x + dx[i], y + dy[i]];
+            }
+        }
+        return neighbors;
+    }
+
+    // The coconut knocks the tile at x, y down: it clears as a match does; its column is busy meanwhile.
+    public IEnumerator FallThatTile(int x, int y)
+    {
+        indices.Add(x);
+        yield return StartCoroutine(DestroyMatchedTilesAt(x, y));
+        indices.Remove(x);
     }
 
     public bool CheckValidCombos(int x, int y)
@@ -194,8 +221,8 @@ public partial class BoardManager : MonoBehaviour
                                 if (CheckValidCombos(i, j) || CheckValidCombos(neighbor.GetComponent<Tile>().coordX, neighbor.GetComponent<Tile>().coordY))
                                 {
                                     // store the tiles, set isValidCombo to true, then break out of the from screen loop
-                                    BmHintTiles.Add(tiles[i, j]);
-                                    BmHintTiles.Add(neighbor);
+                                    hintTiles.Add(tiles[i, j]);
+                                    hintTiles.Add(neighbor);
                                     isValidCombo = true;
                                 }
                                 // swap back
@@ -212,8 +239,8 @@ public partial class BoardManager : MonoBehaviour
                                 if (CheckValidCombos(i, j) || CheckValidCombos(neighbor.GetComponent<Tile>().coordX, neighbor.GetComponent<Tile>().coordY))
                                 {
                                     // store the tiles, set isValidCombo to true, then break out of the from screen loop
-                                    BmHintTiles.Add(tiles[i, j]);
-                                    BmHintTiles.Add(neighbor);
+                                    hintTiles.Add(tiles[i, j]);
+                                    hintTiles.Add(neighbor);
                                     isValidCombo = true;
                                 }
                                 // swap back
@@ -241,20 +268,34 @@ public partial class BoardManager : MonoBehaviour
         // wait some seconds before acting on the result
         yield return new WaitForSecondsRealtime(2);
         // if match is valid then animate it
-        if (smallCascade == false)
+        if (cascading == false)
         {
-            if (BmHintTiles.Count > 0)
+            if (hintTiles.Count > 0)
             {
-                StartMatchHintAnim(BmHintTiles);
+                StartMatchHintAnim(hintTiles);
             }
         }
         else
         {
-            if (BmHintTiles.Count > 0)
+            if (hintTiles.Count > 0)
             {
-                StopMatchHintAnim(BmHintTiles);
+                StopMatchHintAnim(hintTiles);
             }
         }
+    }
+
+    // The two directions tried from each tile: right, then up (left and down are the same pairs seen from the neighbour).
+    public int CheckMoveNext(int k)
+    {
+        return k == 0 ? (int)Direction.RIGHT : (int)Direction.UP;
+    }
+
+    // The tile next to the given one in a direction, null if there is none to swap with.
+    public GameObject GetNeighbor(Tile tile, Direction dir)
+    {
+        GameObject[] neighbors = GetNeightbouringTiles(tile.coordX, tile.coordY);
+        GameObject neighbor = dir == Direction.UP ? neighbors[0] : dir == Direction.RIGHT ? neighbors[1] : dir == Direction.DOWN ? neighbors[2] : dir == Direction.LEFT ? neighbors[3] : null;
+        return neighbor != null && neighbor.GetComponent<Tile>().type != TileType.RABBIT ? neighbor : null;
     }
 
     public void StartMatchHintAnim(List<GameObject> bmList)
@@ -323,7 +364,7 @@ public partial class BoardManager : MonoBehaviour
             {
                 if (swappedTile.GetComponent<Tile>().GetInstanceID() == matchedTiles[i].GetComponent<Tile>().GetInstanceID())
                 {
-                    tilesForPosition = CheckNormalMatches(clickedTile, matchedTiles[i]);
+                    tilesForPosition = IsRowOrColumnsMatch(matchedTiles[i]) ?? tilesForPosition;
                     // get the swap tile in position
                     foreach (GameObject t in tilesForPosition)
                     {
@@ -474,10 +515,47 @@ public partial class BoardManager : MonoBehaviour
             }
             else if(matchedTiles[i].GetComponent<Tile>().type == TileType.CANDY)
             {
-                StartCoroutine(CandyExplosion(matchedTiles[i]));
+                StartCoroutine(CandyBlast(matchedTiles[i]));
             }
         }
         yield break;
+    }
+
+    // Number of angry cloud tiles on the board.
+    int AngryClouds()
+    {
+        int count = 0;
+        foreach (GameObject t in tiles)
+        {
+            if (t.GetComponent<Tile>().type == TileType.ANGRY_CLOUD)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    // Number of rabbits on the board.
+    int VerticalRabbits()
+    {
+        int count = 0;
+        foreach (GameObject t in tiles)
+        {
+            if (t.GetComponent<Tile>().type == TileType.RABBIT)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    // Empties a matched tile (fires it if it is special) once its shrink animation is over; count tiles go with it.
+    public IEnumerator Vacate(GameObject tile, int count)
+    {
+        coroutineCounter++;
+        yield return new WaitForSeconds(AnimationHandler.instance.tileShrinkTime);
+        yield return StartCoroutine(DestroyMatchedTilesAt(tile.GetComponent<Tile>().coordX, tile.GetComponent<Tile>().coordY));
+        coroutineCounter--;
     }
 
     void PlaceHiddenGems()
@@ -672,7 +750,7 @@ public partial class BoardManager : MonoBehaviour
     }
 
     // just gives us a gold bonus at the end if we have one
-    public IEnumerator WinBonus()
+    private IEnumerator AvuCounterBonus()
     {
         for (int i = 0; i < xSize; i++)
         {
@@ -712,7 +790,7 @@ public partial class BoardManager : MonoBehaviour
                     if (tiles[i, j].GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I)
                     {
                         // the bubble bomb will accurately vacate the four tiles nearest its pos, decrebenting the available blocker count
-                        StartCoroutine(BubbleBomb(tiles[i, j]));
+                        StartCoroutine(BubbleBomb(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
                     }
                     // whirlpool
                     if (tiles[i, j].GetComponent<Tile>().type == TileType.WHIRLPOOL)
@@ -730,13 +808,13 @@ public partial class BoardManager : MonoBehaviour
                     // bubble 2 and 3
                     if (tiles[i, j].GetComponent<Tile>().type == TileType.BUBBLE_BOMB_II)
                     {
-                        if (tiles[i, j].GetInstanceID() == fBbomb.GetInstanceID())
+                        if (tiles[i, j] == doubleBubble1)
                         {
-                            BubbleVsBubble(fBbomb, sBbomb);
+                            BubbleVsBubble(doubleBubble1, doubleBubble2);
                         }
                         else
                         {
-                            StartCoroutine(BubbleBomb(tiles[i, j]));
+                            StartCoroutine(BubbleBomb(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
                         }
                     }
                 }
@@ -744,6 +822,24 @@ public partial class BoardManager : MonoBehaviour
             }
         }
         yield return new WaitUntil(() => coroutineCounter == 0);
+    }
+
+    // The whirlpool picks a random tile and puts it in the vacate queue, then waits for the implosion to take it.
+    public IEnumerator WhirlpoolVacancy(GameObject whirlpool)
+    {
+        GameObject target = GetRandomValidTile();
+        mysteryGiftVQueue.Enqueue(target);
+        yield return new WaitUntil(() => !mysteryGiftVQueue.Contains(target));
+    }
+
+    // The whirlpool implosion: every tile in the vacate queue is vacated at once.
+    void WhirlPoolEnqueueHandler()
+    {
+        int count = mysteryGiftVQueue.Count;
+        while (mysteryGiftVQueue.Count > 0)
+        {
+            StartCoroutine(Vacate(mysteryGiftVQueue.Dequeue(), count));
+        }
     }
 
     public IEnumerator BonusBubbles(GameObject tile)
@@ -785,7 +881,7 @@ public partial class BoardManager : MonoBehaviour
                             {
                                 GUIManager.instance.SwapCheckmark(LevelManager.instance.objectiveList[j].colorGlow, LevelManager.instance.objectiveList[j].colorCheckmark, col);
                                 LevelManager.instance.objectiveIsMet[j] = true;
-                                LevelManager.instance.targetElementMet = AreAllObjectivesMet();
+                                LevelManager.instance.targetElementMet = LevelManager.instance.ObjectivesMet();
                             }
 
                             if (LevelManager.instance.objectiveList[j].targetCounter >= 0)
@@ -817,11 +913,12 @@ public partial class BoardManager : MonoBehaviour
             {
                 butterflyStaggerID = 0;
             }
+            StartCoroutine(FlyBonusButterfly(movesLeft, randomTile));
 
             randomTile = GetRandomValidTile();
 
             // animate so we have a delay or we can just wait some secs before destroying it
-            AnimationHandler.instance.TriggerButterfly(200, 500, butterflyRef);
+            AnimationHandler.instance.TriggerButterfly(200, 500, dummyTile);
             
             yield return new WaitForSecondsRealtime(0.01f);
             yield return StartCoroutine(DestroyMatchedTilesAt(randomTile.GetComponent<Tile>().coordX, randomTile.GetComponent<Tile>().coordY));
@@ -859,5 +956,12 @@ public partial class BoardManager : MonoBehaviour
         }
         StopCoroutine(CreateButterflies(movesLeft, randomTile));
         yield return null;
+    }
+
+    // Destroys the tile at x, y as a match does and waits for its clear animation.
+    public IEnumerator DestroyMatchedTilesAt(int x, int y)
+    {
+        CheckMatchedTiles(tiles[x, y], AnimationMatchType.MATCH_THREE_CLEAR, null);
+        yield return new WaitForSeconds(AnimationHandler.instance.tileDestroyTime);
     }
 }

@@ -45,6 +45,17 @@ public class CounterHelper
     {
         return localBounceCounter;
     }
+    // The tile type and colour a drop fills with; NIL means the dropped tile's own.
+    TileType fillType = TileType.NIL;
+    TileColor fillColor = TileColor.NIL;
+    public TileType GetTileType()
+    {
+        return fillType;
+    }
+    public TileColor GetTileColor()
+    {
+        return fillColor;
+    }
 }
 
 
@@ -52,7 +63,7 @@ public partial class BoardManager : MonoBehaviour
 {
     
 
-    IEnumerator WinBonus()
+    public IEnumerator WinBonus()
     {
         yield return new WaitUntil(() => !IsShifting);
         int movesLeft = GUIManager.instance.MoveCounter;
@@ -128,6 +139,7 @@ public partial class BoardManager : MonoBehaviour
             yield return StartCoroutine(ClearSpecialTiles());
             yield return StartCoroutine(ClearSpecialTiles());
         }
+        yield return StartCoroutine(AvuCounterBonus());
         winBonusClear = true;
     }
 
@@ -196,7 +208,7 @@ public partial class BoardManager : MonoBehaviour
     }
 
 
-    IEnumerator CreateButterflies(int movesLeft, GameObject randomTile)
+    IEnumerator FlyBonusButterfly(int movesLeft, GameObject randomTile)
     {
         coroutineCounter++;
         float xPos;

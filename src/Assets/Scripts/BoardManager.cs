@@ -356,7 +356,7 @@ public partial class BoardManager : MonoBehaviour {
                     }
 
                     Transform sObj = tSquare.transform.Find("Element");
-                    Sprite newSprite = ResetBoardManager.instance.GetComponent<BoardManager>().GetNewSprite();
+                    Sprite newSprite = BoardManager.instance.GetComponent<BoardManager>().GetNewSprite();
                     // Limit the number of bubbles along a column (scaling purpose)
                     while (sObj.GetComponent<SpriteRenderer>().sprite == null && newTilesBelow <= 4)
                     {
@@ -477,6 +477,48 @@ public partial class BoardManager : MonoBehaviour {
         }
     }
 
+    // A moving clock is still falling while the cell under it is empty.
+    private bool IsTileClockCascadeFalling()
+    {
+        for (int x = 0; x < xSize; x++)
+        {
+            for (int y = 1; y < ySize; y++)
+            {
+                if (tiles[x, y].GetComponent<Tile>().type == TileType.MOVING_CLOCK && tiles[x, y - 1].GetComponent<Tile>().type == TileType.EMPTY_BLOCKER)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    // Counts the bubble bombs left on the board: with none left the level has no bomb to match.
+    private void CheckBombCount()
+    {
+        int bombCount = 0;
+        for (int x = 0; x < xSize; x++)
+        {
+            for (int y = 0; y < ySize; y++)
+            {
+                if (tiles[x, y].GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I || tiles[x, y].GetComponent<Tile>().type == TileType.BUBBLE_BOMB_II)
+                {
+                    bombCount++;
+                }
+            }
+        }
+        LevelManager.instance.hasBomb = bombCount > 0;
+    }
+
+    // Plays the cascade sound when the refill goes on as a combo.
+    private void ComboSoundPlay()
+    {
+        if (cascading)
+        {
+            SFXManager.instance.PlaySFX(Clip.CascadeClear);
+        }
+    }
+
     /// <summary>
     /// This would shift a line of tile to the down.
     /// </summary>
@@ -534,10 +576,10 @@ public partial class BoardManager : MonoBehaviour {
     /// <returns><see cref="IEnumerator"/></returns>
     private IEnumerator DropTargetTiles(GameObject dummyObject, GameObject listObj, float dropSpeed, List<GameObject> tileList, int i, CounterHelper cHelper)
     {
-        while (Vector3.Distance(ResetBoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.position, listObj.transform.position) > 0)
+        while (Vector3.Distance(BoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.position, listObj.transform.position) > 0)
         {
             listObj.transform.position = Vector3.MoveTowards(listObj.transform.position,
-                                                        ResetBoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.position,
+                                                        BoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.position,
                                                         dropSpeed * Time.deltaTime);
             yield return new WaitForEndOfFrame();
         }
@@ -567,7 +609,7 @@ public partial class BoardManager : MonoBehaviour {
                 fillType = tileList[i].GetComponent<Tile>().type;
                 fillColor = tileList[i].GetComponent<Tile>().color;
             }
-            ResetBoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(fillType, fillColor);
+            BoardManager.instance.tiles[dummyObject.GetComponent<Tile>().coordX, dummyObject.GetComponent<Tile>().coordY].transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(fillType, fillColor);
             Destroy(tiles[listObj.GetComponent<Tile>().coordX, listObj.GetComponent<Tile>().coordY].transform.Find("Element").gameObject);
             Destroy(tiles[listObj.GetComponent<Tile>().coordX, listObj.GetComponent<Tile>().coordY].gameObject);
         }
@@ -581,27 +623,33 @@ public partial class BoardManager : MonoBehaviour {
             {
                 for (int y = 0; y < ySize; y++)
                 {
-                    Destroy(ResetBoardManager.instance.tiles[x, y].gameObject);
+                    Destroy(BoardManager.instance.tiles[x, y].gameObject);
                     if (LevelManager.instance.cells[x, y].tileType != TileType.EMPTY_BLOCKER)
                     {
                         CheckCrystalPresence(x, y);
                     }
                 }
             }
-            ResetBoardManager.instance.targetTile = targetTile;
-            ResetBoardManager.instance.fillStart = true;
-            ResetBoardManager.instance.GenerateBoard(xSize, ySize);
+            BoardManager.instance.targetTile = targetTile;
+            BoardManager.instance.fillStart = true;
+            BoardManager.instance.GenerateBoard(xSize, ySize);
             yield return new WaitForSeconds(0.8f);
-            ResetBoardManager.instance.fillStart = false;
+            BoardManager.instance.fillStart = false;
         }
         yield break;
+    }
+
+    // Keeps the crystal layer left on a cell for the board that is built again from the level's cells.
+    private void CheckCrystalPresence(int x, int y)
+    {
+        LevelManager.instance.cells[x, y].crystalLayer = tiles[x, y].GetComponent<Tile>().crystalLayer;
     }
 
     /// <summary>
     /// Our bubbles with their weighted probability.
     /// </summary>
     /// <returns>Returns a new set of elements for the given probability</returns>
-    private Sprite GetNewSprite()
+    public Sprite GetNewSprite()
     {
         int value = UnityEngine.Random.Range(1, probabilitySum);
         Sprite sprite = null;
@@ -715,11 +763,11 @@ public partial class BoardManager : MonoBehaviour {
         }
         else if (sCombo == SwapCombinations.BUBBLE_VS_H_LINE)
         {
-            yield return StartCoroutine(H_LINEVsBubble(clickedTile, swappedTile));
+            BubbleVLineH(clickedTile, swappedTile);
         }
         else if (sCombo == SwapCombinations.BUBBLE_VS_V_LINE)
         {
-            yield return StartCoroutine(V_LineVsBubble(clickedTile, swappedTile));
+            BubbleVLineV(clickedTile, swappedTile);
         }
         else if (sCombo == SwapCombinations.BUBBLE_VS_WHIRLPOOL)
         {
@@ -749,7 +797,7 @@ public partial class BoardManager : MonoBehaviour {
         }
         else if (sCombo == SwapCombinations.CANDY_VS_WHIRLPOOL)
         {
-            yield return StartCoroutine(GeneralCandyVsWhirlpool(clickedTile, swappedTile));
+            yield return StartCoroutine(CandyVsCandy(clickedTile, swappedTile));
         }
         else if (sCombo == SwapCombinations.WHIRLPOOL_VS_WHIRLPOOL)
         {
@@ -785,61 +833,9 @@ public partial class BoardManager : MonoBehaviour {
         {
             TileColorIce.Instance.CheckNeedOfIceTileUpdate();
         }
+        yield return StartCoroutine(EndTurnScore());
         hintCoroutine = StartCoroutine(HintManager.instance.HintHandler());
         yield return null;
-    }
-
-    public IEnumerator CandyVsCandy(GameObject clickedTile, GameObject swappedTile)
-    {
-        int x1 = clickedTile.GetComponent<Tile>().coordX;
-        int y1 = clickedTile.GetComponent<Tile>().coordY;
-        int x2 = swappedTile.GetComponent<Tile>().coordX;
-        int y2 = swappedTile.GetComponent<Tile>().coordY;
-        clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-        swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-        noOfMatches++; 
-        noOfMatches++;
-        yield return 0;
-    }
-
-    public IEnumerator CandyVsLine(GameObject clickedTile, GameObject swappedTile)
-    {
-        if (clickedTile.GetComponent<Tile>().type == TileType.CANDY && swappedTile.GetComponent<Tile>().type == TileType.H_LINE_BOMB ||
-                swappedTile.GetComponent<Tile>().type == TileType.CANDY && clickedTile.GetComponent<Tile>().type == TileType.H_LINE_BOMB ||
-                clickedTile.GetComponent<Tile>().type == TileType.CANDY && swappedTile.GetComponent<Tile>().type == TileType.V_LINE_BOMB ||
-                swappedTile.GetComponent<Tile>().type == TileType.CANDY && clickedTile.GetComponent<Tile>().type == TileType.V_LINE_BOMB)
-        {
-            int x1 = clickedTile.GetComponent<Tile>().coordX;
-            int y1 = clickedTile.GetComponent<Tile>().coordY;
-            int x2 = swappedTile.GetComponent<Tile>().coordX;
-            int y2 = swappedTile.GetComponent<Tile>().coordY;
-            TileType lineType = swappedTile.GetComponent<Tile>().type == TileType.CANDY ? clickedTile.GetComponent<Tile>().type : swappedTile.GetComponent<Tile>().type;
-            yield return tiles[x1, y1].GetComponent<Tile>().colorCoroutine
-                = StartCoroutine(HandleCandyLine(clickedTile, tiles[x1, y1], tiles[x2, y2], lineType));
-        }
-        else
-        {
-            // Should not enter here
-            yield return null;
-        }
-    }
-
-    public IEnumerator CandyVsBubble(GameObject clickedTile, GameObject swappedTile)
-    {
-        comboScore = 1;
-
-        if (clickedTile.GetComponent<Tile>().type == TileType.CANDY && swappedTile.GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I ||
-                swappedTile.GetComponent<Tile>().type == TileType.CANDY && clickedTile.GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I)
-        {
-            Sprite currType = clickedTile.GetComponent<Tile>().type == TileType.CANDY ?
-                                swappedTile.GetComponent<Tile>().type != TileType.WHIRLPOOL ? swappedTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite :
-                                PowerUpHandler.instance.GetTileSprite(TileType.BASIC_ELEMENT, clickedTile.GetComponent<Tile>().color) :
-                                clickedTile.GetComponent<Tile>().type != TileType.WHIRLPOOL ? clickedTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite :
-                                PowerUpHandler.instance.GetTileSprite(TileType.BASIC_ELEMENT, clickedTile.GetComponent<Tile>().color);
-
-            yield return StartCoroutine(HandleCandyBubble(currType));
-        }
-        yield return 0;
     }
 
     public IEnumerator WhirlpoolVsWhirlpool(GameObject clickedTile, GameObject swappedTile)

@@ -40,6 +40,10 @@ public class GUIManager : MonoBehaviour
     private int score;
     private int moveCounter;
 
+    //tiles being pulled into the board
+    [HideInInspector]
+    public int PullingCount = 0;
+
     #endregion
 
     #region properties
@@ -150,6 +154,8 @@ public class GUIManager : MonoBehaviour
 
     public void GameOver()
     {
+        LevelManager.instance.levelOutcomeHandled = true;
+        LevelManager.instance.curState = LevelState.LEVEL_FAIL_SEQUENCE;
         gameOverPanel.SetActive(true);
     }
 
@@ -313,6 +319,19 @@ public class GUIManager : MonoBehaviour
     public void SetCurrentDropCount(int count)
     {
         currentDropCount.text = count.ToString();
+    }
+
+    //a met element goal shows its checkmark in place of its counter
+    public void SwapCheckmark(GameObject colorGlow, GameObject colorCheckmark, TileColor color)
+    {
+        colorGlow.SetActive(false);
+        colorCheckmark.SetActive(true);
+    }
+
+    //shows the count left of an element goal on its HUD entry
+    public void UpdateElementCounts(GameObject glow, int count)
+    {
+        glow.transform.Find("CounterText").GetComponent<Text>().text = count.ToString();
     }
     #endregion
 }

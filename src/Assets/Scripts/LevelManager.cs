@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
@@ -59,6 +60,21 @@ public class LevelManager : MonoBehaviour {
 	
 	public int levelNo;
 	public List<TileColor> tileColorList;
+
+	[HideInInspector] public LevelState curState = LevelState.REGULAR_PLAY;
+	[HideInInspector] public LevelType specialLevel = LevelType.ONE;
+	// set once the level is won or lost
+	[HideInInspector] public bool levelOutcomeHandled;
+	[HideInInspector] public bool hasBomb;
+	[HideInInspector] public bool bombMatch;
+	[HideInInspector] public bool targetElementMet;
+	// special tiles the level's goals collect
+	[HideInInspector] public List<TileType> pickUpList = new List<TileType>();
+	// running effect coroutines, so the settings layer can reach them
+	[HideInInspector] public List<IEnumerator> coroutineList = new List<IEnumerator>();
+	// per objective: met, and its HUD entry
+	[HideInInspector] public bool[] objectiveIsMet = new bool[0];
+	[HideInInspector] public List<GameObject> objectiveGlows = new List<GameObject>();
 
 	// Use this for initialization
 	void Awake () {
@@ -129,6 +145,11 @@ public class LevelManager : MonoBehaviour {
 		maxWaterCount = 0;
 		waterMultiplier = 0;
 		hiddenGemCount = 0;
+		curState = LevelState.REGULAR_PLAY;
+		specialLevel = LevelType.ONE;
+		levelOutcomeHandled = false;
+		targetElementMet = false;
+		pickUpList = new List<TileType>();
 
 		levelData = data;
 		levelNo = levelData.levelNo;
@@ -144,6 +165,8 @@ public class LevelManager : MonoBehaviour {
 		
 		cells = new CellData[levelData.xSize, levelData.ySize];
 		objectiveCount = objectiveList.Count;
+		objectiveIsMet = new bool[objectiveList.Count];
+		objectiveGlows = new List<GameObject>();
 
 		isCrystalObjective = false;
 		int j = 0;
@@ -167,6 +190,7 @@ public class LevelManager : MonoBehaviour {
 		}
 
 		for(int i=0; i<objectiveList.Count; i++){
+			int hudCount = GUIManager.instance.objectivePanel.transform.childCount;
 			if(objectiveList[i].objType == ObjectiveType.SCORE){
 				GUIManager.instance.InstantiateTargetScore(objectiveList[i].targetCounter);
 			}
@@ -180,6 +204,11 @@ public class LevelManager : MonoBehaviour {
 			else if(objectiveList[i].objType == ObjectiveType.COLLECT_ELEMENTS){
 				GUIManager.instance.InstantiateCollectible(objectiveList[i].targetCounter, BoardManager.instance.GetTileSprite(objectiveList[i].collectionType, objectiveList[i].collectionColor));
 				hasElementObjective = true;
+				objectiveList[i].colorGlow = GUIManager.instance.objectivePanel.transform.GetChild(hudCount).Find("CounterText").gameObject;
+				objectiveList[i].colorCheckmark = GUIManager.instance.objectivePanel.transform.GetChild(hudCount).Find("Checkmark").gameObject;
+				if(objectiveList[i].collectionType != TileType.BASIC_ELEMENT){
+					pickUpList.Add(objectiveList[i].collectionType);
+				}
 			}
 			else if(levelData.objectiveList[i].objType == ObjectiveType.COLLECT_INGREDIENTS){
 				GUIManager.instance.InstantiateCollectible(objectiveList[i].targetCounter, BoardManager.instance.GetTileSprite(objectiveList[i].collectionType, objectiveList[i].collectionColor));
@@ -192,7 +221,9 @@ public class LevelManager : MonoBehaviour {
 			}
 			else if(levelData.objectiveList[i].objType == ObjectiveType.RABBIT_CARROT){
 				GUIManager.instance.InstantiateCarrot(carrotHUD);
+				specialLevel = LevelType.TWO;
 			}
+			objectiveGlows.Add(GUIManager.instance.objectivePanel.transform.childCount > hudCount ? GUIManager.instance.objectivePanel.transform.GetChild(hudCount).gameObject : null);
 		}
 		StartCoroutine(GUIManager.instance.LevelStartPopup());
 
@@ -455,9 +486,33 @@ public class LevelManager : MonoBehaviour {
 
 	public void CheckObjectiveCount(){
 		if(objectiveCount == 0){
+			levelOutcomeHandled = true;
+			curState = LevelState.LEVEL_COMPLETE_SEQUENCE;
 			StartCoroutine(BoardManager.instance.WinBonus());
 			StartCoroutine (GUIManager.instance.LevelComplete (levelData.levelNo, GUIManager.instance.Score, StarCalculator (GUIManager.instance.Score)));
 		}
+	}
+
+	// a picked up special tile counts for the goal collecting its type
+	public void CheckPickUpCounter(GameObject tile, bool alreadyCounted, TileType type){
+		if(!alreadyCounted){
+			CheckElementCounter(type, tile.GetComponent<Tile>().color, 1);
+		}
+	}
+
+	// the score of a match, shown on the HUD score and its stars
+	public void UpdateFanciness(int score){
+		GUIManager.instance.Score += score;
+	}
+
+	public bool ObjectivesMet(){
+		for (int i = 0; i < objectiveList.Count; i++) {
+			bool met = objectiveList[i].objType == ObjectiveType.SCORE ? GUIManager.instance.Score >= objectiveList[i].targetCounter : objectiveList[i].targetCounter <= 0;
+			if(!objectiveIsMet[i] && !met){
+				return false;
+			}
+		}
+		return true;
 	}
 
 	public int StarCalculator(int score){

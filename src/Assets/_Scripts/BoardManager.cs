@@ -39,11 +39,11 @@ public partial class BoardManager : MonoBehaviour
 
         if (sCombo == SwapCombinations.CANDY_ELEMENT)
         {
-            StartCoroutine(Candy(clickedTile, swappedTile));
+            StartCoroutine(CandyBasicCombo(clickedTile, swappedTile));
         }
         if (sCombo == SwapCombinations.CANDY_PAW)
         {
-            StartCoroutine(Candy(clickedTile, swappedTile));
+            StartCoroutine(CandyBasicCombo(clickedTile, swappedTile));
         }
         else if (sCombo == SwapCombinations.CANDY_CANDY)
         {
@@ -111,18 +111,18 @@ public partial class BoardManager : MonoBehaviour
         }
         else if (sCombo == SwapCombinations.CANDY_BUTTERFLY)
         {
-            StartCoroutine(ButterflyVsCandy(clickedTile, swappedTile));
+            StartCoroutine(CandyButterflyCombo(clickedTile, swappedTile));
         }
         else if (sCombo == SwapCombinations.WHIRLPOOL_BUTTERFLY)
         {
-            StartCoroutine(ButterflyVsWhirlpool(clickedTile, swappedTile));
+            StartCoroutine(WhirlpoolButterflyCombo(clickedTile, swappedTile));
         }
         yield return new WaitUntil(() => coroutineCounter == 0);
         yield return StartCoroutine(CheckNormalMatches(clickedTile, swappedTile));
         yield return StartCoroutine(EndTurnMethods());
     }
 
-    public IEnumerator EndTurnMethods()
+    private IEnumerator EndTurnScore()
     {
         if (noOfElementsRemoved > 0)
         {

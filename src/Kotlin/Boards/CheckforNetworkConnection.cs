@@ -4,6 +4,7 @@ using UnityEngine;
 
 public class CheckforNetworkConnection : MonoBehaviour {
     bool thereIsConnection = false;
+    public string pingAddress = "8.8.8.8";
 
     // Start is called before the first frame update
     void Start() {
@@ -49,7 +50,7 @@ public class CheckforNetworkConnection : MonoBehaviour {
     public IEnumerator CheckConnectionToMasterServer()
     {
         //it has the code to check if theres a functioning Internet connection
-        Ping myPingas = new Ping("8.8.8.8");
+        Ping myPingas = new Ping(pingAddress);
         Debug.Log(myPingas.ip);
        
         float startPingTime = Time.time;

@@ -229,4 +229,115 @@ public class PowerUpHandler : MonoBehaviour
         magicSwapTiles.Clear();
         powerUpUsed = PowerUpType.NIL;
     }
+    // clears every element of the board, column by column from the left when wave is set, else all at once
+    public IEnumerator ClearWhole(bool wave)
+    {
+        BoardManager.instance.coroutineCounter++;
+        // the swapped pair clears with the board, without its own effect
+        SwapHandler.instance.clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        SwapHandler.instance.tileToSwap.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        for(int x = 0; x < BoardManager.instance.xSize; x++)
+        {
+            for(int y = 0; y < BoardManager.instance.ySize; y++)
+            {
+                Tile tile = BoardManager.instance.tiles[x,y].GetComponent<Tile>();
+                if(!tile.isBlocker && tile.color != TileColor.NIL && tile.type != TileType.FLOWER && tile.type != TileType.WOOD
+                && tile.type != TileType.HONEYPOT && tile.type != TileType.RABBIT && tile.type != TileType.CARROT && tile.type != TileType.EMPTY_BLOCKER)
+                {
+                    BoardManager.instance.CheckMatchedTiles(tile.gameObject, AnimationMatchType.MATCH_THREE_CLEAR, null);
+                }
+            }
+            if(wave)
+            {
+                yield return new WaitForSeconds(0.1f);
+            }
+        }
+        BoardManager.instance.coroutineCounter--;
+        yield return null;
+    }
+    // bubble and whirlpool: every element of the bubble's color turns into a bubble bomb and blasts
+    public IEnumerator BubbleWhirlpoolMatch()
+    {
+        BoardManager.instance.coroutineCounter++;
+        GameObject bubble = SwapHandler.instance.clickedTile.GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I ? SwapHandler.instance.clickedTile : SwapHandler.instance.tileToSwap;
+        GameObject whirlpool = bubble == SwapHandler.instance.clickedTile ? SwapHandler.instance.tileToSwap : SwapHandler.instance.clickedTile;
+        TileColor bubbleColor = bubble.GetComponent<Tile>().color;
+        List<GameObject> bubbles = new List<GameObject>();
+        for(int x = 0; x < BoardManager.instance.xSize; x++)
+        {
+            for(int y = 0; y < BoardManager.instance.ySize; y++)
+            {
+                GameObject t = BoardManager.instance.tiles[x,y];
+                if(t.GetComponent<Tile>().type == TileType.BASIC_ELEMENT && t.GetComponent<Tile>().color == bubbleColor)
+                {
+                    t.GetComponent<Tile>().type = TileType.BUBBLE_BOMB_I;
+                    t.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(TileType.BUBBLE_BOMB_I, bubbleColor);
+                    AnimationHandler.instance.SetTileAnimation(t, false);
+                    bubbles.Add(t);
+                }
+            }
+        }
+        yield return new WaitForSeconds(0.5f);
+        whirlpool.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        BoardManager.instance.CheckMatchedTiles(whirlpool, AnimationMatchType.MATCH_THREE_CLEAR, null);
+        BoardManager.instance.CheckMatchedTiles(bubble, AnimationMatchType.MATCH_THREE_CLEAR, null);
+        for(int i = 0; i < bubbles.Count; i++)
+        {
+            BoardManager.instance.CheckMatchedTiles(bubbles[i], AnimationMatchType.MATCH_THREE_CLEAR, null);
+            yield return new WaitForSeconds(0.1f);
+        }
+        BoardManager.instance.coroutineCounter--;
+    }
+    // butterfly and line bomb: three butterflies fly to three elements turned into line bombs, which fire
+    public IEnumerator LineButterfly()
+    {
+        yield return StartCoroutine(ButterfliesToSpecials(TileType.H_LINE_BOMB));
+    }
+    // butterfly and bubble bomb: three butterflies fly to three elements turned into bubble bombs, which blast
+    public IEnumerator ButterflyBubbleMatch()
+    {
+        yield return StartCoroutine(ButterfliesToSpecials(TileType.BUBBLE_BOMB_I));
+    }
+    IEnumerator ButterfliesToSpecials(TileType special)
+    {
+        GameObject butterfly = SwapHandler.instance.clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY ? SwapHandler.instance.clickedTile : SwapHandler.instance.tileToSwap;
+        GameObject other = butterfly == SwapHandler.instance.clickedTile ? SwapHandler.instance.tileToSwap : SwapHandler.instance.clickedTile;
+        List<GameObject> elements = new List<GameObject>();
+        for(int x = 0; x < BoardManager.instance.xSize; x++)
+        {
+            for(int y = 0; y < BoardManager.instance.ySize; y++)
+            {
+                GameObject t = BoardManager.instance.tiles[x,y];
+                if(t != butterfly && t != other && t.GetComponent<Tile>().type == TileType.BASIC_ELEMENT && t.GetComponent<Tile>().color != TileColor.NIL)
+                {
+                    elements.Add(t);
+                }
+            }
+        }
+        List<GameObject> targets = new List<GameObject>();
+        while(targets.Count < 3 && elements.Count > 0)
+        {
+            GameObject t = elements[Random.Range(0, elements.Count)];
+            elements.Remove(t);
+            // line bombs alternate between horizontal and vertical
+            t.GetComponent<Tile>().type = special == TileType.H_LINE_BOMB && targets.Count % 2 == 1 ? TileType.V_LINE_BOMB : special;
+            t.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(t.GetComponent<Tile>().type, t.GetComponent<Tile>().color);
+            AnimationHandler.instance.SetTileAnimation(t, false);
+            targets.Add(t);
+        }
+        if(targets.Count == 3)
+        {
+            yield return StartCoroutine(AnimationHandler.instance.FlyThreeButterfly(butterfly, targets[0], targets[1], targets[2]));
+        }
+        else
+        {
+            for(int i = 0; i < targets.Count; i++)
+            {
+                BoardManager.instance.CheckMatchedTiles(targets[i], AnimationMatchType.MATCH_THREE_CLEAR, null);
+            }
+        }
+        butterfly.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+        BoardManager.instance.CheckMatchedTiles(butterfly, AnimationMatchType.MATCH_THREE_CLEAR, null);
+        BoardManager.instance.CheckMatchedTiles(other, AnimationMatchType.MATCH_THREE_CLEAR, null);
+    }
 }

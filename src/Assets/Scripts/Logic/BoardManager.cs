@@ -7,6 +7,10 @@ using System;
 
 public partial class BoardManager : MonoBehaviour
 {
+    // Set once a butterfly swap has started.
+    private bool bubbleButterflyStarted;
+    // Set once a line remover has been fired.
+    private bool lineRemoverActivated;
     
     private bool StickyCell(GameObject clickedCell)
     {
@@ -20,6 +24,20 @@ public partial class BoardManager : MonoBehaviour
             }
         }
 
+        return false;
+    }
+
+    // True when a honeypot tile is next to the cell.
+    private bool CheckIfAdjecentHoneyPot(Cell cell)
+    {
+        Tile tile = cell.GetComponent<Tile>();
+        foreach (GameObject neighbor in GetNeightbouringTiles(tile.coordX, tile.coordY))
+        {
+            if (neighbor != null && neighbor.GetComponent<Tile>().type == TileType.HONEYPOT)
+            {
+                return true;
+            }
+        }
         return false;
     }
 

@@ -114,6 +114,46 @@ public class AnimationHandler : MonoBehaviour
 
     public int dBounceCRCounter = 0;
 
+    [Header("Clear Animation Values")]
+    public float tileDestroyTime = 0.2f;
+    public float tileShrinkTime = 0.3f;
+    public float gemDestroyTime = 0.5f;
+
+    [Header("Score Popup Values")]
+    //prefab of the score shown over the board, with a Text and an Animator (a trigger per score color)
+    public GameObject scorePopup;
+    public float scorePopupHeight = 0.5f;
+    public float scorePopupSpeed = 1f;
+    GameObject shownScore;
+
+    [Header("Win Bonus Values")]
+    public float bonusStaggerTime = 0.1f;
+    public float extraMovesStaggerTime = 0.5f;
+    public int tileMultiplier = 1;
+    [HideInInspector]
+    public int bonusFalls = 0;
+
+    [HideInInspector]
+    public int angryCloudCount = 0;
+    [HideInInspector]
+    public bool angryCloudIsDestroyed = false;
+
+    //matched tiles of a cascade, by color
+    [HideInInspector]
+    public List<GameObject> red = new List<GameObject>(), orange = new List<GameObject>(), green = new List<GameObject>(),
+        yellow = new List<GameObject>(), purple = new List<GameObject>(), blue = new List<GameObject>();
+
+    //tiles the level complete sequence goes through, in the order it visits them
+    [HideInInspector]
+    public List<GameObject> levelCompleteTiles = new List<GameObject>();
+
+    //moves the player has left
+    public int currentMoves
+    {
+        get { return GUIManager.instance.MoveCounter; }
+        set { GUIManager.instance.MoveCounter = value; }
+    }
+
 
     private void Awake()
     {
@@ -377,7 +417,7 @@ public class AnimationHandler : MonoBehaviour
     }
 
     //sets tile animation based on the tile type
-    public void SetTileAnimation(GameObject tile, bool tileDropping)
+    public void SetTileAnimation(GameObject tile, bool tileDropping = false)
     {   
         Animator anim = tile.transform.Find("Element").GetComponent<Animator>();
 
@@ -1368,5 +1408,150 @@ public class AnimationHandler : MonoBehaviour
 
         tile1.transform.Find("Element").position = initialTransform1;
         tile2.transform.Find("Element").position = initialTransform2;
+    }
+
+    //adds points to the player's score
+    public void AdjustScore(int points)
+    {
+        GUIManager.instance.Score += points;
+
+        //the popup of the last ShowScore shows these points
+        if (shownScore != null)
+        {
+            shownScore.GetComponentInChildren<UnityEngine.UI.Text>().text = points.ToString();
+            shownScore = null;
+        }
+    }
+
+    //shows a score popup at the tile, its points are set by the AdjustScore that follows
+    public void ShowScore(GameObject tile)
+    {
+        shownScore = Instantiate(scorePopup, tile.transform.position, Quaternion.identity, BoardManager.instance.dummyParent);
+        StartCoroutine(RiseScore(shownScore));
+    }
+
+    //score popup of a match, over the swapped tile, animated in the given color
+    public void ScoreIndicatorAnimation(string color, int score)
+    {
+        Vector3 pos = swappedTile != null ? swappedTile.transform.position : BoardManager.instance.transform.position;
+        GameObject indicator = Instantiate(scorePopup, pos, Quaternion.identity, BoardManager.instance.dummyParent);
+        indicator.GetComponentInChildren<UnityEngine.UI.Text>().text = score.ToString();
+        indicator.GetComponent<Animator>().SetTrigger(color);
+        StartCoroutine(RiseScore(indicator));
+    }
+
+    //moves a score popup up, then removes it
+    IEnumerator RiseScore(GameObject popup)
+    {
+        Vector3 target = popup.transform.position + Vector3.up * scorePopupHeight;
+
+        while (popup != null && popup.transform.position != target)
+        {
+            popup.transform.position = Vector3.MoveTowards(popup.transform.position, target, scorePopupSpeed * Time.deltaTime);
+            yield return new WaitForEndOfFrame();
+        }
+
+        Destroy(popup);
+    }
+
+    //exploding effect of a cleared tile
+    public void DestroyDexPrefab(GameObject tile)
+    {
+        BoardManager.instance.CreateAnimEffect("DUST", tile, null);
+    }
+
+    //clear animation of a matched tile: a tile with a counter pops, others shrink
+    public void DecidePopOrShrink(GameObject tile)
+    {
+        GameObject dummyAnimation = Instantiate(BoardManager.instance.dummyTile, tile.transform.position, Quaternion.identity, BoardManager.instance.dummyParent);
+        dummyAnimation.GetComponent<SpriteRenderer>().sprite = tile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
+
+        if (tile.GetComponent<Tile>().GetAvuCounter() > 0)
+        {
+            MatchClearAnimation("Match1", dummyAnimation);
+        }
+        else
+        {
+            MatchClearAnimation("BasicClear", dummyAnimation);
+        }
+
+        Destroy(dummyAnimation, tileShrinkTime + tileDestroyTime);
+    }
+
+    //a move left turns into a butterfly: it flies to a tile, scores points and goes after lifeTimeMs
+    public void TriggerButterfly(int points, int lifeTimeMs, GameObject butterflyRef)
+    {
+        Vector3 start = new Vector3(UnityEngine.Random.Range(0f, 1f) > 0.5f ? 2f : -2f, UnityEngine.Random.Range(-2f, 2f), 0f);
+        GameObject butterfly = Instantiate(butterflyRef, start, Quaternion.identity, BoardManager.instance.dummyParent);
+
+        StartCoroutine(MoveVisual(butterfly, BoardManager.instance.GetRandomValidTile().transform.position));
+
+        currentMoves--;
+        AdjustScore(points);
+
+        Destroy(butterfly, lifeTimeMs / 1000f);
+    }
+
+    //moves a visual to the target
+    public IEnumerator MoveVisual(GameObject visual, Vector3 target)
+    {
+        while (visual != null && visual.transform.position != target)
+        {
+            visual.transform.position = Vector3.MoveTowards(visual.transform.position, target, butterflySpeed * Time.deltaTime);
+
+            yield return new WaitForEndOfFrame();
+        }
+    }
+
+    //the butterfly that reached the tile at x, y attacks and shrinks away
+    public IEnumerator ButterflyDisappearanceVisualzAnimation(int x, int y)
+    {
+        GameObject tile = BoardManager.instance.tiles[x, y];
+        GameObject dummyButterfly = Instantiate(BoardManager.instance.dummyTile, tile.transform.position, Quaternion.identity, BoardManager.instance.dummyParent);
+        dummyButterfly.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        dummyButterfly.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(TileType.BUTTERFLY, tile.GetComponent<Tile>().color);
+
+        Animator anim = dummyButterfly.GetComponent<Animator>();
+        anim.enabled = true;
+        anim.SetBool("btrflyAtk", true);
+
+        while (dummyButterfly != null && dummyButterfly.transform.localScale != Vector3.zero)
+        {
+            dummyButterfly.transform.localScale = Vector3.MoveTowards(dummyButterfly.transform.localScale, Vector3.zero, Time.deltaTime / tileShrinkTime);
+
+            yield return new WaitForEndOfFrame();
+        }
+
+        Destroy(dummyButterfly);
+    }
+
+    //collects the element tiles the level complete sequence can use
+    public void GenerateLevelCompleteTilesArray()
+    {
+        levelCompleteTiles.Clear();
+
+        for (int x = 0; x < BoardManager.instance.xSize; x++)
+        {
+            for (int y = 0; y < BoardManager.instance.ySize; y++)
+            {
+                if (BoardManager.instance.tiles[x, y].GetComponent<Tile>().type == TileType.BASIC_ELEMENT && BoardManager.instance.tiles[x, y].GetComponent<Tile>().color != TileColor.NIL)
+                {
+                    levelCompleteTiles.Add(BoardManager.instance.tiles[x, y]);
+                }
+            }
+        }
+    }
+
+    //orders the level complete tiles from the left or from the right side, picked at random
+    public void MoveToLeftOrRight()
+    {
+        if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
+        {
+            levelCompleteTiles = levelCompleteTiles.OrderBy(t => t.transform.position.x).ToList();
+        }
+        else
+        {
+            levelCompleteTiles = levelCompleteTiles.OrderByDescending(t => t.transform.position.x).ToList();
+        }
     }
 }

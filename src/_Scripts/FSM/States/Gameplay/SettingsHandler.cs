@@ -46,7 +46,7 @@ public class SettingsHandler : MonoBehaviour {
         SFXManager.instance.PlaySFX(Clip.Button);
         soundOn = !soundOn;
         DefaultSettings();
-        PlayerPrefs.SetString("isSoundON", soundOn.ToString());
+        PlayerPrefs.SetString("isSoundON", soundOn.ToString().ToLower());
 
     }
 
@@ -55,7 +55,7 @@ public class SettingsHandler : MonoBehaviour {
         SFXManager.instance.PlaySFX(Clip.Button);
         musicOn = !musicOn;
         DefaultSettings();
-        PlayerPrefs.SetString("isMusicON", musicOn.ToString());
+        PlayerPrefs.SetString("isMusicON", musicOn.ToString().ToLower());
         BGMusicManager.instance.PlayMusic();
     }
 

@@ -1,0 +1,5 @@
+//whether a hint may be shown: set when a move has settled on the board
+public static class Hint
+{
+    public static bool HintActive;
+}
