@@ -102,15 +102,13 @@ public static class Build
 		return b;
 	}
 
-	public static Toggle Tgl(string name, GameObject parent, bool on, params UnityAction<bool>[] calls)
+	public static Toggle Tgl(string name, GameObject parent, bool on)
 	{
 		var go = Obj(name, parent);
 		go.Add<Image>();
 		var t = go.Add<Toggle>();
 		t.isOn = on;
 		Txt("Label", go, name);
-		foreach (UnityAction<bool> c in calls)
-			t.onValueChanged.AddListener(c);
 		return t;
 	}
 
@@ -123,13 +121,12 @@ public static class Build
 		return f;
 	}
 
-	// A popup: inactive, with the Animator UIManager's Show/Hide triggers play on.
-	public static GameObject Popup(string name, GameObject parent, bool handler = true)
+	// A popup: inactive, with its PopUpHandler and the Animator UIManager's Show/Hide triggers play on.
+	public static GameObject Popup(string name, GameObject parent)
 	{
 		var go = Obj(name, parent, false);
-		Engine.AddAnimatorParameters(go.Add<Animator>(), AnimatorControllerParameterType.Trigger, "Show", "Hide", "Pressed");
-		if (handler)
-			go.Add<PopUpHandler>();
+		Engine.AddAnimatorParameters(go.Add<Animator>(), AnimatorControllerParameterType.Trigger, "Show", "Hide");
+		go.Add<PopUpHandler>();
 		return go;
 	}
 

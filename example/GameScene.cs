@@ -8,11 +8,11 @@ public static class GameScene
 	public static void Build()
 	{
 		MainScene.Camera();
-		MainScene.Managers();
+		PowerUpHandler pu = MainScene.Managers();
 		UIManager ui = Obj("UIManager").Add<UIManager>();
 		GameObject fsm = Obj("FSMManager");
 		fsm.Add<FSM>();
-		MainScene.Gameplay(Obj("MainGamePlayScreenState", fsm), ui, true);
-		MainScene.Popups(ui, false);
+		MainScene.Gameplay(Obj("MainGamePlayScreenState", fsm), ui, pu, true);
+		MainScene.Popups(ui, pu, false);
 	}
 }

@@ -64,7 +64,7 @@ public class Host
 		}
 		catch (Exception e)
 		{
-			return "error: " + e.Message + " (" + commandLine.Trim() + ")\n";
+			return "error: " + e.GetType().Name + ": " + e.Message + " (" + commandLine.Trim() + ")\n  " + e.StackTrace?.Split('\n')[0].Trim() + "\n";
 		}
 	}
 
@@ -72,7 +72,7 @@ public class Host
 	{
 		string rest = line.Trim();
 		for (int i = 0; i < skip; i++)
-			rest = rest.Substring(rest.IndexOf(' ') + 1).TrimStart();
+			rest = rest.IndexOf(' ') < 0 ? "" : rest.Substring(rest.IndexOf(' ') + 1).TrimStart();
 		return rest;
 	}
 
@@ -238,25 +238,35 @@ public class Host
 		return sb.ToString();
 	}
 
-	// The board (or editor grid), the active texts, the active panels and popups, and the last log lines.
+	// The board (or editor grid), the active texts (not a button's own label, nor a locked button's), input fields
+	// and toggles, the active panels and popups, and the last log lines.
 	public static string State()
 	{
 		var sb = new StringBuilder(Board());
 		sb.Append("texts:\n");
-		foreach (Transform t in All())
+		foreach (Transform t in All().Where(t => t.gameObject.activeInHierarchy))
 		{
 			Text text = t.GetComponent<Text>();
-			if (text != null && t.gameObject.activeInHierarchy)
+			InputField field = t.GetComponent<InputField>();
+			Toggle toggle = t.GetComponent<Toggle>();
+			Selectable owner = t.parent != null ? t.parent.GetComponent<Selectable>() : null;
+			if (text != null && (owner == null || owner.interactable && text.text != t.parent.name))
 				sb.Append("  ").Append(PathOf(t)).Append(" = ").Append(text.text).Append('\n');
+			else if (field != null)
+				sb.Append("  ").Append(PathOf(t)).Append(" = ").Append(field.text).Append(" (input)\n");
+			else if (toggle != null)
+				sb.Append("  ").Append(PathOf(t)).Append(toggle.isOn ? " (on)\n" : " (off)\n");
 		}
 		sb.Append("panels: ").Append(string.Join(", ", All().Where(t => t.gameObject.activeInHierarchy && IsPanel(t.name)).Select(PathOf))).Append('\n');
 		return sb.Append(Log(15, false)).ToString();
 	}
 
+	static string Cut(string s) => s.Length > 300 ? s.Substring(0, 300) + "..." : s;
+
 	static bool IsPanel(string name)
 	{
 		string n = name.ToLowerInvariant();
-		return n.Contains("popup") || n.Contains("panel") || n.EndsWith("state");
+		return (n.Contains("popup") || n.Contains("panel")) && !n.EndsWith("canvas") || n.EndsWith("state");
 	}
 
 	// The last count log lines; full: with the whole message (an exception's stack lines), else its first line.
@@ -265,7 +275,7 @@ public class Host
 		var sb = new StringBuilder("log:\n");
 		lock (Engine.logs)
 			foreach (var l in Engine.logs.Skip(Math.Max(0, Engine.logs.Count - count)))
-				sb.Append("  [").Append(l.type).Append("] ").Append(full ? l.message.Replace("\n", "\n    ") : l.message.Split('\n')[0]).Append('\n');
+				sb.Append("  [").Append(l.type).Append("] ").Append(full ? string.Join("\n    ", l.message.Split('\n').Select(Cut)) : Cut(l.message.Split('\n')[0])).Append('\n');
 		return sb.ToString();
 	}
 }

@@ -11,7 +11,7 @@ public static class MainScene
 	public static void Build()
 	{
 		Camera();
-		Managers();
+		PowerUpHandler pu = Managers();
 		Obj("CheckforNetworkConnection").Add<CheckforNetworkConnection>().pingAddress = Environment.GetEnvironmentVariable("JUNGLE_PING_ADDRESS") ?? "127.0.0.1";
 		Obj("PostersDownloadHandler").Add<PostersDownloadHandler>();
 		Obj("InventoryManager").Add<InventoryManager>();
@@ -23,9 +23,9 @@ public static class MainScene
 		LobbyScreenPanel lp = lobby.Add<LobbyScreenPanel>();
 		Btn("PlayWithFacebook", lobby, lp.PlayWithFBAccnt);
 		Btn("PlayAsGuest", lobby, lp.PlayAsGuest);
-		LevelMap(Obj("LevelMapScreenState", fsm, false), ui);
-		Gameplay(Obj("MainGamePlayScreenState", fsm, false), ui, false);
-		Popups(ui, true);
+		LevelMap(Obj("LevelMapScreenState", fsm), ui);
+		Gameplay(Obj("MainGamePlayScreenState", fsm, false), ui, pu, false);
+		Popups(ui, pu, true);
 	}
 
 	public static void Camera()
@@ -36,8 +36,8 @@ public static class MainScene
 		cam.Add<Camera>();
 	}
 
-	// The managers both game scenes have.
-	public static void Managers()
+	// The managers both game scenes have; the power-ups live on their own object, as the boosters are picked before play.
+	public static PowerUpHandler Managers()
 	{
 		Obj("FileManager").Add<FileManager>();
 		LevelManager lm = Obj("LevelManager").Add<LevelManager>();
@@ -53,7 +53,7 @@ public static class MainScene
 		music.Add<BGMusicManager>();
 		Obj("BackButtonHandler").Add<BackButtonHandler>();
 		Obj("LocalizationManager").Add<LocalizationManager>();
-		Obj("PowerUpHandler").Add<PowerUpHandler>();
+		return Obj("PowerUpHandler").Add<PowerUpHandler>();
 	}
 
 	static void LevelMap(GameObject map, UIManager ui)
@@ -77,6 +77,7 @@ public static class MainScene
 		PopulateButtons pb = map.Add<PopulateButtons>();
 		pb.button = button;
 		pb.buttonParent = Obj("Levels", map).transform;
+		// made in the editor with the map shown, so each button's label is found
 		for (int i = 0; i < LevelButtons; i++)
 		{
 			pb.InstantiateButtons();
@@ -84,11 +85,12 @@ public static class MainScene
 			b.GetComponentInChildren<Button>().onClick.AddListener(() => ui.SetLevelDataInstance(b));
 		}
 		map.Add<LevelMapHandler>();
+		map.SetActive(false);
 	}
 
 	// The gameplay screen: background, board (with the singletons that live on it), HUD and the level's popups.
 	// editorPlay: the Game scene, where the level editor plays a level and the way out is back to the editor.
-	public static void Gameplay(GameObject state, UIManager ui, bool editorPlay)
+	public static void Gameplay(GameObject state, UIManager ui, PowerUpHandler pu, bool editorPlay)
 	{
 		GameObject bg = Obj("Background", state);
 		bg.Add<SpriteRenderer>();
@@ -101,14 +103,24 @@ public static class MainScene
 		AnimationHandler ah = board.Add<AnimationHandler>();
 		ah.glowSprites = GlowSprites();
 		ah.spiralObject = SpritePrefab("Spiral");
+		ah.scorePopup = Prefab("ScorePopup", p =>
+		{
+			p.Add<Animator>();
+			Txt("Text", p);
+		});
 		board.Add<ApplyGravity>();
 		board.Add<FillNew>();
 		board.Add<HintManager>();
-		board.Add<SoundHandler>();
+		board.Add<SoundHandler>().particleHitContainer = Obj("ParticleHit", board).Add<AudioSource>();
 		board.Add<SoundManager>();
+		Obj("Match", board).Add<AudioSource>();
+		Obj("NoMatch", board).Add<AudioSource>();
 		board.Add<Match3GemHandler>();
 		board.Add<TileBooster>();
-		board.Add<ScreenFxHandler>();
+		ScreenFxHandler fx = board.Add<ScreenFxHandler>();
+		fx.flashImage = Obj("Flash", state, false).Add<Image>();
+		fx.waveEffect = Obj("Wave", state, false);
+		fx.waveEffect.Add<SpriteRenderer>().sprite = Spr("WAVE");
 		board.Add<MovingClockHandler>();
 		board.Add<ButterflyAnimation>();
 		board.Add<CalculatedClear>();
@@ -126,7 +138,6 @@ public static class MainScene
 		gui.waterMeter = Obj("WaterMeter", hud, false);
 		gui.currentDropCount = Txt("CurrentDrops", gui.waterMeter);
 		gui.maxDropCount = Txt("MaxDrops", gui.waterMeter);
-		PowerUpHandler pu = GameObject.Find("PowerUpHandler").GetComponent<PowerUpHandler>();
 		Btn("Shovel", hud, pu.ShovelClicked);
 		Btn("Coconut", hud, pu.CoconutClicked);
 		Btn("MagicSwitch", hud, pu.MagicSwitchClicked);
@@ -178,6 +189,7 @@ public static class MainScene
 		{
 			Txt("CounterText", p);
 			Img("Element", p);
+			Img("Checkmark", p, Spr("Checkmark")).gameObject.SetActive(false);
 		});
 		gui.goalScore = Prefab("GoalScore", p =>
 		{
@@ -217,7 +229,7 @@ public static class MainScene
 	}
 
 	// The popups and overlays over every state: settings, tutorial, toast and (in the game) the level info popup.
-	public static void Popups(UIManager ui, bool levelInfo)
+	public static void Popups(UIManager ui, PowerUpHandler pu, bool levelInfo)
 	{
 		GameObject canvas = Obj("PopupCanvas");
 		GameObject settings = Popup("SettingsPopUp", canvas);
@@ -249,7 +261,7 @@ public static class MainScene
 		th.firstPanel = Obj("Page1", tutorial);
 		th.secondPanel = Obj("Page2", tutorial);
 		th.thirdPanel = Obj("Page3", tutorial);
-		th.buttonText = Btn("Next", tutorial, th.NextButtonAction).GetComponentInChildren<Text>();
+		th.buttonText = Btn("Next", tutorial, th.NextButtonAction).GetComponentInChildren<Text>(true);
 
 		ToastMessageHandler toast = canvas.Add<ToastMessageHandler>();
 		toast.toastPanel = Obj("ToastPanel", canvas, false);
@@ -271,7 +283,6 @@ public static class MainScene
 		li.popup1ClassType = Txt("ClassType", popup);
 		li.popup2ClassTypeNValue = Txt("ClassTypeNValue", popup);
 		li.tutorialArrow = Obj("TutorialArrow", popup, false);
-		PowerUpHandler pu = GameObject.Find("PowerUpHandler").GetComponent<PowerUpHandler>();
 		ui.addExtraLives = Btn("ExtraMoves", popup, ui.ExtraLivesClicked).gameObject;
 		ui.extraLivesCount = Txt("Count", ui.addExtraLives);
 		ui.extraLivesPrice = Txt("Price", ui.addExtraLives);
