@@ -11,12 +11,14 @@ public static class World
 	public static string DataPath;
 	public static readonly Host Host = new Host();
 
-	public static void Fresh()
+	// keepData: the same data folder as before (a restart of the game on the same device).
+	public static void Fresh(bool keepData = false)
 	{
 		Host.Init();
 		Engine.Reset();
 		Engine.echoLogs = false;
-		DataPath = Path.Combine(Path.GetTempPath(), "jungle-test-" + Guid.NewGuid().ToString("N"));
+		if (!keepData)
+			DataPath = Path.Combine(Path.GetTempPath(), "jungle-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("JUNGLE_DATA_PATH", DataPath);
 		Environment.SetEnvironmentVariable("JUNGLE_PING_ADDRESS", "127.0.0.1");
@@ -28,7 +30,12 @@ public static class World
 
 	public static string Run(string command) => Host.Run(command);
 
-	public static List<string> Errors() => Engine.Errors();
+	// The code's own status lines that it logs at error level; they are not faults.
+	static readonly string[] statusLines = { "net Available", "no net Available", "Inside LoadMapscene", "Inside OpenLevelMapScene",
+		"Inside ApplicationQuit", "Calling Application Quit", "Setting the Button as interactable...." };
+
+	// What was logged as an error or exception, but the status lines above.
+	public static List<string> Errors() => Engine.Errors().Where(e => !statusLines.Contains(e)).ToList();
 
 	public static bool Logged(string text) => Engine.logs.Any(l => l.message.Contains(text));
 }

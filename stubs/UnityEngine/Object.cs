@@ -206,7 +206,7 @@ namespace UnityEngine
 			if (vt.IsPrimitive || vt.IsEnum || value is string || vt.IsValueType)
 				return value;
 			if (value is UnityEngine.Events.UnityEventBase ev)
-				return ev.CloneEvent();
+				return ev.CloneEvent(map);
 			if (depth > 8)
 				return value;
 			if (value is Array arr)

@@ -10,7 +10,15 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		// A copy with the same listeners (used when an object is cloned: Unity copies an event's listeners).
-		internal abstract UnityEventBase CloneEvent();
+		internal abstract UnityEventBase CloneEvent(Dictionary<Object, Object> map);
+
+		// A listener on an object of the cloned hierarchy calls the clone's counterpart, as Unity's persistent calls do.
+		internal static T Rebind<T>(T call, Dictionary<Object, Object> map) where T : Delegate
+		{
+			if (call.Target is Object o && map.TryGetValue(o, out Object mapped))
+				return (T)Delegate.CreateDelegate(typeof(T), mapped, call.Method);
+			return call;
+		}
 	}
 
 	public class UnityEvent : UnityEventBase
@@ -28,10 +36,10 @@ namespace UnityEngine.Events
 				a();
 		}
 
-		internal override UnityEventBase CloneEvent()
+		internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map)
 		{
 			UnityEvent e = (UnityEvent)MemberwiseClone();
-			e.listeners = new List<UnityAction>(listeners);
+			e.listeners = listeners.ConvertAll(l => Rebind(l, map));
 			return e;
 		}
 	}
@@ -51,10 +59,10 @@ namespace UnityEngine.Events
 				a(arg0);
 		}
 
-		internal override UnityEventBase CloneEvent()
+		internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map)
 		{
 			UnityEvent<T0> e = (UnityEvent<T0>)MemberwiseClone();
-			e.listeners = new List<UnityAction<T0>>(listeners);
+			e.listeners = listeners.ConvertAll(l => Rebind(l, map));
 			return e;
 		}
 	}

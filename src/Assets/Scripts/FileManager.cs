@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
@@ -10,6 +11,10 @@ public class FileManager : MonoBehaviour {
 		string path = Path.Combine (Application.persistentDataPath, GameConstants.LEVEL_DATA_CONFIG_FILE);
 		if (File.Exists (path)) {
 			LevelManager.instance.levelDataList = JsonReader.Deserialize<List<LevelData>> (File.ReadAllText (path));
+			// the player's progress holds one entry per level, indexed by level number - 1
+			for (int i = UserProfileData.Instance.userPlayedLevelData.Count; i < LevelManager.instance.levelDataList.Max (l => l.levelNo); i++) {
+				UserProfileData.Instance.userPlayedLevelData.Add (new LevelCompletionData { levelNum = i + 1 });
+			}
 		}
 	}
 

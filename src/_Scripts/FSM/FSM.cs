@@ -13,11 +13,10 @@ public class FSM : MonoBehaviour {
 		}
 	}
 
+	// Entering a state, even the current one, starts it anew (its OnEnable runs again).
 	public void ChangeState(FiniteStateList state){
 		foreach (Transform child in transform) {
-			if (child.name != state.ToString ()) {
-				child.gameObject.SetActive (false);
-			}
+			child.gameObject.SetActive (false);
 		}
 		CurrentState = transform.Find (state.ToString ()).gameObject;
 		CurrentState.SetActive (true);
