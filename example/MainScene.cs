@@ -21,8 +21,11 @@ public static class MainScene
 		fsm.Add<FSM>();
 		GameObject lobby = Obj("LobbyScreenState", fsm);
 		LobbyScreenPanel lp = lobby.Add<LobbyScreenPanel>();
-		Btn("PlayWithFacebook", lobby, lp.PlayWithFBAccnt);
-		Btn("PlayAsGuest", lobby, lp.PlayAsGuest);
+		Btn("PlayWithFacebook", lobby, lp.PlayWithFBAccnt, ui.StartLevelMapScene);
+		Btn("PlayAsGuest", lobby, lp.PlayAsGuest, ui.StartLevelMapScene);
+		// the lobby's own canvas and camera, put away once the map opens (UIManager.StartLevelMapScene)
+		Obj("LobbyCanvas").Add<Image>();
+		Obj("LobbyMainCamera").Add<Camera>();
 		LevelMap(Obj("LevelMapScreenState", fsm), ui);
 		Gameplay(Obj("MainGamePlayScreenState", fsm, false), ui, pu, false);
 		Popups(ui, pu, true);
@@ -141,6 +144,9 @@ public static class MainScene
 		Btn("Shovel", hud, pu.ShovelClicked);
 		Btn("Coconut", hud, pu.CoconutClicked);
 		Btn("MagicSwitch", hud, pu.MagicSwitchClicked);
+		// the power-ups and their count badges, greyed in a demo play (UIManager.HandlePowerUpsinDemo)
+		foreach (string p in new[] { "Shovel", "Coconut", "MagicSwitch" })
+			ui.powerUpObjects.AddRange(new[] { hud.transform.Find(p), Img(p + "Count", hud, Spr("CountBadge")).transform });
 		if (editorPlay)
 			Btn("BackToEditor", hud, ui.backToLevelEditor);
 

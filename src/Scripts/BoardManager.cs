@@ -315,7 +315,7 @@ public partial class BoardManager : MonoBehaviour
 	{
         SFXManager.instance.PlaySFX(Clip.Swap);
 
-        GameObject blank = GameObject.Find("Blank");
+        GameObject blank = transform.parent.Find("Blank").gameObject;
 
         if (blank.activeSelf == false)
         {
@@ -655,7 +655,7 @@ public partial class BoardManager : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
 
         //score calculation
-        if (matchCount > 3)
+        if (matchCount >= 3)
         {
             if (comboScore == 0)
             {

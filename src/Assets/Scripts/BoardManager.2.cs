@@ -253,6 +253,7 @@ public partial class BoardManager : MonoBehaviour
                             i = xSize;
                             j = ySize;
                             StopCoroutine(PotentialMatches());
+                            break;
                         }
                     }
                 }                         

@@ -755,6 +755,15 @@ public partial class BoardManager : MonoBehaviour {
     /// <returns><see cref="IEnumerator"/></returns>
     public IEnumerator FindMatches(GameObject clickedTile, GameObject swappedTile, SwapCombinations sCombo)
     {
+        //SwapHandler.SwapType's names: a normal swap matches (or swaps back) and spends its move, a combination fires its handler
+        if (sCombo == SwapCombinations.NORMAL)
+        {
+            yield return StartCoroutine(StartTypeOfSwap(clickedTile, swappedTile));
+        }
+        else if (sCombo < SwapCombinations.BUBBLE_VS_BUBBLE)
+        {
+            yield return StartCoroutine(CheckComboMatches(sCombo, clickedTile, swappedTile));
+        }
         coroutineCounter++;
         comboScore = 0;
         if (sCombo == SwapCombinations.BUBBLE_VS_BUBBLE)

@@ -248,6 +248,7 @@ public class GUIManager : MonoBehaviour
     public IEnumerator LevelComplete(int levelNo, int score, int starCount)
     {
         yield return new WaitUntil(() => BoardManager.instance.winBonusClear == true);
+        score = Score;
         starCount = LevelManager.instance.StarCalculator(Score);
         levelCompletePopUp.SetActive(true);
         yield return new WaitForSeconds(2.0f);

@@ -16,6 +16,13 @@ public class HintManager : MonoBehaviour
         instance = this;
     }
 
+    // a level's board starts the idle time too
+    private void OnEnable()
+    {
+        waiting = false;
+        StartCoroutine(HintHandler());
+    }
+
     // each turn's end restarts the idle time; one handler waits it out and shows the hint
     public IEnumerator HintHandler()
     {

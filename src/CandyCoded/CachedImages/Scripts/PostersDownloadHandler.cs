@@ -37,13 +37,13 @@ public class PostersDownloadHandler : MonoBehaviour {
 		if (string.IsNullOrEmpty (www.text) || www.error != null) {
 			print ("getting url from server failed");
 			for (int i = 4; i <= Mathf.Ceil(GameObject.Find ("LevelManager").GetComponent<LevelManager>().levelDataList.Capacity/6f); i++) {
-				StartCoroutine(LoadImages("","Poster "+i));
+				StartCoroutine(LoadImages("","/Poster "+i));
 			}
 		} else {
 			List<Dictionary<string,string>> postersList = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<List<Dictionary<string,string>>> (www.text);
 			int start = 4;
 			foreach(Dictionary<string,string> poster in postersList){
-				StartCoroutine(LoadImages("http://posters.example/"+poster["poster_image_fn"],"Poster "+start));
+				StartCoroutine(LoadImages("http://posters.example/"+poster["poster_image_fn"],"/Poster "+start));
 				start++;
 
 			}
@@ -56,6 +56,7 @@ public class PostersDownloadHandler : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + fileName)) {
             Texture2D texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
             WWW www = new WWW("file://" + Application.persistentDataPath + fileName);
+            yield return www;
             if (string.IsNullOrEmpty(www.error))
             {
                 texture.LoadImage(www.bytes);

@@ -9,22 +9,18 @@ public class LocalizationManager : MonoBehaviour {
 	public static LocalizationManager instance;
 
 	// the words file shipped with the game: { language: { key: word } }
-	public string wordsFile = "Words.json";
-	// used while no language is chosen
-	public string defaultLanguage = "English";
-
 	Dictionary<string, Dictionary<string, string>> words;
 
 	void Awake () {
 		instance = this;
-		words = JsonReader.Deserialize<Dictionary<string, Dictionary<string, string>>> (File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "Resources", wordsFile)));
+		words = JsonReader.Deserialize<Dictionary<string, Dictionary<string, string>>> (File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "Resources", "Words.json")));
 	}
 
-	// the word for key in the language; a key the file lacks is shown as it is
+	// the word for key in the language (English while none is chosen); a message the file lacks is shown as it is
 	public string GetWord(string language, string key){
 		Dictionary<string, string> languageWords;
 		if (!words.TryGetValue (language, out languageWords)) {
-			languageWords = words [defaultLanguage];
+			languageWords = words ["English"];
 		}
 		string word;
 		return languageWords.TryGetValue (key, out word) ? word : key;

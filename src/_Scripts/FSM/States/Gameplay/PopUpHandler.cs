@@ -12,6 +12,7 @@ public class PopUpHandler : MonoBehaviour {
 
 	private void OnDisable () {
 		BackButtonHandler.OnBackButtonOnPopup -= ClosePopUp;
+		BackButtonHandler.instance.previousScenes.Remove (this.name);
 
 	}
 
