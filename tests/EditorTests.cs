@@ -30,7 +30,8 @@ public class EditorTests
 
 	static string Sprite(LevelEditorTile t, string child) => t.transform.Find(child).GetComponent<SpriteRenderer>().sprite?.name;
 
-	static void Click(int i, int j) => Assert.Equal("", World.Run("click " + (220 + 80 * j) + " " + (1280 - 80 * i)));
+	// The screen point of the editor's cell at row i, column j (cells 0.8 units apart, centred on the screen).
+	static void Click(int i, int j) => Assert.Equal("", World.Run("click " + (540 - 40 * (GameConstants.GAMEPLAY_MAX_TILE_COLUMN - 1) + 80 * j) + " " + (960 + 40 * (GameConstants.GAMEPLAY_MAX_TILE_ROW - 1) - 80 * i)));
 
 	static void Do(params string[] commands)
 	{
@@ -225,22 +226,32 @@ public class EditorTests
 	public void J22_PlayOpensTheGameWithTheEditedLevelAndBackReturnsWithIt()
 	{
 		using Server s = Start(Level(1, "TARGET_SCORE", 20));
-		Do("press Tools/RandomJewels", "press Inventory/Stone3");
+		Do("press Tools/NewLevel", "type createNewLevelPopup/NewLevelName 4", "type createNewLevelPopup/Rows 7", "type createNewLevelPopup/Columns 6", "press createNewLevelPopup/Create", "press Inventory/Stone3");
 		Click(0, 0);
 		Do("press Inventory/Ice");
-		Click(8, 8);
+		Click(6, 5);
 		string edited = Cells();
+		Assert.True(edited.Contains("STONE:NIL:3:False") && edited.Contains(":True"));
 		Do("press Tools/Play");
 		Assert.Equal(GameConstants.GAME_SCENE, Engine.activeSceneName);
-		// the game's tile (x, y), y = 0 at the bottom, is the editor's row 8 - y, column x
-		string played = string.Join(" ", Enumerable.Range(0, 81).Select(k => BoardManager.instance.tiles[k % 9, 8 - k / 9].GetComponent<Tile>()).Select(t => Cell(t.type, t.color, t.stoneLayer, t.hasIce)));
-		Assert.Equal(edited, played);
+		Assert.Equal(edited, Played());
 		Assert.Equal("20", GameObject.Find("HUD/Moves").GetComponent<Text>().text);
 		Do("press HUD/BackToEditor");
 		Assert.Equal(GameConstants.LEVEL_EDITOR_SCENE, Engine.activeSceneName);
 		Assert.Equal(edited, Cells());
-		Assert.Equal(("1", "20"), (Text("Form/LevelNum"), Text("Form/Moves")));
+		Assert.Equal(("4", "20"), (Text("Form/LevelNum"), Text("Form/Moves")));
+		// Submit plays it as well
+		Do("press Tools/Submit");
+		Assert.Equal(GameConstants.GAME_SCENE, Engine.activeSceneName);
+		Assert.Equal(edited, Played());
 		Assert.Empty(World.Errors());
+	}
+
+	// The game's board in the editor's order: tile (x, y), y = 0 at the bottom, is the editor's row ySize - 1 - y, column x.
+	static string Played()
+	{
+		BoardManager bm = BoardManager.instance;
+		return string.Join(" ", Enumerable.Range(0, bm.xSize * bm.ySize).Select(k => bm.tiles[k % bm.xSize, bm.ySize - 1 - k / bm.xSize].GetComponent<Tile>()).Select(t => Cell(t.type, t.color, t.stoneLayer, t.hasIce)));
 	}
 
 	[Fact]

@@ -33,11 +33,12 @@ public class GameplayTests
 		World.Run("wait 2.5");
 	}
 
-	// A drag on the board, then time for the move to play out.
+	// A drag on the board, then time for the move to play out (the board takes a touch again).
 	static void Drag(int x1, int y1, int x2, int y2)
 	{
-		World.Run($"drag {x1} {y1} {x2} {y2}");
-		World.Run("wait 4");
+		Assert.Equal("", World.Run($"drag {x1} {y1} {x2} {y2}"));
+		Assert.True(Engine.RunUntil(() => !BoardManager.instance.IsShifting, 10f));
+		World.Run("wait 0.5");
 	}
 
 	static Tile At(int x, int y) => BoardManager.instance.tiles[x, y].GetComponent<Tile>();
@@ -127,8 +128,7 @@ public class GameplayTests
 		// reds at (0..2,0) clear, the columns drop, the greens that land beside the swapped green at (3,0) clear too
 		Assert.Equal("600", Text(Gui + "HUD/Score"));
 		Assert.Equal("19", Text(Gui + "HUD/Moves"));
-		string[] before = Levels.NoMatchRows();
-		TileColor Old(int x, int y) => Levels.At(Level(before), x, y).tileColor;
+		TileColor Old(int x, int y) => Levels.At(level, x, y).tileColor;
 		for (int y = 0; y < 4; y++)
 			Assert.Equal(new[] { Old(0, y + 1), Old(1, y + 2), Old(2, y + 2), Old(3, y + 1), Old(4, y) }, Enumerable.Range(0, 5).Select(x => At(x, y).color));
 		Assert.All(BoardManager.instance.tiles.Cast<GameObject>(), t => Assert.NotNull(t.transform.Find("Element").GetComponent<SpriteRenderer>().sprite));
@@ -140,7 +140,9 @@ public class GameplayTests
 	public void SwapsOntoOrFromStoneIceEmptyRabbitAndCarrotAreRefused()
 	{
 		World.Fresh();
-		LevelData level = Level(OneMoveRows());
+		string[] rows = OneMoveRows();
+		rows[0] = "GGYGOPRGB";
+		LevelData level = Level(rows);
 		(int x, TileType type)[] blocked = { (1, TileType.STONE), (3, TileType.BASIC_ELEMENT), (5, TileType.EMPTY), (7, TileType.RABBIT) };
 		foreach (var (x, type) in blocked)
 		{
@@ -156,13 +158,14 @@ public class GameplayTests
 		string board = Host.Board();
 		foreach (var (x, _) in blocked)
 		{
-			World.Run($"drag {x - 1} 0 {x} 0");
-			World.Run($"drag {x} 0 {x - 1} 0");
+			Drag(x - 1, 0, x, 0);
+			Drag(x, 0, x - 1, 0);
 		}
-		World.Run("drag 4 0 4 1");
-		World.Run("wait 1");
+		Drag(4, 0, 4, 1);
 		Assert.Equal(board, Host.Board());
 		Assert.Equal("20", Text(Gui + "HUD/Moves"));
+		Drag(3, 8, 2, 8);
+		Assert.Equal("19", Text(Gui + "HUD/Moves"));
 		Assert.Empty(World.Errors());
 	}
 
@@ -224,25 +227,30 @@ public class GameplayTests
 		World.Fresh();
 		string[] rows = OneMoveRows();
 		rows[0] = "GGYGOPRGB";
-		LevelData level = Level(rows, 5, Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BASIC_ELEMENT, TileColor.RED));
+		LevelData level = Level(rows, 8, Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BASIC_ELEMENT, TileColor.RED));
 		SpawnOnly(level, TileColor.GREEN, TileColor.BLUE, TileColor.YELLOW, TileColor.ORANGE, TileColor.PURPLE);
+		level.twoStarScore = 601;
+		level.threeStarScore = 100000;
 		using var server = new Server(Levels.Json(level, Levels.Level(2, Levels.NoMatchRows())));
 		PlayLevel1(2);
 		Drag(3, 8, 2, 8);
 		Assert.Equal("600", Text(Gui + "HUD/Score"));
 		Assert.Equal("3", Text(Gui + "HUD/Objectives/Collectible(Clone)/CounterText"));
-		World.Run("drag 3 0 2 0");
+		Assert.Equal("", World.Run("drag 3 0 2 0"));
 		Assert.True(Engine.RunUntil(() => Active(Gui + "LevelCompletePopUp"), 10f));
 		Assert.Equal("0", Text(Gui + "HUD/Objectives/Collectible(Clone)/CounterText"));
+		// the win bonus turns the 6 moves left into points
 		Assert.True(BoardManager.instance.winBonusClear);
+		Assert.Equal("0", Text(Gui + "HUD/Moves"));
+		Assert.True(GUIManager.instance.Score > 600);
 		Assert.True(Engine.RunUntil(() => Active(Gui + "LevelCompletePanel"), 5f));
 		Assert.False(Active(Gui + "LevelCompletePopUp"));
-		Assert.Equal("Score : " + Text(Gui + "HUD/Score"), Text(Gui + "LevelCompletePanel/FinalScore"));
+		Assert.Equal("Score : " + GUIManager.instance.Score, Text(Gui + "LevelCompletePanel/FinalScore"));
 		Assert.Equal("1", Text(Gui + "LevelCompletePanel/LevelNo"));
-		Assert.Equal(new[] { true, true, true }, Enumerable.Range(1, 3).Select(i => Active(Gui + "LevelCompletePanel/Stars/Star" + i + "/Fill")));
+		Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => Active(Gui + "LevelCompletePanel/Stars/Star" + i + "/Fill")));
 		World.Run("wait 2.5");
 		Assert.True(UserProfileData.Instance.userPlayedLevelData[0].wasPlayed);
-		Assert.Equal(3, UserProfileData.Instance.userPlayedLevelData[0].starsEarned);
+		Assert.Equal((GUIManager.instance.Score, 2), (UserProfileData.Instance.userPlayedLevelData[0].score, UserProfileData.Instance.userPlayedLevelData[0].starsEarned));
 		World.Run("press " + Gui + "LevelCompletePanel/Close");
 		World.Run("wait 0.5");
 		Assert.True(GameObject.Find("Levels/2/Button").GetComponent<Button>().interactable);

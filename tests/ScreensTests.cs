@@ -20,7 +20,6 @@ public class ScreensTests
 	static void Fresh(bool keepData = false)
 	{
 		World.Fresh(keepData);
-		StaticEvents.Clear();
 	}
 
 	// Loads MainScene and waits for the level list.

@@ -39,16 +39,3 @@ public static class World
 
 	public static bool Logged(string text) => Engine.logs.Any(l => l.message.Contains(text));
 }
-
-// A restart of the game empties its static events: Engine.Reset sends no OnDisable, so the handlers of the last
-// world's objects would stay subscribed (and run on destroyed objects).
-public static class StaticEvents
-{
-	public static void Clear()
-	{
-		foreach (System.Type t in typeof(LevelManager).Assembly.GetTypes())
-			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-				if (typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly)
-					f.SetValue(null, null);
-	}
-}

@@ -1575,6 +1575,8 @@ public partial class BoardManager : MonoBehaviour
     //and refills, until no match is left
     public IEnumerator CheckMatches(GameObject tile)
     {
+        //the turn ends once its cascade has
+        coroutineCounter++;
         bool matched = true;
 
         while (matched)
@@ -1603,6 +1605,8 @@ public partial class BoardManager : MonoBehaviour
 
             tile = null;
         }
+
+        coroutineCounter--;
     }
 
     //a matched whirlpool counts as picked up, leaves the board and pulls in every tile of a colour the board has

@@ -126,10 +126,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Destroys everything (also DontDestroyOnLoad objects; prefabs stay), clears logs, time, input, PlayerPrefs cache.
-		// No messages (OnDisable/OnDestroy) are sent.
+		// Destroys everything (also DontDestroyOnLoad objects; prefabs stay) as a quitting player does, with OnDisable and
+		// OnDestroy, then clears logs, time, input, PlayerPrefs cache.
 		public static void Reset()
 		{
+			foreach (GameObject go in objects.ToArray())
+				if (!go.isDestroyed && !go.IsAsset && go.transform.parent == null)
+					DestroyNow(go);
 			foreach (GameObject go in objects.ToArray())
 			{
 				if (go.isDestroyed || go.IsAsset)

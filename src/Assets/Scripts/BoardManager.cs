@@ -755,7 +755,8 @@ public partial class BoardManager : MonoBehaviour {
     /// <returns><see cref="IEnumerator"/></returns>
     public IEnumerator FindMatches(GameObject clickedTile, GameObject swappedTile, SwapCombinations sCombo)
     {
-        //SwapHandler.SwapType's names: a normal swap matches (or swaps back) and spends its move, a combination fires its handler
+        //SwapHandler.SwapType's names: a normal swap matches (or swaps back) and spends its move, a combination fires its
+        //handler and ends its turn there
         if (sCombo == SwapCombinations.NORMAL)
         {
             yield return StartCoroutine(StartTypeOfSwap(clickedTile, swappedTile));
@@ -763,6 +764,7 @@ public partial class BoardManager : MonoBehaviour {
         else if (sCombo < SwapCombinations.BUBBLE_VS_BUBBLE)
         {
             yield return StartCoroutine(CheckComboMatches(sCombo, clickedTile, swappedTile));
+            yield break;
         }
         coroutineCounter++;
         comboScore = 0;

@@ -23,7 +23,7 @@ public class HintManager : MonoBehaviour
         StartCoroutine(HintHandler());
     }
 
-    // each turn's end restarts the idle time; one handler waits it out and shows the hint
+    // each turn's end restarts the idle time; one handler waits it out and shows the hint (none once the level is won or lost)
     public IEnumerator HintHandler()
     {
         hintTime = Time.time + hintDelay;
@@ -33,7 +33,7 @@ public class HintManager : MonoBehaviour
         }
 
         waiting = true;
-        while (Time.time < hintTime || BoardManager.instance.IsShifting)
+        while (Time.time < hintTime || BoardManager.instance.IsShifting || LevelManager.instance.levelOutcomeHandled)
         {
             yield return null;
         }

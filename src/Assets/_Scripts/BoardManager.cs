@@ -119,6 +119,10 @@ public partial class BoardManager : MonoBehaviour
         }
         yield return new WaitUntil(() => coroutineCounter == 0);
         yield return StartCoroutine(CheckNormalMatches(clickedTile, swappedTile));
+        //the combination spends its move, the cleared cells refill and cascade
+        GUIManager.instance.MoveCounter--;
+        yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));
+        yield return StartCoroutine(CheckMatches(null));
         yield return StartCoroutine(EndTurnMethods());
     }
 

@@ -128,7 +128,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                     {
                         case Cities.Jungle:                          
                             jungleLevelCounter = 0;
-                            foreach (LevelData tempTrainLevelData in levelManager.JungleLevelDataList.ToArray())
+                            foreach (LevelData tempTrainLevelData in levelManager.JungleLevelDataList)
                             {
                                 
                                 if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
@@ -238,7 +238,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                         if (tempLevelData.cityName.Equals(Cities.Jungle.ToString()))
                     {
                         trainLevelCounter = 0;
-                        foreach (LevelData tempTrainLevelData in levelEditor.prodJungleLevelDataList.ToArray())
+                        foreach (LevelData tempTrainLevelData in levelEditor.prodJungleLevelDataList)
                         {
                             if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
                             {
