@@ -293,10 +293,10 @@ public static class MainScene
 		ui.extraLivesCount = Txt("Count", ui.addExtraLives);
 		ui.extraLivesPrice = Txt("Price", ui.addExtraLives);
 		ui.extraLivesTick = Obj("Tick", ui.addExtraLives, false);
-		ui.addLightning = Btn("LineBubble", popup, pu.LineBubbleClicked).gameObject;
+		ui.addLightning = Btn("LineBubble", popup, ui.LightningClicked).gameObject;
 		ui.lightningCount = Txt("Count", ui.addLightning);
 		ui.lightningPrice = Txt("Price", ui.addLightning);
-		ui.addWhirlpool = Btn("Whirlpool", popup, pu.WhirlpoolClicked).gameObject;
+		ui.addWhirlpool = Btn("Whirlpool", popup, ui.WhirlpoolClicked).gameObject;
 		ui.whirlPoolCount = Txt("Count", ui.addWhirlpool);
 		ui.whirlpoolPrice = Txt("Price", ui.addWhirlpool);
 		Btn("Play", popup, lip.PlayButtonAction);

@@ -177,7 +177,8 @@ public class EditorTests
 	[Fact]
 	public void J21_ProbabilitiesAreCheckedTheLevelIsSavedDeletedAndExported()
 	{
-		using Server s = Start(Level(2, "TARGET_SCORE", 20));
+		// the form's level 1 is on the server: saving replaces it
+		using Server s = Start(Level(1, "TARGET_SCORE", 20), Level(2, "TARGET_SCORE", 20));
 		Do("type Probabilities/PineApple ");
 		Assert.Equal("Probability field cannot be left empty.", Text("probabilityPopup/InfoText"));
 		Do("press probabilityPopup/OK", "type Probabilities/PineApple 0", "type Probabilities/StrawBerry 0", "type Probabilities/Orange 0", "type Probabilities/BlueBerry 0");
@@ -200,7 +201,9 @@ public class EditorTests
 		Assert.Equal("Staging", Text("saveLevelConfirmationPopup/ServerTypeSelectedText"));
 		Do("press saveLevelConfirmationPopup/Yes");
 		Assert.True(Engine.RunUntil(() => Text("savedToServerPopup/savedToServerText") == "Successfully saved to the Server...", 10f));
-		LevelData saved = JsonReader.Deserialize<List<LevelData>>(File.ReadAllText(s.LevelsFile)).Single(l => l.levelNo == 1);
+		List<LevelData> onServer = JsonReader.Deserialize<List<LevelData>>(File.ReadAllText(s.LevelsFile));
+		Assert.Equal(new[] { 1, 2 }, onServer.Select(l => l.levelNo));
+		LevelData saved = onServer[0];
 		Assert.Equal(new[] { "CLEAR_CRYSTALS 5 EMPTY", "COLLECT_INGREDIENTS 4 WOOD", "RABBIT_CARROT 0 EMPTY" }, saved.objectiveList.Select(o => o.objType + " " + o.targetCounter + " " + o.collectionType).OrderBy(o => o));
 		Assert.True(Levels.At(saved, 0, 8).crystalLayer == 2 && Levels.At(saved, 0, 7).hasIce && Levels.At(saved, 0, 6).isRabbitPath);
 		Assert.True(Engine.RunUntil(() => LevelManager.instance.levelDataList.Any(l => l.levelNo == 1 && l.objectiveType == "CLEAR_CRYSTAL_AND_INGREDIENTS"), 10f));

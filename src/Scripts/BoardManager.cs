@@ -169,6 +169,7 @@ public partial class BoardManager : MonoBehaviour
         {
             int targetX = x;
             int targetY = y;
+            coroutineCounter++;
 
             yield return new WaitForSeconds(0.5f);
             GameObject butterflyTarget = ButterflyTarget();
@@ -178,6 +179,7 @@ public partial class BoardManager : MonoBehaviour
                 //set target tile to get cleared
                 targetX = butterflyTarget.GetComponent<Tile>().coordX;
                 targetY = butterflyTarget.GetComponent<Tile>().coordY;
+                yield return StartCoroutine(ButterflyAnimation.instance.ButterflyVSColor(tiles[x, y], butterflyTarget, butterflyTarget.transform.position));
 
                 if (butterflyTarget.GetComponent<Tile>().hasIce && butterflyTarget.GetComponent<Tile>().stoneLayer == 0)
                 {
@@ -304,6 +306,7 @@ public partial class BoardManager : MonoBehaviour
             }
 
             yield return new WaitForSeconds(0.1f);
+            coroutineCounter--;
         }
 
         yield return new WaitForEndOfFrame();
@@ -625,6 +628,7 @@ public partial class BoardManager : MonoBehaviour
             StartCoroutine(CheckNormalMatches(clickedTile, swappedTile));
 
             yield return new WaitForSeconds(0.5f);
+            yield return new WaitUntil(() => coroutineCounter == 0);
 
             //update rabbit
             if (LevelManager.instance.specialLevel == LevelType.TWO)
@@ -647,6 +651,7 @@ public partial class BoardManager : MonoBehaviour
         }
         
         yield return new WaitForSeconds(0.2f);
+        yield return new WaitUntil(() => coroutineCounter == 0);
 
         //fill empty space with new tiles
         yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));
@@ -759,17 +764,17 @@ public partial class BoardManager : MonoBehaviour
         if (!matchedTile.GetComponent<Tile>().createdTile && matchedTile.GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I)
         {
             //destroys all the elements in the 8 directions around it
-            StartCoroutine(BubbleBomb(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
+            StartCoroutine(BubbleBombBlast(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
         }
         else if (!matchedTile.GetComponent<Tile>().createdTile && matchedTile.GetComponent<Tile>().type == TileType.V_LINE_BOMB)
         {
             //destroys all the elements in its vertical direction
-            StartCoroutine(VerticalLineBomb(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
+            StartCoroutine(LineRemoverCol(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
         }
         else if (!matchedTile.GetComponent<Tile>().createdTile && matchedTile.GetComponent<Tile>().type == TileType.H_LINE_BOMB)
         {
             //destroys all the elements in its horizontal direction
-            StartCoroutine(HorizontalLineBomb(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
+            StartCoroutine(LineRemoverRow(matchedTile.GetComponent<Tile>().coordX, matchedTile.GetComponent<Tile>().coordY));
         }
         else if (!matchedTile.GetComponent<Tile>().createdTile && matchedTile.GetComponent<Tile>().type == TileType.BUTTERFLY)
         {
@@ -1600,6 +1605,8 @@ public partial class BoardManager : MonoBehaviour
             if (matched)
             {
                 yield return new WaitForSeconds(0.3f);
+                //the clears the matches fired (line bombs, butterflies) are over: only this cascade holds the turn
+                yield return new WaitUntil(() => coroutineCounter == 1);
                 yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));
             }
 

@@ -325,7 +325,7 @@ public partial class BoardManager : MonoBehaviour {
                                 sVoid = tUnder.transform.Find("Element").gameObject;
                                 sVoid.GetComponent<SpriteRenderer>().sprite = tSquare.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
-                                SetTileData(sVoid);
+                                SetTileData(tUnder);
 
                                 t.GetComponent<SpriteRenderer>().sprite = null;
                                 t.GetComponent<SpriteRenderer>().size = Vector2.one;
@@ -341,7 +341,7 @@ public partial class BoardManager : MonoBehaviour {
                         tUnder.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
                         sVoid = tUnder.transform.Find("Element").gameObject;
                         sVoid.GetComponent<SpriteRenderer>().sprite = tSquare.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
-                        SetTileData(sVoid);
+                        SetTileData(tUnder);
                         t.GetComponent<SpriteRenderer>().sprite = null;
                         t.GetComponent<SpriteRenderer>().size = Vector2.one;
                         tSquare.GetComponent<Tile>().type = TileType.EMPTY_BLOCKER;

@@ -19,7 +19,12 @@ public class ScreenFxHandler : MonoBehaviour
     }
 
     // the screen flashes white and fades back over the given time
-    public IEnumerator Flash(float duration)
+    public void Flash(float duration)
+    {
+        StartCoroutine(FlashFade(duration));
+    }
+
+    IEnumerator FlashFade(float duration)
     {
         flashImage.gameObject.SetActive(true);
 

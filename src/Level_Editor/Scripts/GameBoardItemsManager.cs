@@ -181,9 +181,9 @@ public class GameBoardItemsManager : MonoBehaviour
         Coordinates tempCOORDS = new Coordinates();
         GameObject tempGO = null;
 
-        for (int i = 0; i < GameConstants.GAMEPLAY_MAX_TILE_ROW; i++)
+        for (int i = 0; i < GameConstants.GAMEPLAY_MAX_TILE_COLUMN; i++)
         {
-            for (int j = GameConstants.GAMEPLAY_MAX_TILE_COLUMN - 1; j >= 0; j--)
+            for (int j = GameConstants.GAMEPLAY_MAX_TILE_ROW - 1; j >= 0; j--)
             {
                 tempCOORDS.x = i;
                 tempCOORDS.y = j;
@@ -191,7 +191,7 @@ public class GameBoardItemsManager : MonoBehaviour
                 CellData cellData = LevelData.Instance.cells[loopIndex++];
                 int indexOfObject = 0;
                 string assetName = "";
-                int index = j * GameConstants.GAMEPLAY_MAX_TILE_ROW + i;
+                int index = j * GameConstants.GAMEPLAY_MAX_TILE_COLUMN + i;
                 boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPath = cellData.isRabbitPath;
                 boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPathStart = cellData.isRabbitPathStart;
                 boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPathEnd = cellData.isRabbitPathEnd;

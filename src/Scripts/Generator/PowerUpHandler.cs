@@ -131,6 +131,9 @@ public class PowerUpHandler : MonoBehaviour
         {
             BoardManager.instance.CheckMatchedTiles(tile,AnimationMatchType.MATCH_THREE_CLEAR);
             yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
+            yield return StartCoroutine(FillNew.instance.Fill(BoardManager.instance.xSize, BoardManager.instance.ySize, 0.3f));
+            yield return StartCoroutine(BoardManager.instance.CheckMatches(null));
+            yield return StartCoroutine(BoardManager.instance.EndTurnMethods());
             yield return null;
             BoardManager.instance.IsShifting = false;
             powerUpUsed = PowerUpType.NIL; 
@@ -142,6 +145,9 @@ public class PowerUpHandler : MonoBehaviour
         {
             yield return StartCoroutine(BoardManager.instance.Coconut(tile));
             yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
+            yield return StartCoroutine(FillNew.instance.Fill(BoardManager.instance.xSize, BoardManager.instance.ySize, 0.3f));
+            yield return StartCoroutine(BoardManager.instance.CheckMatches(null));
+            yield return StartCoroutine(BoardManager.instance.EndTurnMethods());
             yield return null;
             BoardManager.instance.IsShifting = false;
             powerUpUsed = PowerUpType.NIL;

@@ -35,11 +35,14 @@ public class InputManager : MonoBehaviour
             else if (PowerUpHandler.instance.magicSwapTiles.Contains(tile))
             {
                 PowerUpHandler.instance.ClearMagicSwap();
+                //the clicked tile's sprite went to its dummy (SetClickedDummy): it takes it back to swap it
+                Tile c = SwapHandler.instance.clickedTile.GetComponent<Tile>();
+                c.render.sprite = BoardManager.instance.GetTileSprite(c.type, c.color);
                 SwapHandler.instance.tileToSwap = tile;
                 SwapHandler.instance.MagicSwap();
             }
-            //the tiles SwapHandler does not swap with are not picked either
-            else if (t.type != TileType.STONE && !t.hasIce && t.type != TileType.EMPTY && t.type != TileType.EMPTY_BLOCKER &&
+            //the tiles SwapHandler does not swap with are not picked either, nor any while the magic switch waits for a glowing tile
+            else if (!BoardManager.instance.magicSwicthMode && t.type != TileType.STONE && !t.hasIce && t.type != TileType.EMPTY && t.type != TileType.EMPTY_BLOCKER &&
                 t.type != TileType.RABBIT && t.type != TileType.CARROT)
             {
                 touchedTile = tile;

@@ -920,7 +920,7 @@ public class SubmitLevelData : MonoBehaviour
 
         var output = JsonWriter.Serialize(LevelData.Instance);
         Debug.Log("Output JSON in Play Mode: " + output);
-        Application.LoadLevel("GameBoardScene");
+        Application.LoadLevel(GameConstants.GAME_SCENE);
     }
 
     public void fnResetStatusText()

@@ -433,9 +433,17 @@ public class UIManager : MonoBehaviour
     }
     public void WhirlpoolClicked()
     {
+        if (InventoryManager.instance.WhirlpoolCount > 0)
+        {
+            PowerUpHandler.instance.WhirlpoolClicked();
+        }
     }
     public void LightningClicked()
     {
+        if (InventoryManager.instance.LightningCount > 0)
+        {
+            PowerUpHandler.instance.LineBubbleClicked();
+        }
     }
 
 }

@@ -128,7 +128,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                     {
                         case Cities.Jungle:                          
                             jungleLevelCounter = 0;
-                            foreach (LevelData tempTrainLevelData in levelManager.JungleLevelDataList)
+                            foreach (LevelData tempTrainLevelData in levelManager.JungleLevelDataList.ToArray())
                             {
                                 
                                 if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
@@ -238,7 +238,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                         if (tempLevelData.cityName.Equals(Cities.Jungle.ToString()))
                     {
                         trainLevelCounter = 0;
-                        foreach (LevelData tempTrainLevelData in levelEditor.prodJungleLevelDataList)
+                        foreach (LevelData tempTrainLevelData in levelEditor.prodJungleLevelDataList.ToArray())
                         {
                             if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
                             {
