@@ -22,6 +22,12 @@ public class Host
 		Register(GameConstants.MAIN_SCENE, MainScene.Build);
 		Register(GameConstants.GAME_SCENE, GameScene.Build);
 		Register(GameConstants.LEVEL_EDITOR_SCENE, LevelEditorScene.Build);
+		// the Game scene with the level generator (a developer's tool: its sample level goes to LevelManager)
+		Register("LevelGenerator", () =>
+		{
+			GameScene.Build();
+			Build.Obj("LevelGenerator").Add<LevelGenerator>();
+		});
 	}
 
 	static void Register(string name, Action build) => Engine.RegisterScene(name, () =>

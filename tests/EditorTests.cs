@@ -262,8 +262,7 @@ public class EditorTests
 	{
 		World.Fresh();
 		using Server s = new Server(Levels.Json(Level(1, "TARGET_SCORE", 20)));
-		Do("load " + GameConstants.GAME_SCENE);
-		new GameObject("LevelGenerator").AddComponent<LevelGenerator>();
+		Do("load LevelGenerator");
 		Do("wait 0.1");
 		LevelData sample = JsonUtility.FromJson<LevelData>(Engine.logs.Last(l => l.message.StartsWith("{")).message);
 		Assert.Equal((1, 25, 9, 9, 81, 2), (sample.levelNo, sample.noOfMoves, sample.xSize, sample.ySize, sample.cells.Count, sample.objectiveList.Count));
