@@ -47,11 +47,10 @@ public class PowerUpsTests
 
 	static int Count(params TileType[] types) => BoardManager.instance.tiles.Cast<GameObject>().Count(t => types.Contains(t.GetComponent<Tile>().type));
 
-	static CellData Set(LevelData level, int x, int y, TileType type)
+	static void Set(LevelData level, int x, int y, TileType type)
 	{
 		CellData cell = Levels.At(level, x, y);
 		(cell.tileType, cell.tileColor, cell.stoneLayer) = (type, TileColor.NIL, type == TileType.STONE ? 1 : 0);
-		return cell;
 	}
 
 	// A 9x9 board without a match whose bottom row has one move: (2,0) and (3,0) swapped make a red line of 3.
