@@ -652,6 +652,7 @@ public partial class BoardManager : MonoBehaviour
         
         yield return new WaitForSeconds(0.2f);
         yield return new WaitUntil(() => coroutineCounter == 0);
+        CollectIngredients();
 
         //fill empty space with new tiles
         yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));

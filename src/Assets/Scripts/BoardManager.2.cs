@@ -849,6 +849,7 @@ public partial class BoardManager : MonoBehaviour
         // up to eleven bombs can be scored
         int rand = UnityEngine.Random.Range(1, 11);
         GameObject tileToDet;
+        coroutineCounter++;
 
         for (int i = 0; i < rand; i++)
         {
@@ -860,6 +861,7 @@ public partial class BoardManager : MonoBehaviour
 
             // assign to certain tile as a mystery
             tileToDet.GetComponent<Tile>().type = TileType.BUBBLE_BOMB_II;
+            tileToDet.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(TileType.BUBBLE_BOMB_II, tileToDet.GetComponent<Tile>().color);
 
             // add to vacate queue
             mysteryGiftVQueue.Enqueue(tileToDet);
@@ -894,6 +896,7 @@ public partial class BoardManager : MonoBehaviour
                 }
             }
         }
+        coroutineCounter--;
         StopCoroutine(BonusBubbles(tile));
         yield return null;
     }

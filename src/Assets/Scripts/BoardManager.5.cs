@@ -139,6 +139,7 @@ public partial class BoardManager : MonoBehaviour
             yield return StartCoroutine(ClearSpecialTiles());
             yield return StartCoroutine(ClearSpecialTiles());
         }
+        yield return StartCoroutine(FillNew.instance.Fill(xSize, ySize, 0.3f));
         yield return StartCoroutine(AvuCounterBonus());
         winBonusClear = true;
     }

@@ -75,7 +75,7 @@ public partial class BoardManager : MonoBehaviour
         }
         else if (sCombo == SwapCombinations.WHIRLPOOL_LINE)
         {
-            StartCoroutine(LineVsWhirlpool(clickedTile, swappedTile));
+            yield return StartCoroutine(LineVsWhirlpool(clickedTile, swappedTile));
         }
         else if (sCombo == SwapCombinations.WHIRLPOOL_WHIRLPOOL)
         {
