@@ -25,5 +25,6 @@ public sealed class Server : IDisposable
 	{
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
 		app.StopAsync().Wait();
+		app.DisposeAsync().AsTask().Wait();
 	}
 }
