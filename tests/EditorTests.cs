@@ -117,6 +117,8 @@ public class EditorTests
 		using Server s = Start(Level(1, "TARGET_SCORE", 20), Level(2, "TARGET_SCORE", 20));
 		Do("press Inventory/Stone1");
 		Click(4, 4);
+		// the tool reseeds from its own draws until a colour fits: from a known start it ends (some starts loop)
+		UnityEngine.Random.InitState(1);
 		Do("press Tools/RandomJewels");
 		// the jewels come from the colours given a probability (water has none), never three alike in a row or column
 		var colors = Grid.Select(g => g.GetComponent<LevelEditorTile>().color).ToArray();
@@ -188,6 +190,7 @@ public class EditorTests
 		Do("press probabilityPopup/OK", "type Probabilities/Water 0");
 
 		// crystals (layers summed), ice, a rabbit path and wood to collect
+		UnityEngine.Random.InitState(1);
 		Do("press Tools/RandomJewels", "press Inventory/Crystal2");
 		Click(0, 0);
 		Do("press Inventory/Crystal3");

@@ -39,9 +39,11 @@ public class SpecialsTests
 	}
 
 	// Drags a tile onto its neighbour and plays the turn out; returns the cells whose tile was cleared meanwhile (a clear
-	// animation started there). The board is full again after the turn.
+	// animation started there). The board is full again after the turn. The turn's random picks (targets, splashes) are
+	// seeded, so a failure replays.
 	static bool[,] Turn(int x1, int y1, int x2, int y2)
 	{
+		UnityEngine.Random.InitState(1);
 		Assert.Equal("", World.Run($"drag {x1} {y1} {x2} {y2}"));
 		BoardManager bm = BoardManager.instance;
 		var seen = new HashSet<GameObject> { AnimationHandler.instance.clickedDummy };
@@ -51,7 +53,8 @@ public class SpecialsTests
 				if (seen.Add(d.gameObject) && d.gameObject != AnimationHandler.instance.swappedDummy)
 					foreach (Tile t in bm.tiles.Cast<GameObject>().Select(g => g.GetComponent<Tile>()))
 						cleared[t.coordX, t.coordY] |= Vector3.Distance(t.transform.position, d.position) < 0.5f;
-		Assert.False(bm.IsShifting, Host.Board() + " counter " + bm.coroutineCounter + " " + string.Join(" ", Cells(cleared)));
+		UnityEngine.Random.InitState(Environment.TickCount);
+		Assert.False(bm.IsShifting);
 		Assert.All(bm.tiles.Cast<GameObject>(), t => Assert.True(t.GetComponent<Tile>().type == TileType.STONE || t.GetComponent<Tile>().render.sprite != null));
 		return cleared;
 	}
@@ -142,6 +145,21 @@ public class SpecialsTests
 		Assert.Empty(World.Errors());
 	}
 
+	[Fact]
+	public void AButterflySwappedWithAnElementFliesToItAndClearsItsColourTheBombsOfItFiringBeforeTheRefill()
+	{
+		World.Fresh();
+		LevelData level = Level(null);
+		Put(level, 4, 4, TileType.BUTTERFLY, R);
+		Put(level, 5, 4, TileType.BASIC_ELEMENT, B);
+		Put(level, 0, 1, TileType.H_LINE_BOMB, B);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		bool[,] cleared = Turn(4, 4, 5, 4);
+		Assert.Equal(Cells(Grid((x, y) => Levels.At(level, x, y).tileColor == B || y == 1 || x == 4 && y == 4)), Cells(cleared));
+		Assert.Empty(World.Errors());
+	}
+
 	static bool[,] Grid(Func<int, int, bool> cell)
 	{
 		var grid = new bool[9, 9];
@@ -198,8 +216,6 @@ public class SpecialsTests
 			(TileType.H_LINE_BOMB, R, TileType.BUTTERFLY, B, none, c => Cells(c).Count() >= 12),
 			// BUTTERFLY_BUTTERFLY: the whole board
 			(TileType.BUTTERFLY, R, TileType.BUTTERFLY, B, all, any),
-			// not a combination: a butterfly swapped with an element flies to it and clears its colour
-			(TileType.BUTTERFLY, R, TileType.BASIC_ELEMENT, B, blue, any),
 		};
 		foreach (var (a, ca, b, cb, must, holds) in combos)
 		{
@@ -214,6 +230,30 @@ public class SpecialsTests
 			Assert.True(Cells(Grid((x, y) => must(x, y) && !Pair(x, y))).All(p => cleared[p.x, p.y]), combo + " cleared " + string.Join(" ", Cells(cleared)));
 			Assert.True(holds(cleared), combo);
 			Assert.Equal(19, GUIManager.instance.MoveCounter);
+			Assert.Empty(World.Errors());
+		}
+	}
+
+	[Fact]
+	public void TheWinBonusTurnsTheMovesLeftIntoDoubleBubblesOrButterfliesAndLeavesTheBoardFull()
+	{
+		// 2 moves left after the winning match: bonus bubbles; 7 left: butterflies clearing and leaving bubbles
+		foreach (int moves in new[] { 3, 8 })
+		{
+			World.Fresh();
+			LevelData level = Level("RRGRBYOPR", Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BASIC_ELEMENT, R));
+			level.noOfMoves = moves;
+			using var server = new Server(Levels.Json(level));
+			Play();
+			Turn(3, 0, 2, 0);
+			Assert.True(Engine.RunUntil(() => BoardManager.instance.winBonusClear, 40f));
+			string board = Host.Board();
+			World.Run("wait 3");
+			Assert.Equal(board, Host.Board());
+			Tile[] tiles = BoardManager.instance.tiles.Cast<GameObject>().Select(t => t.GetComponent<Tile>()).ToArray();
+			Assert.Contains(tiles, t => t.type == TileType.BUBBLE_BOMB_II);
+			Assert.All(tiles, t => Assert.Equal(BoardManager.instance.GetTileSprite(t.type, t.color), t.render.sprite));
+			Assert.Equal("0", Text("Moves"));
 			Assert.Empty(World.Errors());
 		}
 	}

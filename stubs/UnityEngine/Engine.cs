@@ -229,8 +229,7 @@ namespace UnityEngine
 					if (mb.IsAlive && mb.enableCalled)
 						Call(mb, "OnGUI");
 
-				Coroutines.RunEndOfFrame();
-
+				// destroys happen after the frame's Updates and before its end (Unity: before rendering)
 				foreach (var d in pendingDestroys.ToArray())
 				{
 					if (d.due > time + 1e-6)
@@ -238,6 +237,8 @@ namespace UnityEngine
 					pendingDestroys.Remove(d);
 					DestroyNow(d.obj);
 				}
+
+				Coroutines.RunEndOfFrame();
 			}
 			finally
 			{

@@ -247,7 +247,7 @@ public class PowerUpHandler : MonoBehaviour
             for(int y = 0; y < BoardManager.instance.ySize; y++)
             {
                 Tile tile = BoardManager.instance.tiles[x,y].GetComponent<Tile>();
-                if(!tile.isBlocker && tile.color != TileColor.NIL && tile.type != TileType.FLOWER && tile.type != TileType.WOOD
+                if(!tile.isBlocker && (tile.color != TileColor.NIL || tile.gameObject == SwapHandler.instance.clickedTile || tile.gameObject == SwapHandler.instance.tileToSwap) && tile.type != TileType.FLOWER && tile.type != TileType.WOOD
                 && tile.type != TileType.HONEYPOT && tile.type != TileType.RABBIT && tile.type != TileType.CARROT && tile.type != TileType.EMPTY_BLOCKER)
                 {
                     BoardManager.instance.CheckMatchedTiles(tile.gameObject, AnimationMatchType.MATCH_THREE_CLEAR, null);
