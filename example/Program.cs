@@ -3,6 +3,9 @@
 using System;
 using UnityEngine;
 
+// The code's server addresses go to the level server stand-in on this machine (its default port) unless http_proxy says where.
+if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("http_proxy")))
+	Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:5055");
 Host.Init();
 Engine.echoLogs = true;
 var host = new Host();

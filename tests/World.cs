@@ -22,6 +22,8 @@ public static class World
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("JUNGLE_DATA_PATH", DataPath);
 		Environment.SetEnvironmentVariable("JUNGLE_PING_ADDRESS", "127.0.0.1");
+		// no server yet: the code's fixed addresses go to a closed port of this machine (a Server points them at itself)
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
 		LevelData.Instance = null;
 		UserProfileData.Instance = null;
 		InventoryData.Instance = null;
