@@ -95,10 +95,6 @@ namespace UnityEngine
 					tr.ConvertToRect();
 				return tr;
 			}
-			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null)
-						AddComponent(req);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			AttachComponent(c);
 			if (c is MonoBehaviour mb)
