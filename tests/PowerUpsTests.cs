@@ -31,8 +31,12 @@ public class PowerUpsTests
 		Run("press LevelInfoPopUp/Play", "wait 3");
 	}
 
-	// A tap on a cell, then time for the board to play it out.
-	static void Tap(int x, int y) => Run($"tap {x} {y}", "wait 2");
+	// A tap on a cell, then the board plays out the turn it started, till the power-up is spent.
+	static void Tap(int x, int y)
+	{
+		Run($"tap {x} {y}");
+		Assert.True(Engine.RunUntil(() => !BoardManager.instance.IsShifting && PowerUpHandler.instance.powerUpUsed == PowerUpType.NIL, 20f));
+	}
 
 	static Tile At(int x, int y) => BoardManager.instance.tiles[x, y].GetComponent<Tile>();
 
@@ -99,6 +103,26 @@ public class PowerUpsTests
 		Assert.Empty(World.Errors());
 	}
 
+	// A power-up's turn takes no tap: the magic switch picked and a tile tapped while the coconut's column falls
+	// wait for the turn's end, and then the switch swaps as before.
+	[Fact]
+	public void ATapDuringACoconutsTurnIsIgnoredAndTheMagicSwitchWorksAfterIt()
+	{
+		World.Fresh();
+		using var server = new Server(Levels.Json(OneMoveLevel()));
+		OpenLevel1();
+		Play();
+		Run("press " + Hud + "Coconut", "tap 8 0", "press " + Hud + "MagicSwitch", "tap 3 0");
+		Assert.True(Engine.RunUntil(() => !BoardManager.instance.IsShifting && PowerUpHandler.instance.powerUpUsed == PowerUpType.MAGIC_SWITCH, 20f));
+		TileColor[] column0 = Column(0);
+		Tap(3, 0);
+		Assert.Equal("BASIC_ELEMENT_GREEN_GLOW", Sprite(2, 0));
+		Tap(2, 0);
+		Assert.Equal(column0.Skip(1), Column(0).Take(8));
+		Assert.Equal("20", Moves());
+		Assert.Empty(World.Errors());
+	}
+
 	[Fact]
 	public void TheShovelRefusesFlowerWoodHoneypotRabbitAndCarrotAndTheCoconutTakesOnlyTheBottomRow()
 	{
@@ -113,11 +137,9 @@ public class PowerUpsTests
 		string board = Host.Board();
 		Run("press " + Hud + "Shovel");
 		for (int i = 0; i < refused.Length; i++)
-			Tap(2 * i, 4);
+			Run($"tap {2 * i} 4");
 		Assert.Equal(PowerUpType.SHOVEL, PowerUpHandler.instance.powerUpUsed);
-		Run("press " + Hud + "Coconut");
-		Tap(1, 1);
-		Tap(5, 8);
+		Run("press " + Hud + "Coconut", "tap 1 1", "tap 5 8");
 		Assert.Equal(PowerUpType.COCONUT, PowerUpHandler.instance.powerUpUsed);
 		Assert.Equal(board, Host.Board());
 		Assert.Empty(World.Errors());

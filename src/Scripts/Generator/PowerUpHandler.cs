@@ -129,6 +129,7 @@ public class PowerUpHandler : MonoBehaviour
             tile.GetComponent<Tile>().type != TileType.RABBIT &&
             tile.GetComponent<Tile>().type != TileType.CARROT)
         {
+            BoardManager.instance.IsShifting = true;
             BoardManager.instance.CheckMatchedTiles(tile,AnimationMatchType.MATCH_THREE_CLEAR);
             yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
             yield return StartCoroutine(FillNew.instance.Fill(BoardManager.instance.xSize, BoardManager.instance.ySize, 0.3f));
@@ -143,6 +144,7 @@ public class PowerUpHandler : MonoBehaviour
     {
         if(tile.GetComponent<Tile>().coordY == 0)
         {
+            BoardManager.instance.IsShifting = true;
             yield return StartCoroutine(BoardManager.instance.Coconut(tile));
             yield return StartCoroutine(BoardManager.instance.CheckNormalMatches(null, null));
             yield return StartCoroutine(FillNew.instance.Fill(BoardManager.instance.xSize, BoardManager.instance.ySize, 0.3f));
