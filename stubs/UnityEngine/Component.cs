@@ -175,14 +175,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentT)
-				if (t == p)
-					return true;
-			return false;
-		}
-
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		internal void ConvertToRect()
@@ -208,9 +200,5 @@ namespace UnityEngine
 	}
 
 	// A UI object's transform: made with new GameObject(name, typeof(RectTransform)) or AddComponent<RectTransform>().
-	public class RectTransform : Transform
-	{
-		public Vector2 sizeDelta;
-		public Vector2 anchoredPosition;
-	}
+	public class RectTransform : Transform { }
 }

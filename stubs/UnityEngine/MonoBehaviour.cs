@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public MonoBehaviour() { }
 
-		public bool useGUILayout { get; set; } = true;
-
 		public static void print(object message) => Debug.Log(message);
 
 		// ---- coroutines ----

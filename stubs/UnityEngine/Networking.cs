@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	// Real HTTP through one shared HttpClient using the system proxy (env http_proxy); file:// read from disk.
 	// GET for new WWW(url); POST when there is a form or post data.
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static HttpClient client;
 		static readonly object clientLock = new object();
@@ -26,7 +26,7 @@ namespace UnityEngine
 			}
 		}
 
-		// The system proxy setting (http_proxy / https_proxy / no_proxy), read at each request so that a process
+		// The system proxy setting (http_proxy / https_proxy), read at each request so that a process
 		// may point it at another local server later.
 		sealed class EnvironmentProxy : IWebProxy
 		{
@@ -42,29 +42,12 @@ namespace UnityEngine
 				return new Uri(p.Contains("://") ? p : "http://" + p);
 			}
 
-			public bool IsBypassed(Uri host)
-			{
-				if (GetProxy(host) == null)
-					return true;
-				string noProxy = Env("no_proxy");
-				if (string.IsNullOrEmpty(noProxy))
-					return false;
-				foreach (string entry in noProxy.Split(','))
-				{
-					string e = entry.Trim().TrimStart('*');
-					if (e == "")
-						continue;
-					if (host.Host.Equals(e.TrimStart('.'), StringComparison.OrdinalIgnoreCase) || host.Host.EndsWith(e.StartsWith(".") ? e : "." + e, StringComparison.OrdinalIgnoreCase))
-						return true;
-				}
-				return false;
-			}
+			public bool IsBypassed(Uri host) => GetProxy(host) == null;
 		}
 
 		volatile bool done;
 		byte[] responseBytes = new byte[0];
 		string errorText;
-		Dictionary<string, string> respHeaders = new Dictionary<string, string>();
 
 		public string url { get; }
 
@@ -80,12 +63,6 @@ namespace UnityEngine
 			Begin(form.data, form.headers);
 		}
 
-		public WWW(string url, byte[] postData)
-		{
-			this.url = url;
-			Begin(postData, null);
-		}
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -96,7 +73,6 @@ namespace UnityEngine
 		public byte[] bytes => done ? responseBytes : new byte[0];
 		public string text => done ? Encoding.UTF8.GetString(responseBytes) : "";
 		public string error => done ? errorText : null;
-		public Dictionary<string, string> responseHeaders => done ? respHeaders : new Dictionary<string, string>();
 
 		void Begin(byte[] postData, Dictionary<string, string> headers)
 		{
@@ -143,17 +119,9 @@ namespace UnityEngine
 				}
 			using HttpResponseMessage resp = await Client.SendAsync(req);
 			responseBytes = await resp.Content.ReadAsByteArrayAsync();
-			var hs = new Dictionary<string, string>();
-			foreach (var h in resp.Headers)
-				hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-			foreach (var h in resp.Content.Headers)
-				hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-			respHeaders = hs;
 			if (!resp.IsSuccessStatusCode)
 				errorText = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 		}
-
-		public void Dispose() { }
 	}
 
 	// Url-encoded fields, or multipart/form-data once binary data is added. data and headers describe the same body.
@@ -166,10 +134,8 @@ namespace UnityEngine
 		public WWWForm() { }
 
 		public void AddField(string fieldName, string value) => parts.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
 		public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
 
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
 		{
@@ -261,8 +227,6 @@ namespace UnityEngine
 
 		public bool isDone => done;
 		public int time => done ? roundTrip : -1;
-
-		public void DestroyPing() { }
 	}
 }
 

@@ -9,9 +9,7 @@ namespace UnityEngine
 	{
 		internal static Camera defaultCamera;
 
-		public bool orthographic = true;
 		public float orthographicSize = 9.6f;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		// The first active, enabled Camera tagged "MainCamera"; else a default one ("Main Camera" at (0,0,-10),
 		// DontDestroyOnLoad) made on demand.
@@ -68,8 +66,6 @@ namespace UnityEngine
 			this.origin = origin;
 			this.direction = direction.normalized;
 		}
-
-		public Vector3 GetPoint(float distance) => origin + direction * distance;
 	}
 
 	public struct RaycastHit
@@ -147,7 +143,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
@@ -161,8 +156,6 @@ namespace UnityEngine
 		bool sizeSet;
 
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 
 		public Sprite sprite
 		{
@@ -200,8 +193,6 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5
 	}
@@ -312,9 +303,6 @@ namespace UnityEngine
 	{
 		public string name { get; set; }
 		public AnimatorControllerParameterType type { get; set; }
-		public float defaultFloat { get; set; }
-		public int defaultInt { get; set; }
-		public bool defaultBool { get; set; }
 	}
 
 	public struct AnimatorStateInfo
@@ -329,7 +317,6 @@ namespace UnityEngine
 	{
 		readonly List<AnimatorControllerParameter> declared = new List<AnimatorControllerParameter>();
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		readonly HashSet<string> triggers = new HashSet<string>();
 		string lastState;
 
 		public float speed = 1f;
@@ -342,7 +329,6 @@ namespace UnityEngine
 		}
 
 		public AnimatorControllerParameter[] parameters => declared.ToArray();
-		public int parameterCount => declared.Count;
 
 		public void SetBool(string n, bool value)
 		{
@@ -357,11 +343,8 @@ namespace UnityEngine
 		public void SetTrigger(string n)
 		{
 			Declare(n, AnimatorControllerParameterType.Trigger);
-			triggers.Add(n);
 			lastState = n;
 		}
-
-		public void ResetTrigger(string n) => triggers.Remove(n);
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = lastState };
 	}
@@ -378,10 +361,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool mute;
 		public bool loop;
-		public float volume = 1f;
-		public bool playOnAwake = true;
 		public int playCount;
 		bool playing;
 

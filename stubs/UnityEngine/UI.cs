@@ -97,9 +97,7 @@ namespace UnityEngine.UI
 		public enum Type { Simple, Sliced, Tiled, Filled }
 
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		public Type type;
-		public bool preserveAspect;
 	}
 
 	public class Selectable : UIBehaviour

@@ -31,9 +31,6 @@ public class Tile : MonoBehaviour
     [HideInInspector]
     public int newpos;
 
-    [HideInInspector]
-    public Coroutine colorCoroutine;
-
     // renderer of the "Element" child
     [HideInInspector]
     public SpriteRenderer render;

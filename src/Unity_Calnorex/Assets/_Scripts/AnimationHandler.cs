@@ -143,10 +143,6 @@ public class AnimationHandler : MonoBehaviour
     public List<GameObject> red = new List<GameObject>(), orange = new List<GameObject>(), green = new List<GameObject>(),
         yellow = new List<GameObject>(), purple = new List<GameObject>(), blue = new List<GameObject>();
 
-    //tiles the level complete sequence goes through, in the order it visits them
-    [HideInInspector]
-    public List<GameObject> levelCompleteTiles = new List<GameObject>();
-
     //moves the player has left
     public int currentMoves
     {
@@ -1525,33 +1521,13 @@ public class AnimationHandler : MonoBehaviour
         Destroy(dummyButterfly);
     }
 
-    //collects the element tiles the level complete sequence can use
+    //BoardManager calls this after each fill; nothing here keeps the level complete tiles
     public void GenerateLevelCompleteTilesArray()
     {
-        levelCompleteTiles.Clear();
-
-        for (int x = 0; x < BoardManager.instance.xSize; x++)
-        {
-            for (int y = 0; y < BoardManager.instance.ySize; y++)
-            {
-                if (BoardManager.instance.tiles[x, y].GetComponent<Tile>().type == TileType.BASIC_ELEMENT && BoardManager.instance.tiles[x, y].GetComponent<Tile>().color != TileColor.NIL)
-                {
-                    levelCompleteTiles.Add(BoardManager.instance.tiles[x, y]);
-                }
-            }
-        }
     }
 
-    //orders the level complete tiles from the left or from the right side, picked at random
+    //BoardManager calls this after each fill; nothing here keeps the level complete tiles
     public void MoveToLeftOrRight()
     {
-        if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
-        {
-            levelCompleteTiles = levelCompleteTiles.OrderBy(t => t.transform.position.x).ToList();
-        }
-        else
-        {
-            levelCompleteTiles = levelCompleteTiles.OrderByDescending(t => t.transform.position.x).ToList();
-        }
     }
 }
