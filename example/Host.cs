@@ -12,7 +12,7 @@ public class Host
 {
 	static bool registered;
 
-	// Registers the scenes "MainScene", "Game" and "LevelEditor" and the prefabs loaded by path.
+	// Registers the scenes "MainScene", "Game", "LevelEditor", "LevelGenerator", "CoroutineTest" and "TabbedMenu" and the prefabs loaded by path.
 	public static void Init()
 	{
 		if (registered)
@@ -27,6 +27,30 @@ public class Host
 		{
 			GameScene.Build();
 			Build.Obj("LevelGenerator").Add<LevelGenerator>();
+		});
+		// a developer's test scene: CroutineTest on a dummy tile sets its animator flags, 10 s later logs and clears them
+		Register("CoroutineTest", () =>
+		{
+			MainScene.Camera();
+			GameObject tile = Build.Obj("DummyTile");
+			tile.Add<SpriteRenderer>().sprite = Build.Spr("BASIC_ELEMENT_RED");
+			Engine.AddAnimatorParameters(tile.Add<Animator>(), AnimatorControllerParameterType.Bool, Build.ElementBools);
+			Build.Obj("CroutineTest").Add<CroutineTest>().dummyTile = tile.transform;
+		});
+		// two tabs, each a Toggle with TabbedMenuScript showing its "Background" image hilight while on, normal while off
+		Register("TabbedMenu", () =>
+		{
+			MainScene.Camera();
+			GameObject menu = Build.Obj("TabbedMenu");
+			for (int i = 1; i <= 2; i++)
+			{
+				Toggle tab = Build.Tgl("Tab" + i, menu, i == 1);
+				TabbedMenuScript script = tab.gameObject.Add<TabbedMenuScript>();
+				script.targetSprite = Build.Img("Background", tab.gameObject).gameObject;
+				script.parent = menu;
+				script.normal = Build.Spr("TabNormal");
+				script.hilight = Build.Spr("TabHilight");
+			}
 		});
 	}
 
@@ -244,8 +268,8 @@ public class Host
 		return sb.ToString();
 	}
 
-	// The board (or editor grid), the active texts (not a button's own label, nor a locked button's), input fields
-	// and toggles, the active panels and popups, and the last log lines.
+	// The board (or editor grid), the active texts (not a button's own label, nor a locked button's), input fields,
+	// toggles and their images' sprites, the active panels and popups, and the last log lines.
 	public static string State()
 	{
 		var sb = new StringBuilder(Board());
@@ -255,11 +279,14 @@ public class Host
 			Text text = t.GetComponent<Text>();
 			InputField field = t.GetComponent<InputField>();
 			Toggle toggle = t.GetComponent<Toggle>();
+			Image image = t.GetComponent<Image>();
 			Selectable owner = t.parent != null ? t.parent.GetComponent<Selectable>() : null;
 			if (text != null && (owner == null || owner.interactable && text.text != t.parent.name))
 				sb.Append("  ").Append(PathOf(t)).Append(" = ").Append(text.text).Append('\n');
 			else if (field != null)
 				sb.Append("  ").Append(PathOf(t)).Append(" = ").Append(field.text).Append(" (input)\n");
+			else if (image != null && owner is Toggle)
+				sb.Append("  ").Append(PathOf(t)).Append(" = ").Append(image.sprite == null ? "none" : image.sprite.name).Append(" (image)\n");
 			else if (toggle != null)
 				sb.Append("  ").Append(PathOf(t)).Append(toggle.isOn ? " (on)\n" : " (off)\n");
 		}

@@ -1,4 +1,4 @@
-// The example's entry point (the Unity player): dotnet run --project example -- MainScene|Game|LevelEditor
+// The example's entry point (the Unity player): dotnet run --project example -- MainScene|LevelEditor|LevelGenerator|CoroutineTest|TabbedMenu
 // Loads the scene, runs frames, then reads commands (see Host) from standard input, one a line, and prints the results.
 using System;
 using UnityEngine;

@@ -1,6 +1,5 @@
-// J24 CroutineTest, J25 TabbedMenuScript, J16 CheckforNetworkConnection on the engine stand-in.
+// J24 CroutineTest and J25 TabbedMenuScript in their scenes, J16 CheckforNetworkConnection on the engine stand-in.
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class SmallComponentsTests
@@ -9,16 +8,15 @@ public class SmallComponentsTests
 	public void CoroutineTestSetsFlagsThenResetsAndLogsThemTenSecondsLater()
 	{
 		World.Fresh();
-		Animator anim = new GameObject("dummyTile").AddComponent<Animator>();
-		new GameObject("test").AddComponent<CroutineTest>().dummyTile = anim.transform;
-		Engine.Frame();
+		World.Run("load CoroutineTest");
+		Animator anim = GameObject.Find("DummyTile").GetComponent<Animator>();
 		Assert.True(anim.GetBool("cloudScaleUp") && anim.GetBool("cloudStatic") && anim.GetBool("cloudBurst"));
-		Engine.Run(9.9f);
+		World.Run("wait 9.9");
 		Assert.True(anim.GetBool("cloudBurst"));
-		Engine.Run(0.2f);
+		World.Run("wait 0.2");
 		Assert.False(anim.GetBool("cloudScaleUp") || anim.GetBool("cloudStatic") || anim.GetBool("cloudBurst"));
 		Assert.True(World.Logged("cloudBurst , True") && World.Logged("cloudBurst , False"));
-		Engine.Run(5f);
+		World.Run("wait 5");
 		Assert.True(anim.GetBool("matchScale2"));
 	}
 
@@ -26,21 +24,11 @@ public class SmallComponentsTests
 	public void TabSpriteFollowsItsToggle()
 	{
 		World.Fresh();
-		Sprite normal = Sprite.Create(new Texture2D(1, 1, TextureFormat.ARGB32, false), new Rect(0, 0, 1, 1), Vector2.one);
-		Sprite hilight = Sprite.Create(new Texture2D(1, 1, TextureFormat.ARGB32, false), new Rect(0, 0, 1, 1), Vector2.one);
-		Image target = new GameObject("target").AddComponent<Image>();
-		GameObject tab = new GameObject("tab");
-		Toggle toggle = tab.AddComponent<Toggle>();
-		TabbedMenuScript menu = tab.AddComponent<TabbedMenuScript>();
-		menu.targetSprite = target.gameObject;
-		menu.normal = normal;
-		menu.hilight = hilight;
-		toggle.isOn = true;
-		Engine.Frame();
-		Assert.Same(hilight, target.sprite);
-		toggle.isOn = false;
-		Engine.Frame();
-		Assert.Same(normal, target.sprite);
+		World.Run("load TabbedMenu");
+		Assert.Contains("TabbedMenu/Tab1/Background = TabHilight (image)", World.Run("state"));
+		World.Run("press TabbedMenu/Tab1");
+		Assert.Contains("TabbedMenu/Tab1/Background = TabNormal (image)", World.Run("state"));
+		Assert.Empty(World.Errors());
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// J1 (level data at start: from the server and cached, or from the cache with the server down) and the scenes' loads.
+// J1 (level data at start: from the server and cached, or from the cache with the server down) and the starts the README lists.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -27,14 +27,14 @@ public class StartTests
 	}
 
 	[Fact]
-	public void EachSceneLoadsWithoutAnError()
+	public void EachStartTheReadmeListsRunsWithoutAnError()
 	{
 		World.Fresh();
 		using (new Server(Levels.Json(Levels.Level(1, Levels.NoMatchRows()))))
-			foreach (string scene in new[] { GameConstants.MAIN_SCENE, GameConstants.GAME_SCENE, GameConstants.LEVEL_EDITOR_SCENE })
+			foreach (string scene in new[] { "MainScene", "LevelEditor", "LevelGenerator", "CoroutineTest", "TabbedMenu" })
 			{
 				World.Run("load " + scene);
-				World.Run("wait 2");
+				World.Run("wait 6");
 				Assert.Equal(scene, Engine.activeSceneName);
 				Assert.Empty(World.Errors());
 			}
