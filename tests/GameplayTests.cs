@@ -137,6 +137,20 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void TheCellsUnderAnEmptyCellAreRefilledAndTheEmptyCellStays()
+	{
+		World.Fresh();
+		string[] rows = OneMoveRows();
+		rows[0] = "R.BYOPRGB";
+		using var server = new Server(Levels.Json(Level(rows)));
+		PlayLevel1();
+		Drag(3, 0, 2, 0);
+		Assert.Equal(TileType.EMPTY, At(1, 8).type);
+		Assert.All(BoardManager.instance.tiles.Cast<GameObject>(), t => Assert.True(t.GetComponent<Tile>().type == TileType.EMPTY || t.GetComponent<Tile>().render.sprite != null));
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void SwapsOntoOrFromStoneIceEmptyRabbitAndCarrotAreRefused()
 	{
 		World.Fresh();
@@ -237,7 +251,7 @@ public class GameplayTests
 		Assert.Equal("600", Text(Gui + "HUD/Score"));
 		Assert.Equal("3", Text(Gui + "HUD/Objectives/Collectible(Clone)/CounterText"));
 		Assert.Equal("", World.Run("drag 3 0 2 0"));
-		Assert.True(Engine.RunUntil(() => Active(Gui + "LevelCompletePopUp"), 10f));
+		Assert.True(Engine.RunUntil(() => Active(Gui + "LevelCompletePopUp"), 40f));
 		Assert.Equal("0", Text(Gui + "HUD/Objectives/Collectible(Clone)/CounterText"));
 		// the win bonus turns the 6 moves left into points
 		Assert.True(BoardManager.instance.winBonusClear);
@@ -254,6 +268,20 @@ public class GameplayTests
 		World.Run("press " + Gui + "LevelCompletePanel/Close");
 		World.Run("wait 0.5");
 		Assert.True(GameObject.Find("Levels/2/Button").GetComponent<Button>().interactable);
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
+	public void TheWinningMatchScoresAndCountsForTheStars()
+	{
+		World.Fresh();
+		using var server = new Server(Levels.Json(Level(OneMoveRows(), 1, Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BASIC_ELEMENT, TileColor.RED))));
+		PlayLevel1();
+		Assert.Equal("", World.Run("drag 3 0 2 0"));
+		Assert.True(Engine.RunUntil(() => Active(Gui + "LevelCompletePanel"), 15f));
+		Assert.True(GUIManager.instance.Score >= 600);
+		Assert.Equal("Score : " + GUIManager.instance.Score, Text(Gui + "LevelCompletePanel/FinalScore"));
+		Assert.True(Active(Gui + "LevelCompletePanel/Stars/Star3/Fill"));
 		Assert.Empty(World.Errors());
 	}
 
@@ -280,6 +308,20 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void TheOutOfMovesPopupShowsTheGoalsOfTheLevelPlayedOnly()
+	{
+		World.Fresh();
+		using var server = new Server(Levels.Json(Level(OneMoveRows(), 1, Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 30, TileType.BASIC_ELEMENT, TileColor.RED))));
+		PlayLevel1();
+		Drag(3, 0, 2, 0);
+		foreach (string command in new[] { "press " + Gui + "OutOfMovesPopUp/Close", "wait 1", "press LevelInfoPopUp/Play", "wait 3" })
+			Assert.Equal("", World.Run(command));
+		Drag(3, 0, 2, 0);
+		Assert.Equal(new[] { "30" }, GameObject.Find(Gui + "OutOfMovesPopUp/Goals").GetComponentsInChildren<Text>().Select(t => t.text));
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void AfterTheIdleTimeAPossibleMatchShakesUntilTheNextTouch()
 	{
 		World.Fresh();
@@ -289,7 +331,8 @@ public class GameplayTests
 		Assert.Empty(BoardManager.instance.hintTiles);
 		World.Run("wait 3");
 		List<GameObject> hint = BoardManager.instance.hintTiles.ToList();
-		Assert.Equal(new[] { (0, 0), (1, 0) }, hint.Select(t => (t.GetComponent<Tile>().coordX, t.GetComponent<Tile>().coordY)));
+		// the pair whose swap makes the red line of 3
+		Assert.Equal(new[] { (2, 0), (3, 0) }, hint.Select(t => (t.GetComponent<Tile>().coordX, t.GetComponent<Tile>().coordY)));
 		Assert.All(hint, t => Assert.True(Shakes(t)));
 		World.Run("tap 5 5");
 		Assert.All(hint, t => Assert.False(Shakes(t)));

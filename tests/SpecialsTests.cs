@@ -235,9 +235,9 @@ public class SpecialsTests
 	}
 
 	[Fact]
-	public void TheWinBonusTurnsTheMovesLeftIntoDoubleBubblesOrButterfliesAndLeavesTheBoardFull()
+	public void TheWinBonusTurnsTheMovesLeftIntoDoubleBubblesOrButterfliesThatFireScoreAndLeaveTheBoardFull()
 	{
-		// 2 moves left after the winning match: bonus bubbles; 7 left: butterflies clearing and leaving bubbles
+		// 2 moves left after the winning match: bonus bubbles; 7 left: butterflies clearing and leaving bubbles; the bubbles fire
 		foreach (int moves in new[] { 3, 8 })
 		{
 			World.Fresh();
@@ -246,12 +246,14 @@ public class SpecialsTests
 			using var server = new Server(Levels.Json(level));
 			Play();
 			Turn(3, 0, 2, 0);
+			int score = GUIManager.instance.Score;
 			Assert.True(Engine.RunUntil(() => BoardManager.instance.winBonusClear, 40f));
+			Assert.True(GUIManager.instance.Score > score);
 			string board = Host.Board();
 			World.Run("wait 3");
 			Assert.Equal(board, Host.Board());
 			Tile[] tiles = BoardManager.instance.tiles.Cast<GameObject>().Select(t => t.GetComponent<Tile>()).ToArray();
-			Assert.Contains(tiles, t => t.type == TileType.BUBBLE_BOMB_II);
+			Assert.DoesNotContain(tiles, t => t.type == TileType.BUBBLE_BOMB_II);
 			Assert.All(tiles, t => Assert.Equal(BoardManager.instance.GetTileSprite(t.type, t.color), t.render.sprite));
 			Assert.Equal("0", Text("Moves"));
 			Assert.Empty(World.Errors());

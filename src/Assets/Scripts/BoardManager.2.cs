@@ -218,7 +218,7 @@ public partial class BoardManager : MonoBehaviour
                             if (neighbor != null)
                             {
                                 Utilty.Swap(tiles[i, j], neighbor);
-                                if (CheckValidCombos(i, j) || CheckValidCombos(neighbor.GetComponent<Tile>().coordX, neighbor.GetComponent<Tile>().coordY))
+                                if (IsRowOrColumnsMatch(tiles[i, j]) != null || IsRowOrColumnsMatch(neighbor) != null)
                                 {
                                     // store the tiles, set isValidCombo to true, then break out of the from screen loop
                                     hintTiles.Add(tiles[i, j]);
@@ -236,7 +236,7 @@ public partial class BoardManager : MonoBehaviour
                             if (neighbor != null)
                             {
                                 Utilty.Swap(tiles[i, j], neighbor);
-                                if (CheckValidCombos(i, j) || CheckValidCombos(neighbor.GetComponent<Tile>().coordX, neighbor.GetComponent<Tile>().coordY))
+                                if (IsRowOrColumnsMatch(tiles[i, j]) != null || IsRowOrColumnsMatch(neighbor) != null)
                                 {
                                     // store the tiles, set isValidCombo to true, then break out of the from screen loop
                                     hintTiles.Add(tiles[i, j]);
@@ -791,7 +791,7 @@ public partial class BoardManager : MonoBehaviour
                     if (tiles[i, j].GetComponent<Tile>().type == TileType.BUBBLE_BOMB_I)
                     {
                         // the bubble bomb will accurately vacate the four tiles nearest its pos, decrebenting the available blocker count
-                        StartCoroutine(BubbleBomb(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
+                        StartCoroutine(BubbleBombBlast(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
                     }
                     // whirlpool
                     if (tiles[i, j].GetComponent<Tile>().type == TileType.WHIRLPOOL)
@@ -815,7 +815,7 @@ public partial class BoardManager : MonoBehaviour
                         }
                         else
                         {
-                            StartCoroutine(BubbleBomb(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
+                            StartCoroutine(BubbleBombBlast(tiles[i, j].GetComponent<Tile>().coordX, tiles[i, j].GetComponent<Tile>().coordY));
                         }
                     }
                 }

@@ -66,6 +66,7 @@ public partial class BoardManager : MonoBehaviour
     public IEnumerator WinBonus()
     {
         yield return new WaitUntil(() => !IsShifting);
+        LevelManager.instance.levelOutcomeHandled = true;
         int movesLeft = GUIManager.instance.MoveCounter;
         winBonusClear = false;
         List<GameObject> bonusTiles = new List<GameObject>();

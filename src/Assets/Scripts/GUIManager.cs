@@ -146,6 +146,11 @@ public class GUIManager : MonoBehaviour
             Destroy(objectivePanel.transform.GetChild(_i).gameObject);
         }
 
+        for (int _i = 0; _i < outOfMovesGoal.transform.childCount; _i++)
+        {
+            Destroy(outOfMovesGoal.transform.GetChild(_i).gameObject);
+        }
+
         Score = 0;
     }
     #endregion

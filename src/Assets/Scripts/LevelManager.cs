@@ -486,7 +486,6 @@ public class LevelManager : MonoBehaviour {
 
 	public void CheckObjectiveCount(){
 		if(objectiveCount == 0){
-			levelOutcomeHandled = true;
 			curState = LevelState.LEVEL_COMPLETE_SEQUENCE;
 			StartCoroutine(BoardManager.instance.WinBonus());
 			StartCoroutine (GUIManager.instance.LevelComplete (levelData.levelNo, GUIManager.instance.Score, StarCalculator (GUIManager.instance.Score)));

@@ -11,8 +11,8 @@ public class FillNew : MonoBehaviour
         instance = this;
     }
 
-    //lets the tiles of the board's xSize columns (ySize rows) fall, then fills the empty cells left at the top of each column
-    //with new tiles drawn by the level's spawn probabilities; the new tiles fall in from above the board within speed seconds
+    //lets the tiles of the board's xSize columns (ySize rows) fall, then fills the empty cells left in each column (under a fixed cell too)
+    //with new tiles drawn by the level's spawn probabilities; the new tiles fall in from a board's height above within speed seconds
     public IEnumerator Fill(int xSize, int ySize, float speed)
     {
         yield return StartCoroutine(ApplyGravity.instance.Gravity(xSize, ySize, speed));
@@ -23,22 +23,19 @@ public class FillNew : MonoBehaviour
 
         for (int x = 0; x < xSize; x++)
         {
-            int empty = 0;
-
-            while (empty < ySize && !ApplyGravity.instance.IsFixed(tiles[x, ySize - 1 - empty]) &&
-                tiles[x, ySize - 1 - empty].transform.Find("Element").GetComponent<SpriteRenderer>().sprite == null)
-            {
-                empty++;
-            }
-
-            for (int y = ySize - empty; y < ySize; y++)
+            for (int y = 0; y < ySize; y++)
             {
                 Transform element = tiles[x, y].transform.Find("Element");
+
+                if (ApplyGravity.instance.IsFixed(tiles[x, y]) || element.GetComponent<SpriteRenderer>().sprite != null)
+                {
+                    continue;
+                }
 
                 element.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetNewSprite();
                 BoardManager.instance.SetTileData(tiles[x, y]);
 
-                element.position = BoardManager.instance.CoordToPosition(x, y + empty);
+                element.position = BoardManager.instance.CoordToPosition(x, y + ySize);
                 falling.Add(element);
                 fallSpeeds.Add(Vector3.Distance(element.position, tiles[x, y].transform.position) / speed);
             }
