@@ -85,12 +85,12 @@ public class LevelEditor : MonoBehaviour
             GetComponent<SubmitLevelData>().fnSetLevelDataValuesInForm();
             gameBoardItems.fillRequestedLevelData(LevelData.Instance.levelNo);
            
-            if (PlayerPrefs.GetString("Server").Equals("Staging")) {
-                isStaginServer = true;
-            } else if(PlayerPrefs.GetString("Server").Equals("Production")) {
-                isStaginServer = false;
-            }
             GetComponent<SubmitLevelData>().levelNum.text = "" + LevelData.Instance.levelNo;
+        }
+        if (PlayerPrefs.GetString("Server").Equals("Staging")) {
+            isStaginServer = true;
+        } else if(PlayerPrefs.GetString("Server").Equals("Production")) {
+            isStaginServer = false;
         }
 
         PlayerPrefs.SetString("Default", "True");

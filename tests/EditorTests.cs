@@ -76,6 +76,16 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void J17_TheSavedServerChoiceIsUsedOnANewStart()
+	{
+		using (Server s = Start(Level(1, "TARGET_SCORE", 20)))
+			Do("press Server/Production");
+		World.Fresh(keepData: true);
+		Do("load " + GameConstants.LEVEL_EDITOR_SCENE, "press Tools/Delete");
+		Assert.Equal("Delete \"Level - 1\" from Production Server.", Text("deleteLevelConfirmationPopup/deletefromServerTxt"));
+	}
+
+	[Fact]
 	public void J18_ClicksOnTheGridPlaceAndToggleTheSelectedItem()
 	{
 		using Server s = Start(Level(1, "TARGET_SCORE", 20));
@@ -117,8 +127,6 @@ public class EditorTests
 		using Server s = Start(Level(1, "TARGET_SCORE", 20), Level(2, "TARGET_SCORE", 20));
 		Do("press Inventory/Stone1");
 		Click(4, 4);
-		// the tool reseeds from its own draws until a colour fits: from a known start it ends (some starts loop)
-		UnityEngine.Random.InitState(1);
 		Do("press Tools/RandomJewels");
 		// the jewels come from the colours given a probability (water has none), never three alike in a row or column
 		var colors = Grid.Select(g => g.GetComponent<LevelEditorTile>().color).ToArray();
@@ -153,6 +161,23 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void J19_RandomJewelsEndWithANewBoardOfEveryFruitGivenWithSixOrThreeFruits()
+	{
+		using Server s = Start(Level(1, "TARGET_SCORE", 20));
+		Do("press Tools/NewLevel", "type createNewLevelPopup/NewLevelName 5", "type createNewLevelPopup/Rows 7", "type createNewLevelPopup/Columns 6");
+		var boards = new HashSet<string>();
+		for (int k = 0; k < 13; k++)
+		{
+			if (k == 7)
+				Do("type Probabilities/BlueBerry 0", "type Probabilities/Mango 0", "type Probabilities/BeetRoot 0");
+			// the press ends: the stand-in's former seeding looped for ever from many starts
+			Assert.True(System.Threading.Tasks.Task.Run(() => Do(k == 0 ? "press createNewLevelPopup/Create" : "press Tools/RandomJewels")).Wait(10000));
+			Assert.True(boards.Add(Cells()));
+			Assert.Equal(k < 7 ? 6 : 3, Grid.Select(g => g.GetComponent<LevelEditorTile>().color).Distinct().Count());
+		}
+	}
+
+	[Fact]
 	public void J20_BothListsAreFetchedTheCityListShowsObjectivesAndPickingOneLoadsIt()
 	{
 		LevelData one = Level(1, "CLEAR_ICE", 20), two = Level(2, "CLEAR_CRYSTAL_AND_ELEMENTS", 17);
@@ -177,6 +202,18 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void J20_TheProductionListShowsTheProductionLevels()
+	{
+		using Server s = Start(Level(3, "CLEAR_ICE", 20), Level(7, "CLEAR_ICE", 20));
+		Do("press Server/Production", "press Tools/Save", "press saveLevelConfirmationPopup/Yes");
+		Assert.True(Engine.RunUntil(() => Editor.productionServerLevelData.Count == 3, 10f));
+		Do("press savedToServerPopup/OK", "press Cities/Jungle");
+		Transform content = GameObject.Find("LevelList/Content").transform;
+		Assert.Equal(new[] { "1", "3", "7" }, content.Cast<Transform>().Select(t => t.GetComponentInChildren<Text>().text));
+		Assert.Equal("OBJ_TARGET_SCORE", content.GetChild(0).Find("Objective 1").GetComponent<Image>().sprite?.name);
+	}
+
+	[Fact]
 	public void J21_ProbabilitiesAreCheckedTheLevelIsSavedDeletedAndExported()
 	{
 		// the form's level 1 is on the server: saving replaces it
@@ -190,7 +227,6 @@ public class EditorTests
 		Do("press probabilityPopup/OK", "type Probabilities/Water 0");
 
 		// crystals (layers summed), ice, a rabbit path and wood to collect
-		UnityEngine.Random.InitState(1);
 		Do("press Tools/RandomJewels", "press Inventory/Crystal2");
 		Click(0, 0);
 		Do("press Inventory/Crystal3");
@@ -226,6 +262,19 @@ public class EditorTests
 		File.Delete("StagingLvlData.json");
 		Assert.Contains(exported.objectiveList, o => o.objType == ObjectiveType.CLEAR_ICE && o.targetCounter == 2);
 		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
+	public void J21_TheOKButtonClosesTheRefusalOfASaveWithoutProbabilities()
+	{
+		using Server s = Start(Level(1, "TARGET_SCORE", 20));
+		Do("type Probabilities/PineApple 0", "type Probabilities/StrawBerry 0", "type Probabilities/Orange 0", "type Probabilities/BlueBerry 0", "press probabilityPopup/OK",
+			"type Probabilities/Mango 0", "press probabilityPopup/OK", "type Probabilities/BeetRoot 0", "press probabilityPopup/OK", "press Tools/Save", "press saveLevelConfirmationPopup/Yes");
+		Assert.Equal("Add probability to at least one of the elements.", Text("savedToServerPopup/savedToServerText"));
+		Do("press savedToServerPopup/OK", "press Inventory/StrawBerry");
+		Assert.Null(GameObject.Find("savedToServerPopup"));
+		Click(0, 0);
+		Assert.Equal(TileColor.RED, Cell(0, 0).color);
 	}
 
 	[Fact]

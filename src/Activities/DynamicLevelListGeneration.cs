@@ -37,7 +37,7 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 					levelNumbers.Add (item.levelNo);
 				}
 			} else {
-				foreach (LevelData item in levelManager.levelDataList) {
+				foreach (LevelData item in levelEditor.productionServerLevelData) {
 					levelNumbers.Add (item.levelNo);
 				}
 			}
@@ -93,7 +93,7 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 	Sprite GetLevelObjectiveSprite(int levelNum, int numOfObjective){
 		Sprite spr;
 
-		foreach (LevelData item in levelManager.levelDataList) {
+		foreach (LevelData item in (levelEditor.isStaginServer ? levelManager.levelDataList : levelEditor.productionServerLevelData)) {
 			if (item.levelNo == levelNum) {
 				if (item.objectiveType.Equals (ObjectiveType.TARGET_SCORE.ToString ())) {
 					if (numOfObjective == 1) {

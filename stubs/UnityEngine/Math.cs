@@ -248,7 +248,16 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
-		public static void InitState(int seed) { rng = new System.Random(seed); }
+		// The seed goes through SplitMix64 first: different seeds give unrelated sequences, as the engine's do.
+		public static void InitState(int seed) { rng = new System.Random((int)(Mix((ulong)seed) >> 32)); }
+
+		static ulong Mix(ulong z)
+		{
+			z += 0x9E3779B97F4A7C15;
+			z = (z ^ (z >> 30)) * 0xBF58476D1CE4E5B9;
+			z = (z ^ (z >> 27)) * 0x94D049BB133111EB;
+			return z ^ (z >> 31);
+		}
 
 		// Max exclusive (returns min when max <= min).
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

@@ -67,6 +67,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
         {
 
             GameObject.Find("savedToServerPopup").SetActive(true);
+            okBtn.interactable = true;
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Add probability to at least one of the elements.";
             return;
         }
