@@ -178,6 +178,29 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void J19_RandomAndResetJewelsEndWithTwoOneOrNoFruitGiven()
+	{
+		using Server s = Start(Level(1, "TARGET_SCORE", 20));
+		Do("type Probabilities/PineApple 0", "type Probabilities/BlueBerry 0", "type Probabilities/Orange 0", "type Probabilities/BeetRoot 0", "press probabilityPopup/OK");
+		var given = new List<TileColor> { TileColor.RED, TileColor.GREEN };
+		foreach (string fruit in new[] { null, "Mango", "StrawBerry" })
+		{
+			if (fruit != null)
+			{
+				Do("type Probabilities/" + fruit + " 0", "press probabilityPopup/OK");
+				given.RemoveAt(given.Count - 1);
+			}
+			// with fewer than three fruits a row or column of three alike cannot always be avoided: the presses end all the same
+			foreach (string tool in Enumerable.Repeat("RandomJewels", 6).Concat(new[] { "ResetJewels", "ResetJewels" }))
+			{
+				Assert.True(System.Threading.Tasks.Task.Run(() => Do("press Tools/" + tool)).Wait(10000));
+				Assert.Equal(given.Count > 0 ? given : new List<TileColor> { TileColor.NIL }, Grid.Select(g => g.GetComponent<LevelEditorTile>().color).Distinct().OrderBy(c => given.IndexOf(c)));
+			}
+		}
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void J20_BothListsAreFetchedTheCityListShowsObjectivesAndPickingOneLoadsIt()
 	{
 		LevelData one = Level(1, "CLEAR_ICE", 20), two = Level(2, "CLEAR_CRYSTAL_AND_ELEMENTS", 17);

@@ -375,6 +375,7 @@ public class GameBoardItemsManager : MonoBehaviour
         fnRandomizeBoardFormation();
         resetSampleSpace();
         LevelData.Instance.cells.Clear();
+        if (sampleSpace.Count == 0) return;
         #region with Enumerator
         int randomNumber = 0;
 
@@ -393,12 +394,12 @@ public class GameBoardItemsManager : MonoBehaviour
 
                     try
                     {
-                        if (i >= 2 && randomNumber == generatedNumbers[i - 1, j] && randomNumber == generatedNumbers[i - 2, j])
+                        if (sampleSpace.Count > 2 && i >= 2 && randomNumber == generatedNumbers[i - 1, j] && randomNumber == generatedNumbers[i - 2, j])
                         {
                             continue;
                         }
 
-                        if (j >= 2 && randomNumber == generatedNumbers[i, j - 1] && randomNumber == generatedNumbers[i, j - 2])
+                        if (sampleSpace.Count > 2 && j >= 2 && randomNumber == generatedNumbers[i, j - 1] && randomNumber == generatedNumbers[i, j - 2])
                         {
                             continue;
                         }
@@ -437,6 +438,7 @@ public class GameBoardItemsManager : MonoBehaviour
         fnResetBoardFormation();
         resetSampleSpace();
         LevelData.Instance.cells.Clear();
+        if (sampleSpace.Count == 0) return;
 
         #region With Enumerator
         int randomNumber = 0;
@@ -456,12 +458,12 @@ public class GameBoardItemsManager : MonoBehaviour
 
                     try
                     {
-                        if (i >= 2 && randomNumber == generatedNumbers[i - 1, j] && randomNumber == generatedNumbers[i - 2, j])
+                        if (sampleSpace.Count > 2 && i >= 2 && randomNumber == generatedNumbers[i - 1, j] && randomNumber == generatedNumbers[i - 2, j])
                         {
                             continue;
                         }
 
-                        if (j >= 2 && randomNumber == generatedNumbers[i, j - 1] && randomNumber == generatedNumbers[i, j - 2])
+                        if (sampleSpace.Count > 2 && j >= 2 && randomNumber == generatedNumbers[i, j - 1] && randomNumber == generatedNumbers[i, j - 2])
                         {
                             continue;
                         }
