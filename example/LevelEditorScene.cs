@@ -139,7 +139,7 @@ public static class LevelEditorScene
 		Btn("RandomizeFormation", t, items.fnRandomizeBoardFormation);
 		Btn("ResetFormation", t, items.fnResetBoardFormation);
 
-		// staging/production choice: each button's UIManager reads the button's own label
+		// staging/production choice: each button's UIManager is handed the button's name
 		GameObject sv = Obj("Server", canvas);
 		foreach (string name in new[] { "Staging", "Production" })
 		{

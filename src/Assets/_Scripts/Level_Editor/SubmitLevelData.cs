@@ -337,12 +337,12 @@ public class SubmitLevelData : MonoBehaviour
     {
         if (Convert.ToInt16(itemPineApple.text) == 0 && Convert.ToInt16(itemStrawBerry.text) == 0 && Convert.ToInt16(itemBlueBerry.text) == 0 && Convert.ToInt16(itemWater.text) == 0 && Convert.ToInt16(itemMango.text) == 0 && Convert.ToInt16(itemBeetRoot.text) == 0)
         {
-            GameObject.Find("savedToServerPopup").SetActive(true);
+            levelEditor.savedToServerPopup.SetActive(true);
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Add probability to at least one of the jewels.";
         }
         else
         {
-            GameObject.Find("savedToServerPopup").SetActive(false);
+            levelEditor.savedToServerPopup.SetActive(false);
             fnSetDefaultValuesForNullData();
             fnFillLevelDataClass();
             fnGenerateJsonForLevelData();
@@ -1156,13 +1156,13 @@ public class SubmitLevelData : MonoBehaviour
         if (levelEditor.isStaginServer)
         {
             sw = new StreamWriter("StagingLvlData.json", true);
-            GameObject.Find("savedToServerPopup").SetActive(true);
+            levelEditor.savedToServerPopup.SetActive(true);
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Saved as StagingLvlData_" + LevelData.Instance.levelName + ".json";
         }
         else
         {
             sw = new StreamWriter("ProductionLvlData.json", true);
-            GameObject.Find("savedToServerPopup").SetActive(true);
+            levelEditor.savedToServerPopup.SetActive(true);
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Saved as ProductionLvlData_" + LevelData.Instance.levelName + ".json";
         }
 

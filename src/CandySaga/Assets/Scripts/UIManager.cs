@@ -100,7 +100,7 @@ public class UIManager : MonoBehaviour
 
     public void fnSetServerType(string serverType)
     {
-        switch (gameObject.GetComponentInChildren<Text>().text)
+        switch (serverType)
         {
             case "Staging":
                 GameObject.Find("UICamera").GetComponent<LevelEditor>().isStaginServer = true;
