@@ -438,6 +438,9 @@ public class LevelEditor : MonoBehaviour
         else
         {
             gameBoardItems.boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().crystalLayer = currTileSelected.crystalLayer;
+            gameBoardItems.boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPath = false;
+            gameBoardItems.boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPathStart = false;
+            gameBoardItems.boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().isRabbitPathEnd = false;
             
             if (gameBoardItems.boardItemsPlacedDict[index].GetComponent<LevelEditorTile>().type == TileType.EMPTY)
             {

@@ -335,7 +335,7 @@ public class SubmitLevelData : MonoBehaviour
 
     public void fnSubmitLevelData()
     {
-        if (Convert.ToInt16(itemPineApple.text) == 0 && Convert.ToInt16(itemStrawBerry.text) == 0 && Convert.ToInt16(itemBlueBerry.text) == 0 && Convert.ToInt16(itemWater.text) == 0 && Convert.ToInt16(itemMango.text) == 0 && Convert.ToInt16(itemBeetRoot.text) == 0)
+        if (Convert.ToInt16(itemPineApple.text) == 0 && Convert.ToInt16(itemStrawBerry.text) == 0 && Convert.ToInt16(itemBlueBerry.text) == 0 && Convert.ToInt16(itemWater.text) == 0 && Convert.ToInt16(itemMango.text) == 0 && Convert.ToInt16(itemBeetRoot.text) == 0 && Convert.ToInt16(itemOrange.text) == 0)
         {
             levelEditor.savedToServerPopup.SetActive(true);
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Add probability to at least one of the jewels.";

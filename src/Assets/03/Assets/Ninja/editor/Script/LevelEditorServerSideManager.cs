@@ -63,7 +63,8 @@ public class LevelEditorServerSideManager : MonoBehaviour
                 Convert.ToInt16(submitLevelData.itemBlueBerry.text) == 0 &&
                         Convert.ToInt16(submitLevelData.itemWater.text) == 0 &&
                                  Convert.ToInt16(submitLevelData.itemMango.text) == 0 &&
-                                            Convert.ToInt16(submitLevelData.itemBeetRoot.text) == 0)
+                                            Convert.ToInt16(submitLevelData.itemBeetRoot.text) == 0 &&
+                                                       Convert.ToInt16(submitLevelData.itemOrange.text) == 0)
         {
 
             GameObject.Find("savedToServerPopup").SetActive(true);
@@ -124,6 +125,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                 {
                     levelManager.levelDataList[index] = LevelData.Instance;
                     int jungleLevelCounter = 0;
+                    if (tempLevelData.cityName != null) {
                     Cities cityItem = (Cities)Enum.Parse(typeof(Cities), tempLevelData.cityName);
                     switch (cityItem)
                     {
@@ -142,6 +144,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
                             
                             break;
 
+                    }
                     }
                     levelDataFounded = true;
                     break;
