@@ -261,6 +261,25 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void TheWinBonusCoconutsFellTheTilesBesideThemAndPastColumnsBusyFallingToTheBoardsEdges()
+	{
+		World.Fresh();
+		// the coconut at (5,2) fells (4,2) and (6,2); the one at (5,3) finds those columns busy and fells row 3 past them
+		LevelData level = Level("RRGRBYOPR", Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BASIC_ELEMENT, R));
+		level.noOfMoves = 3;
+		Put(level, 5, 2, TileType.COCONUT, N);
+		Put(level, 5, 3, TileType.COCONUT, N);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		Turn(3, 0, 2, 0);
+		Assert.True(Engine.RunUntil(() => At(0, 3).render.sprite == null, 10f));
+		Assert.Equal(new[] { (4, 2), (6, 2), (0, 3), (1, 3), (2, 3), (3, 3), (7, 3), (8, 3) },
+			Enumerable.Range(2, 2).SelectMany(y => Enumerable.Range(0, 9).Where(x => At(x, y).render.sprite == null).Select(x => (x, y))));
+		Assert.True(Engine.RunUntil(() => BoardManager.instance.winBonusClear, 40f));
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void AMatchTakesTheIceAndACrystalLayerOffItsCellsAndALayerOffTheStonesBesideIt()
 	{
 		World.Fresh();

@@ -49,7 +49,7 @@ public partial class BoardManager : MonoBehaviour
             else
             {
                 x++;
-                while (tiles[x + 1, y].GetComponent<Tile>().type != TileType.RABBIT && tiles[x + 1, y].GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                while (x + 1 < xSize && tiles[x + 1, y].GetComponent<Tile>().type != TileType.RABBIT && tiles[x + 1, y].GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
                 {
                     StartCoroutine(FallThatTile(x + 1, y));
                     neighbors[1] = tiles[x + 1, y];
@@ -58,6 +58,7 @@ public partial class BoardManager : MonoBehaviour
                 }
             }
         }
+        x = tile.GetComponent<Tile>().coordX;
         if (x - 1 >= 0)
         {
             if (!indices.Contains(x - 1))
@@ -71,7 +72,7 @@ public partial class BoardManager : MonoBehaviour
             else
             {
                 x--;
-                while (tiles[x - 1, y].GetComponent<Tile>().type != TileType.RABBIT && tiles[x - 1, y].GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
+                while (x - 1 >= 0 && tiles[x - 1, y].GetComponent<Tile>().type != TileType.RABBIT && tiles[x - 1, y].GetComponent<Tile>().type != TileType.EMPTY_BLOCKER)
                 {
                     StartCoroutine(FallThatTile(x - 1, y));
                     neighbors[3] = tiles[x - 1, y];
