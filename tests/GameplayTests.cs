@@ -356,4 +356,18 @@ public class GameplayTests
 		Assert.All(BoardManager.instance.hintTiles, t => Assert.True(Shakes(t)));
 		Assert.Empty(World.Errors());
 	}
+
+	[Fact]
+	public void ABoardThatNoReshuffleGivesAMoveGoesOnReshufflingWithoutAnError()
+	{
+		World.Fresh();
+		using var server = new Server(Levels.Json(Level(new[] { "RGB", "YOP" })));
+		PlayLevel1();
+		List<TileColor> colors = Colors();
+		World.Run("wait 6");
+		Assert.True(World.Logged("shuffled"));
+		Assert.Equal(colors.OrderBy(c => c), Colors().OrderBy(c => c));
+		Assert.Empty(BoardManager.instance.hintTiles);
+		Assert.Empty(World.Errors());
+	}
 }

@@ -264,6 +264,7 @@ public partial class BoardManager : MonoBehaviour
         if (!isValidCombo)
         {
             ReshuffleTiles();
+            yield return null;
             StartCoroutine(PotentialMatches());
         }
 
