@@ -98,6 +98,7 @@ public partial class BoardManager : MonoBehaviour
     //Method to handle  butterfly and special tile sequence, the target takes the type of the other tile
     IEnumerator AnimateButterflyWithSpecial(GameObject clickedTile, GameObject swappedTile)
     {
+        coroutineCounter++;
         GameObject butterflyItself = null;
         GameObject otherTile = null;
         GameObject targetTile = null;
@@ -165,7 +166,7 @@ public partial class BoardManager : MonoBehaviour
         CheckMatchedTiles(otherTile, AnimationMatchType.MATCH_THREE_CLEAR);
 
         //Start fly of butterfly
-        for (int i = 0; i < UnityEngine.Random.Range(1, 4); i++)
+        for (int i = 0, n = UnityEngine.Random.Range(1, 4); i < n; i++)
         {
             int x = UnityEngine.Random.Range(0, xSize);
             int y = UnityEngine.Random.Range(0, ySize);
@@ -200,6 +201,7 @@ public partial class BoardManager : MonoBehaviour
 
         targetTile.GetComponent<Tile>().color = targetColor;
         yield return StartCoroutine(AnimationHandler.instance.FlyThreeButterfly(targetTile, ButterflyTarget(), ButterflyTarget(), ButterflyTarget()));
+        coroutineCounter--;
     }
 
     //Method to handle  animation for  butterfly combination sequence
@@ -259,7 +261,7 @@ public partial class BoardManager : MonoBehaviour
         CheckMatchedTiles(otherTile, AnimationMatchType.MATCH_THREE_CLEAR);
 
         //Start fly of butterfly
-        for (int i = 0; i < UnityEngine.Random.Range(1, 4); i++)
+        for (int i = 0, n = UnityEngine.Random.Range(1, 4); i < n; i++)
         {
             int x = UnityEngine.Random.Range(0, xSize);
             int y = UnityEngine.Random.Range(0, ySize);
@@ -352,7 +354,7 @@ public partial class BoardManager : MonoBehaviour
 
         //Start fly of butterfly
 
-        for (int i = 0; i < UnityEngine.Random.Range(1, 4); i++)
+        for (int i = 0, n = UnityEngine.Random.Range(1, 4); i < n; i++)
         {
             int x = UnityEngine.Random.Range(0, xSize);
             int y = UnityEngine.Random.Range(0, ySize);

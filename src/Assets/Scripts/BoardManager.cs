@@ -539,7 +539,7 @@ public partial class BoardManager : MonoBehaviour {
             }
             else
             {
-                yield break;
+                break;
             }
 
             for (int y2 = y + 1; y2 < ySize; y2++)
