@@ -295,6 +295,21 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void AButterflyFiredWhileAnIngredientLiesOnTheBottomRowDoesNotAimUnderItAndTheIngredientIsCollected()
+	{
+		World.Fresh();
+		LevelData level = Level("RRGRBYOPR", Levels.Goal(ObjectiveType.COLLECT_INGREDIENTS, 2, TileType.HONEYPOT));
+		Put(level, 0, 0, TileType.BUTTERFLY, R);
+		Put(level, 8, 0, TileType.HONEYPOT, N);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		// the butterfly among the matched reds fires; the honeypot has no tile under it to aim at, and is collected
+		Turn(3, 0, 2, 0);
+		Assert.Equal(new[] { 1 }, Goals());
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void IngredientsReachingTheBottomAreCollectedPawsMoveTheRabbitToTheCarrotAndACrystalUncoversItsGem()
 	{
 		World.Fresh();

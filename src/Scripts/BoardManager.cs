@@ -1070,7 +1070,8 @@ public partial class BoardManager : MonoBehaviour
                                 tilesWithObjectives.Add(tiles[x, y]);
                             }
 
-                            if(tileElements.Contains(tiles[x,y].GetComponent<Tile>().type))
+                            //the butterfly hits the tile under the ingredient: one on the bottom row has none
+                            if(tileElements.Contains(tiles[x,y].GetComponent<Tile>().type) && y > 0)
                             {
                                 tilesWithIngredients.Add(tiles[x, y]);
                             }
