@@ -310,6 +310,25 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void AButterflyHittingTheRabbitMovesItAStepAlongItsPath()
+	{
+		World.Fresh();
+		// the butterfly pickup goal (no colour) makes the colourless rabbit and carrot the butterfly's only targets
+		LevelData level = Level("RRGRBYOPR", Levels.Goal(ObjectiveType.RABBIT_CARROT, 1), Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 1, TileType.BUTTERFLY));
+		Put(level, 0, 0, TileType.BUTTERFLY, R);
+		for (int x = 6; x < 9; x++)
+			(Levels.At(level, x, 8).isRabbitPath, Levels.At(level, x, 8).isRabbitPathStart, Levels.At(level, x, 8).isRabbitPathEnd) = (true, x == 6, x == 8);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		bool[,] cleared = Turn(3, 0, 2, 0);
+		// the butterfly hit the rabbit at (6,8): the rabbit and the green beside it change places
+		Assert.True(cleared[6, 8]);
+		Assert.Equal((TileType.BASIC_ELEMENT, TileColor.GREEN, TileType.RABBIT), (At(6, 8).type, At(6, 8).color, At(7, 8).type));
+		Assert.Equal(BoardManager.instance.GetTileSprite(TileType.RABBIT, N), At(7, 8).render.sprite);
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void IngredientsReachingTheBottomAreCollectedPawsMoveTheRabbitToTheCarrotAndACrystalUncoversItsGem()
 	{
 		World.Fresh();

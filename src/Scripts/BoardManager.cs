@@ -237,8 +237,8 @@ public partial class BoardManager : MonoBehaviour
                 {
                     if (butterflyTarget.GetComponent<Tile>().type == TileType.RABBIT)
                     {
-                        //destroy rabbit
-                        butterflyTarget.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+                        //the hit moves the rabbit a step, as a cleared paw does (MoveRabbit below)
+                        pawsCleared++;
                     }
                     if (butterflyTarget.GetComponent<Tile>().hasIce)
                     {
