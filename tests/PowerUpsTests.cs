@@ -1,6 +1,7 @@
 // J11 power-ups: shovel, coconut and magic switch pressed in the HUD and used with taps on the board's cells, and the
 // boosters picked in the level info popup (extra moves, line+bubble, whirlpool): MainScene as the example builds it,
 // levels served by the level server stand-in.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -168,6 +169,29 @@ public class PowerUpsTests
 		Assert.Equal(colors, Colors());
 		Assert.Equal(("BASIC_ELEMENT_" + b, "BASIC_ELEMENT_" + a, "BASIC_ELEMENT_" + At(5, 4).color), (Sprite(4, 4), Sprite(4, 5), Sprite(5, 4)));
 		Assert.Equal("20", Moves());
+		Assert.Empty(World.Errors());
+	}
+
+	// Two butterflies switched: both count for the butterfly goal and fly off, each to clear a red (new tiles come colourless;
+	// the two may pick the same one).
+	[Fact]
+	public void TheMagicSwitchSwappingTwoButterfliesSendsBothOff()
+	{
+		World.Fresh();
+		LevelData level = Levels.Level(1, Levels.NoMatchRows(), 20, Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 3, TileType.BUTTERFLY, TileColor.RED));
+		level.boardElementsFrequency = new List<ElementsProbability> { new ElementsProbability { collectionType = TileType.BASIC_ELEMENT, collectionColor = TileColor.NIL, probability = 10 } };
+		foreach (int x in new[] { 4, 5 })
+			(Levels.At(level, x, 4).tileType, Levels.At(level, x, 4).tileColor) = (TileType.BUTTERFLY, TileColor.RED);
+		using var server = new Server(Levels.Json(level));
+		OpenLevel1();
+		Play();
+		int reds = Colors().Count(c => c == TileColor.RED);
+		Run("press " + Hud + "MagicSwitch");
+		Tap(4, 4);
+		Tap(5, 4);
+		Assert.Equal(1, LevelManager.instance.objectiveList[0].targetCounter);
+		Assert.True(Colors().Count(c => c == TileColor.RED) <= reds - 3);
+		Assert.DoesNotContain(BoardManager.instance.tiles.Cast<GameObject>(), t => t.GetComponent<Tile>().render.sprite?.name.StartsWith("BUTTERFLY") == true);
 		Assert.Empty(World.Errors());
 	}
 

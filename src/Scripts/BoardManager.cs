@@ -424,11 +424,6 @@ public partial class BoardManager : MonoBehaviour
             //so clickedTile and swappedTile can be set as TileType.BUTTERFLY and then clearedn in case of two butterflies
             if(clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY && swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY)
             {
-                //two butterflies assigned as tiletype.basic to prevent butterflies to destroy each other on calculated clear
-                //when two butterflies spawn close to each other
-                swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-                clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-                    
                 if (LevelManager.instance.pickUpList.Contains(TileType.BUTTERFLY))
                 {
                     LevelManager.instance.CheckPickUpCounter(swappedTile, false, TileType.BUTTERFLY);
@@ -442,6 +437,11 @@ public partial class BoardManager : MonoBehaviour
                 {
                     noOfMatches = 0;
                 }
+
+                //two butterflies assigned as tiletype.basic to prevent butterflies to destroy each other on calculated clear
+                //when two butterflies spawn close to each other
+                swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+                clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
             }
             else
             {
