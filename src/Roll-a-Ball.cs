@@ -19,7 +19,7 @@ public partial class BoardManager : MonoBehaviour {
 						&& (tiles [x + 2, y].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 2, y].GetComponent<Tile> ().color == currentTile.color)
 						&& (tiles [x + 2, y + 1].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 2, y + 1].GetComponent<Tile> ().color == currentTile.color)
 						&& (tiles [x + 3, y].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 3, y].GetComponent<Tile> ().color == currentTile.color)
-						&& (tiles [x + 4, y].GetComponent<Tile> ().type != TileType.CANDY) && (tiles [x + 4, y].GetComponent<Tile> ().color == currentTile.color)) 
+						&& (tiles [x + 4, y].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 4, y].GetComponent<Tile> ().color == currentTile.color)) 
 					{
 						comboScore = 2;
 
@@ -481,7 +481,7 @@ public partial class BoardManager : MonoBehaviour {
 						yield return StartCoroutine(ClearMatches (match, clickedTile, swappedTile));
 						yield return new WaitUntil (()=> (coroutineCounter == 0));
 					}
-					else if ((x + 2 < xSize) && (y + 2 < ySize) && (currentTile.color != TileColor.NIL) && (currentTile.type != TileType.WHIRLPOOL)
+					else if ((x + 1 < xSize) && (y + 1 < ySize) && (currentTile.color != TileColor.NIL) && (currentTile.type != TileType.WHIRLPOOL)
 							&& (tiles [x + 1, y].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 1, y].GetComponent<Tile> ().color == currentTile.color)
 							&& (tiles [x, y + 1].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x, y + 1].GetComponent<Tile> ().color == currentTile.color)
 							&& (tiles [x + 1, y + 1].GetComponent<Tile> ().type != TileType.WHIRLPOOL) && (tiles [x + 1, y + 1].GetComponent<Tile> ().color == currentTile.color)) 

@@ -415,8 +415,8 @@ public partial class BoardManager : MonoBehaviour
         #endregion
 
         // two special elements - Butterfly
-        else if (!LevelManager.instance.levelOutcomeHandled && clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY ||
-            swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY)
+        else if (!LevelManager.instance.levelOutcomeHandled && (clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY ||
+            swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY))
         {
             SFXManager.instance.PlaySFX(Clip.SpecialButterflyClear);
 
@@ -564,8 +564,8 @@ public partial class BoardManager : MonoBehaviour
         }
 
         //two special elements - Whirlpool
-        else if (!LevelManager.instance.levelOutcomeHandled && clickedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL ||
-            swappedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL)
+        else if (!LevelManager.instance.levelOutcomeHandled && (clickedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL ||
+            swappedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL))
         {
             SFXManager.instance.PlaySFX(Clip.SpecialWhirlpoolClear);
 
@@ -1291,7 +1291,7 @@ public partial class BoardManager : MonoBehaviour
                 }
                 else if (currentRabbitDir == PathDir.DOWN)
                 {
-                    pathList[i - 1].transform.Find("Background").GetComponent<SpriteRenderer>().sprite = pathDownLt;
+                    pathList[i - 1].transform.Find("Background").GetComponent<SpriteRenderer>().sprite = pathUpRt;
                     currentRabbitDir = currentDir;
                 }
             }

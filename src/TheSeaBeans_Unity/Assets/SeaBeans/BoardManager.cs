@@ -108,7 +108,7 @@ public partial class BoardManager : MonoBehaviour {
 				tempAnimType = GetAnimType (tempTileType);
 				if (matchedTiles [i].GetInstanceID () == clickedTile.GetInstanceID () || matchedTiles [i].GetInstanceID () == swappedTile.GetInstanceID ()) {
 					if (matchedTiles [i].GetComponent<Tile> ().type != TileType.BASIC_ELEMENT) {
-						int randomList = UnityEngine.Random.Range (1, 3);
+						int randomList = (i == 0) ? 2 : (i == matchedTiles.Count - 1) ? 1 : UnityEngine.Random.Range (1, 3);
 						int index = (randomList == 1) ? UnityEngine.Random.Range (0, i) : UnityEngine.Random.Range (i + 1, matchedTiles.Count);
 
 						matchedTiles [index].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
@@ -446,6 +446,13 @@ public partial class BoardManager : MonoBehaviour {
                 }
                 #endregion
             }
+        }
+
+        //no possible match: no hint
+        if (matches.Count == 0)
+        {
+            hintCoroutine = null;
+            yield break;
         }
 
         hintTiles = matches[UnityEngine.Random.Range(0, matches.Count)];
