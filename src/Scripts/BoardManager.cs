@@ -237,8 +237,8 @@ public partial class BoardManager : MonoBehaviour
                 {
                     if (butterflyTarget.GetComponent<Tile>().type == TileType.RABBIT)
                     {
-                        //destroy rabbit
-                        butterflyTarget.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+                        //the hit moves the rabbit a step, as a cleared paw does (MoveRabbit below)
+                        pawsCleared++;
                     }
                     if (butterflyTarget.GetComponent<Tile>().hasIce)
                     {
@@ -415,8 +415,8 @@ public partial class BoardManager : MonoBehaviour
         #endregion
 
         // two special elements - Butterfly
-        else if (!LevelManager.instance.levelOutcomeHandled && clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY ||
-            swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY)
+        else if (!LevelManager.instance.levelOutcomeHandled && (clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY ||
+            swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY))
         {
             SFXManager.instance.PlaySFX(Clip.SpecialButterflyClear);
 
@@ -424,11 +424,6 @@ public partial class BoardManager : MonoBehaviour
             //so clickedTile and swappedTile can be set as TileType.BUTTERFLY and then clearedn in case of two butterflies
             if(clickedTile.GetComponent<Tile>().type == TileType.BUTTERFLY && swappedTile.GetComponent<Tile>().type == TileType.BUTTERFLY)
             {
-                //two butterflies assigned as tiletype.basic to prevent butterflies to destroy each other on calculated clear
-                //when two butterflies spawn close to each other
-                swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-                clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-                    
                 if (LevelManager.instance.pickUpList.Contains(TileType.BUTTERFLY))
                 {
                     LevelManager.instance.CheckPickUpCounter(swappedTile, false, TileType.BUTTERFLY);
@@ -442,6 +437,11 @@ public partial class BoardManager : MonoBehaviour
                 {
                     noOfMatches = 0;
                 }
+
+                //two butterflies assigned as tiletype.basic to prevent butterflies to destroy each other on calculated clear
+                //when two butterflies spawn close to each other
+                swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
+                clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
             }
             else
             {
@@ -564,8 +564,8 @@ public partial class BoardManager : MonoBehaviour
         }
 
         //two special elements - Whirlpool
-        else if (!LevelManager.instance.levelOutcomeHandled && clickedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL ||
-            swappedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL)
+        else if (!LevelManager.instance.levelOutcomeHandled && (clickedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL ||
+            swappedTile.GetComponent<Tile>().type == TileType.WHIRLPOOL))
         {
             SFXManager.instance.PlaySFX(Clip.SpecialWhirlpoolClear);
 
@@ -1070,7 +1070,8 @@ public partial class BoardManager : MonoBehaviour
                                 tilesWithObjectives.Add(tiles[x, y]);
                             }
 
-                            if(tileElements.Contains(tiles[x,y].GetComponent<Tile>().type))
+                            //the butterfly hits the tile under the ingredient: one on the bottom row has none
+                            if(tileElements.Contains(tiles[x,y].GetComponent<Tile>().type) && y > 0)
                             {
                                 tilesWithIngredients.Add(tiles[x, y]);
                             }
@@ -1290,7 +1291,7 @@ public partial class BoardManager : MonoBehaviour
                 }
                 else if (currentRabbitDir == PathDir.DOWN)
                 {
-                    pathList[i - 1].transform.Find("Background").GetComponent<SpriteRenderer>().sprite = pathDownLt;
+                    pathList[i - 1].transform.Find("Background").GetComponent<SpriteRenderer>().sprite = pathUpRt;
                     currentRabbitDir = currentDir;
                 }
             }
