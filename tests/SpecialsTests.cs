@@ -295,6 +295,29 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void IceCrystalsAndGemsBeyondTheirGoalsCountNoOtherGoalAsMet()
+	{
+		World.Fresh();
+		// two ices in the bottom row's red match, two crystals with a gem each in row 4's: one of each is the goal
+		LevelData level = Level("RRGRBYOPR", Levels.Goal(ObjectiveType.COLLECT_ELEMENTS, 30, TileType.BASIC_ELEMENT, R),
+			Levels.Goal(ObjectiveType.CLEAR_ICE, 1), Levels.Goal(ObjectiveType.CLEAR_CRYSTALS, 1), Levels.Goal(ObjectiveType.HIDDEN_OBJECTS, 1));
+		level.numOfHiddenGems = 2;
+		for (int x = 5; x < 8; x++)
+			Levels.At(level, x, 4).tileColor = new[] { R, TileColor.GREEN, R }[x - 5];
+		Levels.At(level, 0, 0).hasIce = Levels.At(level, 1, 0).hasIce = true;
+		Levels.At(level, 4, 4).crystalLayer = Levels.At(level, 5, 4).crystalLayer = 1;
+		using var server = new Server(Levels.Json(level));
+		Play();
+		Turn(3, 0, 2, 0);
+		Turn(7, 4, 6, 4);
+
+		Assert.Equal(new[] { 24, 0, 0, 0 }, Goals());
+		Assert.Equal((1, LevelState.REGULAR_PLAY), (LevelManager.instance.objectiveCount, LevelManager.instance.curState));
+		Assert.Equal("18", Text("Moves"));
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void IngredientsReachingTheBottomAreCollectedPawsMoveTheRabbitToTheCarrotAndACrystalUncoversItsGem()
 	{
 		World.Fresh();

@@ -417,6 +417,10 @@ public class LevelManager : MonoBehaviour {
 				{
 					objectiveList[i].targetCounter -= 1;
 				}
+				else
+				{
+					continue;
+				}
 				GUIManager.instance.DecrementObjectiveCounter(crystalHUD, objectiveList[i].targetCounter);
 
 				if(objectiveList[i].targetCounter == 0)
@@ -437,6 +441,10 @@ public class LevelManager : MonoBehaviour {
 				{
 					objectiveList[i].targetCounter -= 1;
 				}
+				else
+				{
+					continue;
+				}
 				GUIManager.instance.DecrementObjectiveCounter(gemHUD, objectiveList[i].targetCounter);
 
 				if(objectiveList[i].targetCounter == 0)
@@ -456,6 +464,10 @@ public class LevelManager : MonoBehaviour {
 				if(objectiveList[i].targetCounter > 0)
 				{
 					objectiveList[i].targetCounter -= 1;
+				}
+				else
+				{
+					continue;
 				}
 				GUIManager.instance.DecrementObjectiveCounter(iceHUD, objectiveList[i].targetCounter);
 
@@ -485,7 +497,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	public void CheckObjectiveCount(){
-		if(objectiveCount == 0){
+		if(objectiveCount == 0 && curState != LevelState.LEVEL_COMPLETE_SEQUENCE){
 			curState = LevelState.LEVEL_COMPLETE_SEQUENCE;
 			StartCoroutine(BoardManager.instance.WinBonus());
 			StartCoroutine (GUIManager.instance.LevelComplete (levelData.levelNo, GUIManager.instance.Score, StarCalculator (GUIManager.instance.Score)));
