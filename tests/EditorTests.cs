@@ -302,6 +302,21 @@ public class EditorTests
 		Assert.Empty(World.Errors());
 	}
 
+	[Fact]
+	public void J22_WinningALevelNewToThePlayersProgressAdvancesTheMaxLevelCompleted()
+	{
+		// the served level 1 played as level 4: the bottom row's red match clears both ices, the goal
+		string[] rows = Levels.NoMatchRows();
+		rows[8] = "RRGRBYOPR";
+		LevelData level = Levels.Level(1, rows, 5, Levels.Goal(ObjectiveType.CLEAR_ICE, 2));
+		Levels.At(level, 0, 0).hasIce = Levels.At(level, 1, 0).hasIce = true;
+		using Server s = Start(level);
+		Do("press Cities/Jungle", "press LevelList/Content/0", "type Form/LevelNum 4", "press Tools/Play", "wait 3", "drag 3 0 2 0");
+		Assert.True(Engine.RunUntil(() => UserProfileData.Instance.userPlayedLevelData.Exists(d => d.levelNum == 4 && d.wasPlayed), 60f));
+		Assert.Equal(4, UserProfileData.Instance.maxLevelCompleted);
+		Assert.Empty(World.Errors());
+	}
+
 	// The game's board in the editor's order: tile (x, y), y = 0 at the bottom, is the editor's row ySize - 1 - y, column x.
 	static string Played()
 	{

@@ -281,11 +281,11 @@ public class GUIManager : MonoBehaviour
             UserProfileData.Instance.userPlayedLevelData[levelNo - 1].score = score;
             UserProfileData.Instance.userPlayedLevelData[levelNo - 1].starsEarned = starCount;
             UserProfileData.Instance.userPlayedLevelData[levelNo - 1].wasPlayed = true;
+        }
 
-            if (LevelData.Instance.levelNo > UserProfileData.Instance.maxLevelCompleted)
-            {
-                UserProfileData.Instance.maxLevelCompleted = levelNo;
-            }
+        if (LevelData.Instance.levelNo > UserProfileData.Instance.maxLevelCompleted)
+        {
+            UserProfileData.Instance.maxLevelCompleted = levelNo;
         }
     }
 
