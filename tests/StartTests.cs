@@ -27,6 +27,24 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AServerAnsweringWithNoLevelsLeavesTheCachedLevels()
+	{
+		World.Fresh();
+		using (new Server(Levels.Json(Levels.Level(1, Levels.NoMatchRows()))))
+		{
+			World.Run("load MainScene");
+			Assert.True(Engine.RunUntil(() => LevelManager.instance.levelDataList.Count == 1, 10f));
+		}
+		World.Fresh(keepData: true);
+		using (new Server("[]"))
+		{
+			World.Run("load MainScene");
+			Assert.True(Engine.RunUntil(() => LevelManager.instance.levelDataList.Count == 1, 10f));
+		}
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void EachStartTheReadmeListsRunsWithoutAnError()
 	{
 		World.Fresh();

@@ -121,6 +121,8 @@ public class LevelManager : MonoBehaviour {
 			if (OnLevelDataLoadedEvent != null) {
 				OnLevelDataLoadedEvent ();
 			}
+		} else {
+			HandleonNoLevelDataConfigFetchedEvent ();
 		}
 	}
 		
