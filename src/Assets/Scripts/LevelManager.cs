@@ -18,7 +18,7 @@ public class LevelManager : MonoBehaviour {
 			if (_instance == null) {
 				lock (lockingObject) {
 					if (_instance == null) {
-						_instance = new LevelManager ();
+						_instance = FindObjectOfType<LevelManager> ();
 					}
 				}
 			}

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 
@@ -13,7 +11,7 @@ public class LocalizationManager : MonoBehaviour {
 
 	void Awake () {
 		instance = this;
-		words = JsonReader.Deserialize<Dictionary<string, Dictionary<string, string>>> (File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "Resources", "Words.json")));
+		words = JsonReader.Deserialize<Dictionary<string, Dictionary<string, string>>> (Resources.Load<TextAsset> ("Words").text);
 	}
 
 	// the word for key in the language (English while none is chosen); a message the file lacks is shown as it is
