@@ -232,7 +232,9 @@ public class ScreensTests
 
 			// a second start downloads nothing: the server's newer file is not fetched
 			File.WriteAllBytes(Path.Combine(server.PostersDir, "b.png"), Png(9, 9));
+			string proxy = System.Environment.GetEnvironmentVariable("http_proxy");
 			Fresh(keepData: true);
+			System.Environment.SetEnvironmentVariable("http_proxy", proxy);
 			Start(24);
 			Assert.True(Engine.RunUntil(() => Posters().Count == 2, 10f));
 			Assert.Equal(4f, Posters()["5"].rect.width);

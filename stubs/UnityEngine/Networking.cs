@@ -191,7 +191,8 @@ namespace UnityEngine
 		}
 	}
 
-	// A real reachability check: isDone once a successful reply came; time is the round trip in ms (-1 before).
+	// A real reachability check: isDone once a successful reply came; time is the round trip in ms (-1 before); DestroyPing
+	// has no native ping to free here.
 	public sealed class Ping
 	{
 		volatile bool done;
@@ -227,6 +228,7 @@ namespace UnityEngine
 
 		public bool isDone => done;
 		public int time => done ? roundTrip : -1;
+		public void DestroyPing() { }
 	}
 }
 

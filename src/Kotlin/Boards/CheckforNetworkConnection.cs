@@ -58,7 +58,7 @@ public class CheckforNetworkConnection : MonoBehaviour {
         while (!myPingas.isDone && Time.time < startPingTime + 5.0f)
             yield return new WaitForSeconds(0.1f);
 
-        if (myPingas.isDone)
+        if (myPingas.isDone && myPingas.time >= 0)
         {
             Debug.LogError("net Available");
         }
@@ -66,5 +66,6 @@ public class CheckforNetworkConnection : MonoBehaviour {
         {
             Debug.LogError("no net Available");
         }
+        myPingas.DestroyPing();
     }
 }

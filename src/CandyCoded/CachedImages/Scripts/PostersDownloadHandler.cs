@@ -36,7 +36,7 @@ public class PostersDownloadHandler : MonoBehaviour {
 		}
 		if (string.IsNullOrEmpty (www.text) || www.error != null) {
 			print ("getting url from server failed");
-			for (int i = 4; i <= Mathf.Ceil(GameObject.Find ("LevelManager").GetComponent<LevelManager>().levelDataList.Capacity/6f); i++) {
+			for (int i = 4; i <= Mathf.Ceil(GameObject.Find ("LevelManager").GetComponent<LevelManager>().levelDataList.Count/6f); i++) {
 				StartCoroutine(LoadImages("","/Poster "+i));
 			}
 		} else {

@@ -17,6 +17,7 @@ public class ToastMessageHandler : MonoBehaviour {
 	public void SetToastMessage(string message){
 		toastMessage.text = LocalizationManager.instance.GetWord (PlayerPrefs.GetString ("SLanguageL"),message);
 		toastPanel.SetActive (true);
+		CancelInvoke ("ResetToastMessage");
 		Invoke ("ResetToastMessage", 2);
 	}
 
