@@ -18,7 +18,7 @@ public class LevelManager : MonoBehaviour {
 			if (_instance == null) {
 				lock (lockingObject) {
 					if (_instance == null) {
-						_instance = new LevelManager ();
+						_instance = FindObjectOfType<LevelManager> ();
 					}
 				}
 			}
@@ -121,6 +121,8 @@ public class LevelManager : MonoBehaviour {
 			if (OnLevelDataLoadedEvent != null) {
 				OnLevelDataLoadedEvent ();
 			}
+		} else {
+			HandleonNoLevelDataConfigFetchedEvent ();
 		}
 	}
 		
@@ -417,6 +419,10 @@ public class LevelManager : MonoBehaviour {
 				{
 					objectiveList[i].targetCounter -= 1;
 				}
+				else
+				{
+					continue;
+				}
 				GUIManager.instance.DecrementObjectiveCounter(crystalHUD, objectiveList[i].targetCounter);
 
 				if(objectiveList[i].targetCounter == 0)
@@ -437,6 +443,10 @@ public class LevelManager : MonoBehaviour {
 				{
 					objectiveList[i].targetCounter -= 1;
 				}
+				else
+				{
+					continue;
+				}
 				GUIManager.instance.DecrementObjectiveCounter(gemHUD, objectiveList[i].targetCounter);
 
 				if(objectiveList[i].targetCounter == 0)
@@ -456,6 +466,10 @@ public class LevelManager : MonoBehaviour {
 				if(objectiveList[i].targetCounter > 0)
 				{
 					objectiveList[i].targetCounter -= 1;
+				}
+				else
+				{
+					continue;
 				}
 				GUIManager.instance.DecrementObjectiveCounter(iceHUD, objectiveList[i].targetCounter);
 
@@ -485,7 +499,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	public void CheckObjectiveCount(){
-		if(objectiveCount == 0){
+		if(objectiveCount == 0 && curState != LevelState.LEVEL_COMPLETE_SEQUENCE){
 			curState = LevelState.LEVEL_COMPLETE_SEQUENCE;
 			StartCoroutine(BoardManager.instance.WinBonus());
 			StartCoroutine (GUIManager.instance.LevelComplete (levelData.levelNo, GUIManager.instance.Score, StarCalculator (GUIManager.instance.Score)));
