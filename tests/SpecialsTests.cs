@@ -235,6 +235,22 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void AWhirlpoolDraggedOntoALineBombTakesTheBombsCellTillTheBoardClears()
+	{
+		World.Fresh();
+		LevelData level = Level(null);
+		Put(level, 4, 4, TileType.WHIRLPOOL, N);
+		Put(level, 5, 4, TileType.V_LINE_BOMB, B);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		Assert.Equal("", World.Run("drag 4 4 5 4"));
+		Assert.True(Engine.RunUntil(() => At(4, 4).type == TileType.V_LINE_BOMB, 5f));
+		Assert.Equal(TileType.WHIRLPOOL, At(5, 4).type);
+		Assert.True(Engine.RunUntil(() => !BoardManager.instance.IsShifting, 30f));
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void TheWinBonusTurnsTheMovesLeftIntoDoubleBubblesOrButterfliesThatFireScoreAndLeaveTheBoardFull()
 	{
 		// 2 moves left after the winning match: bonus bubbles; 7 left: butterflies clearing and leaving bubbles; the bubbles fire

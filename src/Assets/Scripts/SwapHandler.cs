@@ -300,6 +300,8 @@ public class SwapHandler : MonoBehaviour {
             clickedTile.GetComponent<Tile>().color = tileToSwap.GetComponent<Tile>().color;
             clickedTile.GetComponent<Tile>().type = tileToSwap.GetComponent<Tile>().type;
 
+            tileToSwap.GetComponent<Tile>().type = TileType.WHIRLPOOL;
+
             swapCombo = SwapCombinations.WHIRLPOOL_LINE;
         } else if ((clickedTile.GetComponent<Tile>().type == TileType.V_LINE_BOMB || clickedTile.GetComponent<Tile>().type == TileType.H_LINE_BOMB) && tileToSwap.GetComponent<Tile>().type == TileType.WHIRLPOOL) {
             tileToSwap.GetComponent<Tile>().color = clickedTile.GetComponent<Tile>().color;
