@@ -251,6 +251,28 @@ public class SpecialsTests
 	}
 
 	[Fact]
+	public void AWhirlpoolTappedAgainAndAgainKeepsItsTurningSpeed()
+	{
+		World.Fresh();
+		LevelData level = Level(null);
+		Put(level, 4, 4, TileType.WHIRLPOOL, N);
+		using var server = new Server(Levels.Json(level));
+		Play();
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal("", World.Run("tap 4 4"));
+			Assert.True(Engine.RunUntil(() => !BoardManager.instance.IsShifting, 5f));
+		}
+		// the rotation starts 0.5 s after the tap's end
+		World.Run("wait 1");
+		Transform element = At(4, 4).transform.Find("Element");
+		float z = element.eulerAngles.z;
+		Engine.Frame();
+		Assert.Equal(AnimationHandler.instance.whirlpoolRotateSpeed * Time.deltaTime, (element.eulerAngles.z - z + 360) % 360, 2);
+		Assert.Empty(World.Errors());
+	}
+
+	[Fact]
 	public void TheWinBonusTurnsTheMovesLeftIntoDoubleBubblesOrButterfliesThatFireScoreAndLeaveTheBoardFull()
 	{
 		// 2 moves left after the winning match: bonus bubbles; 7 left: butterflies clearing and leaving bubbles; the bubbles fire

@@ -43,6 +43,9 @@ public class AnimationHandler : MonoBehaviour
 
     GameObject cloudTile;
 
+    //tiles whose whirlpool or candy rotation runs: one rotation a tile, however often its animation is set
+    HashSet<Transform> rotatingWhirlpools = new HashSet<Transform>(), rotatingCandies = new HashSet<Transform>();
+
     [Header("Swap Animation Values End")]
     [Header("Whirlpool Rotate Animation Values Start")]
     public float whirlpoolRotateSpeed = 100f;
@@ -494,7 +497,10 @@ public class AnimationHandler : MonoBehaviour
 
                 BoardManager.instance.CreateAnimEffect("WHIRLPOOL", tile, null);
 
-                StartCoroutine(RotateWhirlpool(tile.transform));
+                if (rotatingWhirlpools.Add(tile.transform))
+                {
+                    StartCoroutine(RotateWhirlpool(tile.transform));
+                }
                 break;
             case TileType.CANDY:
                 if (!tileDropping)
@@ -506,7 +512,10 @@ public class AnimationHandler : MonoBehaviour
                     BoardManager.instance.CreateAnimEffect("DUST", tile, null);
                 }
 
-                StartCoroutine(RotateCandy(tile.transform));
+                if (rotatingCandies.Add(tile.transform))
+                {
+                    StartCoroutine(RotateCandy(tile.transform));
+                }
                 break;
             case TileType.BUTTERFLY:
                 if (!tileDropping)
@@ -726,6 +735,7 @@ public class AnimationHandler : MonoBehaviour
             {
                 candyTimer = 0f;
                 rotStop = false;
+                rotatingCandies.Remove(candyTransform);
 
                 yield break;
             }
@@ -756,6 +766,7 @@ public class AnimationHandler : MonoBehaviour
             {
                 whirlpoolTimer = 0f;
                 rotStop = false;
+                rotatingWhirlpools.Remove(whirlpoolTransform);
 
                 yield break;
             }
