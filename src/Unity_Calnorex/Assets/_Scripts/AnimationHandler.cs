@@ -247,7 +247,7 @@ public class AnimationHandler : MonoBehaviour
             yield break;
         }
 
-        while (clickedDummy.transform.localScale != clickedFinalScale)
+        while (clickedDummy != null && clickedDummy.transform.localScale != clickedFinalScale)
         {
             clickedDummy.transform.localScale = Vector3.MoveTowards(clickedDummy.transform.localScale, clickedFinalScale, Time.deltaTime * clickScaleSpeed);
 
@@ -302,7 +302,11 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         clickedTile.GetComponent<Tile>().render.sprite = BoardManager.instance.GetTileSprite(clickedTile.GetComponent<Tile>().type, clickedTile.GetComponent<Tile>().color);
-        clickedDummy.GetComponent<SpriteRenderer>().sprite = null;
+        if (clickedDummy != null)
+        {
+            clickedDummy.GetComponent<SpriteRenderer>().sprite = null;
+            Destroy(clickedDummy);
+        }
         clickedDummy = null;
         clickScaleDownComplete = true;
         SetTileAnimation(clickedTile,true);
@@ -329,7 +333,11 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         swappedTile.GetComponent<Tile>().render.sprite = BoardManager.instance.GetTileSprite(swappedTile.GetComponent<Tile>().type, swappedTile.GetComponent<Tile>().color);
-        swappedDummy.GetComponent<SpriteRenderer>().sprite = null;
+        if (swappedDummy != null)
+        {
+            swappedDummy.GetComponent<SpriteRenderer>().sprite = null;
+            Destroy(swappedDummy);
+        }
         swappedDummy = null;
         swapScaleDownComplete = true;
     }
@@ -641,6 +649,7 @@ public class AnimationHandler : MonoBehaviour
                     {
                         stopMove = false;
                         startAttack = false;
+                        break;
                     }
                 }
 
@@ -839,6 +848,7 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
+        Destroy(element.gameObject);
         spiralCounter--;
     }
 
