@@ -43,6 +43,9 @@ public class AnimationHandler : MonoBehaviour
 
     GameObject cloudTile;
 
+    //tiles whose whirlpool or candy rotation runs: one rotation a tile, however often its animation is set
+    HashSet<Transform> rotatingWhirlpools = new HashSet<Transform>(), rotatingCandies = new HashSet<Transform>();
+
     [Header("Swap Animation Values End")]
     [Header("Whirlpool Rotate Animation Values Start")]
     public float whirlpoolRotateSpeed = 100f;
@@ -244,7 +247,7 @@ public class AnimationHandler : MonoBehaviour
             yield break;
         }
 
-        while (clickedDummy.transform.localScale != clickedFinalScale)
+        while (clickedDummy != null && clickedDummy.transform.localScale != clickedFinalScale)
         {
             clickedDummy.transform.localScale = Vector3.MoveTowards(clickedDummy.transform.localScale, clickedFinalScale, Time.deltaTime * clickScaleSpeed);
 
@@ -299,7 +302,11 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         clickedTile.GetComponent<Tile>().render.sprite = BoardManager.instance.GetTileSprite(clickedTile.GetComponent<Tile>().type, clickedTile.GetComponent<Tile>().color);
-        clickedDummy.GetComponent<SpriteRenderer>().sprite = null;
+        if (clickedDummy != null)
+        {
+            clickedDummy.GetComponent<SpriteRenderer>().sprite = null;
+            Destroy(clickedDummy);
+        }
         clickedDummy = null;
         clickScaleDownComplete = true;
         SetTileAnimation(clickedTile,true);
@@ -326,7 +333,11 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         swappedTile.GetComponent<Tile>().render.sprite = BoardManager.instance.GetTileSprite(swappedTile.GetComponent<Tile>().type, swappedTile.GetComponent<Tile>().color);
-        swappedDummy.GetComponent<SpriteRenderer>().sprite = null;
+        if (swappedDummy != null)
+        {
+            swappedDummy.GetComponent<SpriteRenderer>().sprite = null;
+            Destroy(swappedDummy);
+        }
         swappedDummy = null;
         swapScaleDownComplete = true;
     }
@@ -494,7 +505,10 @@ public class AnimationHandler : MonoBehaviour
 
                 BoardManager.instance.CreateAnimEffect("WHIRLPOOL", tile, null);
 
-                StartCoroutine(RotateWhirlpool(tile.transform));
+                if (rotatingWhirlpools.Add(tile.transform))
+                {
+                    StartCoroutine(RotateWhirlpool(tile.transform));
+                }
                 break;
             case TileType.CANDY:
                 if (!tileDropping)
@@ -506,7 +520,10 @@ public class AnimationHandler : MonoBehaviour
                     BoardManager.instance.CreateAnimEffect("DUST", tile, null);
                 }
 
-                StartCoroutine(RotateCandy(tile.transform));
+                if (rotatingCandies.Add(tile.transform))
+                {
+                    StartCoroutine(RotateCandy(tile.transform));
+                }
                 break;
             case TileType.BUTTERFLY:
                 if (!tileDropping)
@@ -632,6 +649,7 @@ public class AnimationHandler : MonoBehaviour
                     {
                         stopMove = false;
                         startAttack = false;
+                        break;
                     }
                 }
 
@@ -726,6 +744,7 @@ public class AnimationHandler : MonoBehaviour
             {
                 candyTimer = 0f;
                 rotStop = false;
+                rotatingCandies.Remove(candyTransform);
 
                 yield break;
             }
@@ -756,6 +775,7 @@ public class AnimationHandler : MonoBehaviour
             {
                 whirlpoolTimer = 0f;
                 rotStop = false;
+                rotatingWhirlpools.Remove(whirlpoolTransform);
 
                 yield break;
             }
@@ -828,6 +848,7 @@ public class AnimationHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
+        Destroy(element.gameObject);
         spiralCounter--;
     }
 
