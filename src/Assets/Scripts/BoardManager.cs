@@ -405,6 +405,7 @@ public partial class BoardManager : MonoBehaviour {
                     if (!mclFound)
                     {
                         mclCounter.Add((ySize + 1) * x - y);
+                        mclFound = true;
                     }
                 }
             }

@@ -38,10 +38,11 @@ public class CheckforNetworkConnection : MonoBehaviour {
                 yield return null;
             }
 
-            if(time <= timeOut)
+            if(time <= timeOut && myPing.time >= 0)
             {
                 thereIsConnection = true;
             }
+            myPing.DestroyPing();
 
             yield return null;
         }

@@ -1035,7 +1035,7 @@ public class AnimationHandler : MonoBehaviour
         dummytemp2.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
 
 
-        for (int j = 0; j < UnityEngine.Random.Range(1, 4); j++)
+        for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
         {
             int tX = UnityEngine.Random.Range(0, BoardManager.instance.xSize);
             int tY = UnityEngine.Random.Range(0, BoardManager.instance.ySize);
@@ -1049,7 +1049,7 @@ public class AnimationHandler : MonoBehaviour
 
         butterfly1.Add(target1);
 
-        for (int j = 0; j < UnityEngine.Random.Range(1, 4); j++)
+        for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
         {
             int tX = UnityEngine.Random.Range(0, BoardManager.instance.xSize);
             int tY = UnityEngine.Random.Range(0, BoardManager.instance.ySize);
@@ -1063,7 +1063,7 @@ public class AnimationHandler : MonoBehaviour
 
         butterfly2.Add(target2);
 
-        for (int j = 0; j < UnityEngine.Random.Range(1, 4); j++)
+        for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
         {
             int tX = UnityEngine.Random.Range(0, BoardManager.instance.xSize);
             int tY = UnityEngine.Random.Range(0, BoardManager.instance.ySize);
