@@ -207,7 +207,7 @@ public partial class BoardManager : MonoBehaviour
 
         GameObject chosenOne = ButterflyTarget();
 
-        for (int i = 0, count = UnityEngine.Random.Range(1, 4); i < count; i++)
+        for (int i = 0, n = UnityEngine.Random.Range(1, 4); i < n; i++)
         {
             int randomXCoord = UnityEngine.Random.Range(0, xSize);
             int randomYCoord = UnityEngine.Random.Range(0, ySize);
