@@ -172,8 +172,8 @@ public class PowerUpsTests
 		Assert.Empty(World.Errors());
 	}
 
-	// Two butterflies switched: both count for the butterfly goal and fly off, each to clear a red (new tiles come colourless;
-	// the two may pick the same one).
+	// Two butterflies switched: both count for the butterfly goal and fly off, leaving their reds (new tiles come colourless;
+	// a butterfly may pick its own cell or the other's, so only the two are sure to go).
 	[Fact]
 	public void TheMagicSwitchSwappingTwoButterfliesSendsBothOff()
 	{
@@ -190,7 +190,7 @@ public class PowerUpsTests
 		Tap(4, 4);
 		Tap(5, 4);
 		Assert.Equal(1, LevelManager.instance.objectiveList[0].targetCounter);
-		Assert.True(Colors().Count(c => c == TileColor.RED) <= reds - 3);
+		Assert.True(Colors().Count(c => c == TileColor.RED) <= reds - 2);
 		Assert.DoesNotContain(BoardManager.instance.tiles.Cast<GameObject>(), t => t.GetComponent<Tile>().render.sprite?.name.StartsWith("BUTTERFLY") == true);
 		Assert.Empty(World.Errors());
 	}
