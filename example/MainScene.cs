@@ -162,7 +162,7 @@ public static class MainScene
 		gui.levelCompletePopUp = Obj("LevelCompletePopUp", gm, false);
 		Txt("Text", gui.levelCompletePopUp, "Level Complete!");
 
-		GameObject done = gui.leveCompletePanel = Popup("LevelCompletePanel", gm);
+		GameObject done = gui.levelCompletePanel = Popup("LevelCompletePanel", gm);
 		PopUpHandler doneHandler = done.GetComponent<PopUpHandler>();
 		gui.finalScore = Txt("FinalScore", done);
 		gui.yourScoreTxt = Txt("YourScore", done, "Your Score");
@@ -255,7 +255,7 @@ public static class MainScene
 
 		SettingsHandler sh = settings.Add<SettingsHandler>();
 		PopUpHandler shp = settings.GetComponent<PopUpHandler>();
-		sh.sounfOff = Obj("SoundOff", Btn("Sound", settings, sh.SoundButtonAction).gameObject);
+		sh.soundOff = Obj("SoundOff", Btn("Sound", settings, sh.SoundButtonAction).gameObject);
 		sh.musicOff = Obj("MusicOff", Btn("Music", settings, sh.MusicButtonAction).gameObject);
 		Btn("HowToPlay", settings, sh.HowtoPlayButtonAction);
 		sh.fbConnect = Btn("FacebookConnect", settings).gameObject;

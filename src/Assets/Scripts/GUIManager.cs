@@ -15,7 +15,7 @@ public class GUIManager : MonoBehaviour
     public GameObject targetObjective;
     public GameObject collectibleObjective;
     public GameObject levelCompletePopUp;
-    public GameObject leveCompletePanel;
+    public GameObject levelCompletePanel;
     public GameObject levelStartPopUp;
     public GameObject levelQuitPopUp;
     public GameObject stars;
@@ -113,7 +113,7 @@ public class GUIManager : MonoBehaviour
             GameObject.Find("LevelManager").GetComponent<LevelManager>().SetLevelData(LevelData.Instance);
         }
 
-        BackButtonHandler.OnBackButtonPreesInLevel += LevelQuitPopUp;
+        BackButtonHandler.OnBackButtonPressInLevel += LevelQuitPopUp;
         if (gameStars.Length == 0)
         {
             GameObject _gameStar1 = GameObject.Find("Star1");
@@ -134,7 +134,7 @@ public class GUIManager : MonoBehaviour
 
     void OnDisable()
     {
-        BackButtonHandler.OnBackButtonPreesInLevel -= LevelQuitPopUp;
+        BackButtonHandler.OnBackButtonPressInLevel -= LevelQuitPopUp;
 
         for (int _i = 0; _i < goalsParent.transform.childCount; _i++)
         {
@@ -258,7 +258,7 @@ public class GUIManager : MonoBehaviour
         levelCompletePopUp.SetActive(true);
         yield return new WaitForSeconds(2.0f);
         levelCompletePopUp.SetActive(false);
-        leveCompletePanel.SetActive(true);
+        levelCompletePanel.SetActive(true);
 
         finalScore.text = "Score : " + score.ToString();
         popUpLevelNo.text = levelNo.ToString();

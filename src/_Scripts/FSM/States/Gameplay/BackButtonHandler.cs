@@ -9,7 +9,7 @@ public class BackButtonHandler : MonoBehaviour {
 	// names of the open popups, the last opened at the end
 	public List<string> previousScenes = new List<string> ();
 
-	public static event Action OnBackButtonPreesInLevel;
+	public static event Action OnBackButtonPressInLevel;
 	public static event Action<string> OnBackButtonOnPopup;
 
 	void Awake () {
@@ -25,8 +25,8 @@ public class BackButtonHandler : MonoBehaviour {
 				if (OnBackButtonOnPopup != null) {
 					OnBackButtonOnPopup (popup);
 				}
-			} else if (OnBackButtonPreesInLevel != null) {
-				OnBackButtonPreesInLevel ();
+			} else if (OnBackButtonPressInLevel != null) {
+				OnBackButtonPressInLevel ();
 			}
 		}
 	}

@@ -4,7 +4,7 @@ public class SettingsHandler : MonoBehaviour {
 
 	// Use this for initialization
     public GameObject musicOff;
-    public GameObject sounfOff;
+    public GameObject soundOff;
     bool musicOn;
     bool soundOn;
 
@@ -38,7 +38,7 @@ public class SettingsHandler : MonoBehaviour {
     private void DefaultSettings()
     {
         musicOff.SetActive(!musicOn);
-        sounfOff.SetActive(!soundOn);
+        soundOff.SetActive(!soundOn);
     }
 
     public void SoundButtonAction()
