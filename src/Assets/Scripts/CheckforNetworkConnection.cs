@@ -51,15 +51,15 @@ public class CheckforNetworkConnection : MonoBehaviour {
     public IEnumerator CheckConnectionToMasterServer()
     {
         //it has the code to check if theres a functioning Internet connection
-        Ping myPingas = new Ping(pingAddress);
-        Debug.Log(myPingas.ip);
+        Ping myPing = new Ping(pingAddress);
+        Debug.Log(myPing.ip);
        
         float startPingTime = Time.time;
         // Wait for ping or timeout
-        while (!myPingas.isDone && Time.time < startPingTime + 5.0f)
+        while (!myPing.isDone && Time.time < startPingTime + 5.0f)
             yield return new WaitForSeconds(0.1f);
 
-        if (myPingas.isDone && myPingas.time >= 0)
+        if (myPing.isDone && myPing.time >= 0)
         {
             Debug.LogError("net Available");
         }
@@ -67,6 +67,6 @@ public class CheckforNetworkConnection : MonoBehaviour {
         {
             Debug.LogError("no net Available");
         }
-        myPingas.DestroyPing();
+        myPing.DestroyPing();
     }
 }
