@@ -681,7 +681,7 @@ public partial class BoardManager : MonoBehaviour
 
             if (!LevelManager.instance.levelOutcomeHandled)
             {
-                LevelManager.instance.UpdateFanciness(score);
+                LevelManager.instance.AddScore(score);
                 AnimationHandler.instance.ScoreIndicatorAnimation("blue", score);
             }
 

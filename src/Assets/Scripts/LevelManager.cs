@@ -514,7 +514,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	// the score of a match, shown on the HUD score and its stars
-	public void UpdateFanciness(int score){
+	public void AddScore(int score){
 		GUIManager.instance.Score += score;
 	}
 
