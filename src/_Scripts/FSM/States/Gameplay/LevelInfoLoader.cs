@@ -71,7 +71,7 @@ public class LevelInfoLoader : MonoBehaviour {
 		}
 	}
 
-	private void HandleOnLevelPopupSelectionEvent (int obj) {
+	private void HandleOnLevelPopupSelectionEvent (int levelNo) {
 		if (levelPopup.activeSelf) {
 			return;
 		}
