@@ -11,7 +11,7 @@ public class PopulateButtons : MonoBehaviour {
 	public List<GameObject> buttonList = new List<GameObject>();
 	public void InstantiateButtons(){
 		levelNo++;
-		GameObject buttonIns = Instantiate (button, buttonParent) as GameObject;
+		GameObject buttonIns = Instantiate (button, buttonParent);
 		buttonList.Add (buttonIns);
 		buttonIns.transform.parent = buttonParent;
 		buttonIns.transform.name = levelNo.ToString ();

@@ -35,8 +35,7 @@ public class LevelInfoLoader : MonoBehaviour {
 	void OnEnable () {
 		if(!string.IsNullOrEmpty(PlayerPrefs.GetString("PreviousScene"))){
 			if(PlayerPrefs.GetString("PreviousScene").Equals("GamePlay")){
-				int level_number = PlayerPrefs.GetInt("LevelNo");
-				StartCoroutine(OpenLevelInfoPopup(level_number));
+				StartCoroutine(OpenLevelInfoPopup(PlayerPrefs.GetInt("LevelNo")));
 				PlayerPrefs.SetString("PreviousScene","");
 				PlayerPrefs.SetInt("LevelNo",0);
 			}
