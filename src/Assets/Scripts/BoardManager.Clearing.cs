@@ -29,7 +29,7 @@ public partial class BoardManager : MonoBehaviour
     public IEnumerator Coconut(GameObject tile)
     {
         GameObject[] neighbors = new GameObject[4];
-        neighbors = GetNeightbouringTiles(tile.GetComponent<Tile>().coordX, tile.GetComponent<Tile>().coordY);
+        neighbors = GetNeighbouringTiles(tile.GetComponent<Tile>().coordX, tile.GetComponent<Tile>().coordY);
         int x = tile.GetComponent<Tile>().coordX;
         int y = tile.GetComponent<Tile>().coordY;
 
@@ -84,7 +84,7 @@ public partial class BoardManager : MonoBehaviour
     }
 
     // The four tiles around x, y (up, right, down, left); null where the board has no tile.
-    public GameObject[] GetNeightbouringTiles(int x, int y)
+    public GameObject[] GetNeighbouringTiles(int x, int y)
     {
         GameObject[] neighbors = new GameObject[4];
         int[] dx = { 0, 1, 0, -1 };
@@ -296,7 +296,7 @@ public partial class BoardManager : MonoBehaviour
     // The tile next to the given one in a direction, null if there is none to swap with.
     public GameObject GetNeighbor(Tile tile, Direction dir)
     {
-        GameObject[] neighbors = GetNeightbouringTiles(tile.coordX, tile.coordY);
+        GameObject[] neighbors = GetNeighbouringTiles(tile.coordX, tile.coordY);
         GameObject neighbor = dir == Direction.UP ? neighbors[0] : dir == Direction.RIGHT ? neighbors[1] : dir == Direction.DOWN ? neighbors[2] : dir == Direction.LEFT ? neighbors[3] : null;
         return neighbor != null && neighbor.GetComponent<Tile>().type != TileType.RABBIT ? neighbor : null;
     }

@@ -8,13 +8,13 @@ public partial class BoardManager : MonoBehaviour {
     public IEnumerator StartTypeOfSwap(GameObject clickedTile, GameObject swappedTile){
         yield return StartCoroutine(NormalMatches(clickedTile , swappedTile));
 
-        if (matchCount == 0 && !cascading && !magicSwicthMode) {
+        if (matchCount == 0 && !cascading && !magicSwitchMode) {
 			yield return StartCoroutine (SwapHandler.instance.SwapBack ());
             SoundManager.instance.PlaySound("NoMatch");
 		}
         else
         {
-            if (matchCount > 0 && !cascading && !magicSwicthMode)
+            if (matchCount > 0 && !cascading && !magicSwitchMode)
             {
                 GUIManager.instance.MoveCounter--;
                 SoundManager.instance.PlaySound("Match");
@@ -22,8 +22,8 @@ public partial class BoardManager : MonoBehaviour {
             }
         }
 
-		if (magicSwicthMode) {
-			magicSwicthMode = false;
+		if (magicSwitchMode) {
+			magicSwitchMode = false;
 			IsShifting = false;
 		}
 		

@@ -72,7 +72,7 @@ public partial class BoardManager : MonoBehaviour {
     public GameObject largeGem;
 
     [HideInInspector]
-    public bool magicSwicthMode = false;
+    public bool magicSwitchMode = false;
     [HideInInspector]
     public int currentWaterCount = 0;
     public List<GameObject> hintTiles = new List<GameObject>();

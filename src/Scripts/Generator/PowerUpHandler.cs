@@ -165,7 +165,7 @@ public class PowerUpHandler : MonoBehaviour
             SwapHandler.instance.clickedTile = tile;
             AnimationHandler.instance.clickedTile = tile;
             AnimationHandler.instance.SetClickedDummy();
-            BoardManager.instance.magicSwicthMode = true;
+            BoardManager.instance.magicSwitchMode = true;
             
             if(tileClicked.coordX - 1 >= 0)
             {

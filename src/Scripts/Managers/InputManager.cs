@@ -42,7 +42,7 @@ public class InputManager : MonoBehaviour
                 SwapHandler.instance.MagicSwap();
             }
             //the tiles SwapHandler does not swap with are not picked either, nor any while the magic switch waits for a glowing tile
-            else if (!BoardManager.instance.magicSwicthMode && t.type != TileType.STONE && !t.hasIce && t.type != TileType.EMPTY && t.type != TileType.EMPTY_BLOCKER &&
+            else if (!BoardManager.instance.magicSwitchMode && t.type != TileType.STONE && !t.hasIce && t.type != TileType.EMPTY && t.type != TileType.EMPTY_BLOCKER &&
                 t.type != TileType.RABBIT && t.type != TileType.CARROT)
             {
                 touchedTile = tile;

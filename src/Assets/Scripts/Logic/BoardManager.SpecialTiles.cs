@@ -18,7 +18,7 @@ public partial class BoardManager : MonoBehaviour
 
         if (clicked.bubbleTeaType == CellType.STICKY_HONEYPOT)
         {
-            if (CheckIfAdjecentHoneyPot(clicked) == true)
+            if (CheckIfAdjacentHoneyPot(clicked) == true)
             {
                 return true;
             }
@@ -28,10 +28,10 @@ public partial class BoardManager : MonoBehaviour
     }
 
     // True when a honeypot tile is next to the cell.
-    private bool CheckIfAdjecentHoneyPot(Cell cell)
+    private bool CheckIfAdjacentHoneyPot(Cell cell)
     {
         Tile tile = cell.GetComponent<Tile>();
-        foreach (GameObject neighbor in GetNeightbouringTiles(tile.coordX, tile.coordY))
+        foreach (GameObject neighbor in GetNeighbouringTiles(tile.coordX, tile.coordY))
         {
             if (neighbor != null && neighbor.GetComponent<Tile>().type == TileType.HONEYPOT)
             {
