@@ -105,7 +105,7 @@ public partial class BoardManager : MonoBehaviour
         List<GameObject> targetTiles = new List<GameObject>();
         TileType targetType;
         TileColor targetColor;
-        GameObject buterflyFly = null;
+        GameObject butterflyFly = null;
 
         noOfMatches++;
         noOfElementsRemoved++;
@@ -138,9 +138,9 @@ public partial class BoardManager : MonoBehaviour
         targetColor = butterflyItself.GetComponent<Tile>().color;
 
         //Generate fly of butterfly
-        buterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
-        buterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        buterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
+        butterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
+        butterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        butterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
         comboScore = 2;
         noOfMatches++;
@@ -177,12 +177,12 @@ public partial class BoardManager : MonoBehaviour
             }
         }
         targetTiles.Add(targetTile);
-        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(buterflyFly, targetTiles));
+        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(butterflyFly, targetTiles));
 
         CheckMatchedTiles(targetTile, AnimationMatchType.MATCH_THREE_CLEAR);
         yield return new WaitForSeconds(0.4f);
 
-        Destroy(buterflyFly);
+        Destroy(butterflyFly);
 
         noOfMatches += 3;
         noOfElementsRemoved += 3;
@@ -214,7 +214,7 @@ public partial class BoardManager : MonoBehaviour
         GameObject targetTile = null;
         TileType targetType;
         TileColor targetColor;
-        GameObject buterflyFly = null;
+        GameObject butterflyFly = null;
 
         noOfMatches++;
         noOfElementsRemoved++;
@@ -237,9 +237,9 @@ public partial class BoardManager : MonoBehaviour
         targetColor = butterflyItself.GetComponent<Tile>().color;
 
         //Generate fly of butterfly
-        buterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
-        buterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        buterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
+        butterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
+        butterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        butterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
         comboScore = 2;
 
@@ -272,11 +272,11 @@ public partial class BoardManager : MonoBehaviour
             }
         }
         targetTiles.Add(targetTile);
-        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(buterflyFly, targetTiles));
+        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(butterflyFly, targetTiles));
 
         CheckMatchedTiles(targetTile, AnimationMatchType.MATCH_THREE_CLEAR);
 
-        Destroy(buterflyFly, 0.4f);
+        Destroy(butterflyFly, 0.4f);
 
         noOfMatches++;
         noOfElementsRemoved++;
@@ -307,7 +307,7 @@ public partial class BoardManager : MonoBehaviour
         GameObject target = null;
         TileType targetType;
         TileColor targetColor;
-        GameObject buterflyFly = null;
+        GameObject butterflyFly = null;
 
         noOfMatches++;
         noOfElementsRemoved++;
@@ -330,9 +330,9 @@ public partial class BoardManager : MonoBehaviour
         targetColor = butterflyItself.GetComponent<Tile>().color;
 
         //Generate fly of butterfly
-        buterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
-        buterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        buterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
+        butterflyFly = Instantiate(dummyTile, butterflyItself.transform.position, Quaternion.identity);
+        butterflyFly.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        butterflyFly.GetComponent<SpriteRenderer>().sprite = butterflyItself.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
         comboScore = 2;
 
@@ -365,11 +365,11 @@ public partial class BoardManager : MonoBehaviour
             }
         }
         targetTiles.Add(target);
-        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(buterflyFly, targetTiles));
+        yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(butterflyFly, targetTiles));
 
         CheckMatchedTiles(target, AnimationMatchType.MATCH_THREE_CLEAR);
 
-        Destroy(buterflyFly, 0.4f);
+        Destroy(butterflyFly, 0.4f);
 
         noOfMatches++;
         noOfElementsRemoved++;

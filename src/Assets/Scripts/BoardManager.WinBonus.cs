@@ -226,14 +226,14 @@ public partial class BoardManager : MonoBehaviour
         }
         yPos = UnityEngine.Random.Range(-2.0f, 2.0f);
 
-        GameObject buter = Instantiate<GameObject>(dummyTile, new Vector3(xPos, yPos, 0), Quaternion.identity);
-        buter.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        buter.GetComponent<SpriteRenderer>().sprite = GetTileSprite(TileType.BUTTERFLY, GetAvailableColors());
+        GameObject butterfly = Instantiate<GameObject>(dummyTile, new Vector3(xPos, yPos, 0), Quaternion.identity);
+        butterfly.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        butterfly.GetComponent<SpriteRenderer>().sprite = GetTileSprite(TileType.BUTTERFLY, GetAvailableColors());
         List<GameObject> tilesToFly = new List<GameObject>();
         GameObject destTile = randomTile;
         tilesToFly.Add(destTile);
        
-         yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(buter, tilesToFly));
+         yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(butterfly, tilesToFly));
 
         if (movesLeft <= 7)
         {
@@ -262,7 +262,7 @@ public partial class BoardManager : MonoBehaviour
         GUIManager.instance.Score += ScoreCalculator();
         noOfMatches = 0;
         comboScore = 0;
-        Destroy(buter, 0.4f);
+        Destroy(butterfly, 0.4f);
         coroutineCounter--;
     }
 }

@@ -197,11 +197,11 @@ public partial class BoardManager : MonoBehaviour
         flyingButterfly.GetComponent<SpriteRenderer>().sprite = tiles[x, y].transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
         List<GameObject> explodingTiles = new List<GameObject>();
-        List<GameObject> bubleTeaMatch = new List<GameObject>();
+        List<GameObject> bubbleTeaMatch = new List<GameObject>();
 
         comboScore = 2;
         tiles[x, y].GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-        bubleTeaMatch.Add(tiles[x, y]);
+        bubbleTeaMatch.Add(tiles[x, y]);
         noOfMatches++;
         noOfElementsRemoved++;
 
@@ -226,9 +226,9 @@ public partial class BoardManager : MonoBehaviour
         noOfMatches = 0;
         comboScore = 0;
         specialSprite = null;
-        for (int i = 0; i < bubleTeaMatch.Count; i++)
+        for (int i = 0; i < bubbleTeaMatch.Count; i++)
         {
-            CheckMatchedTiles(bubleTeaMatch[i], AnimationMatchType.MATCH_THREE_CLEAR);
+            CheckMatchedTiles(bubbleTeaMatch[i], AnimationMatchType.MATCH_THREE_CLEAR);
         }
         yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(flyingButterfly, explodingTiles));
         CheckMatchedTiles(chosenOne, AnimationMatchType.MATCH_THREE_CLEAR);
