@@ -132,14 +132,14 @@ public partial class BoardManager : MonoBehaviour {
 
 				if (i == 0) {
 					if (matchedTiles [i].GetComponent<Tile> ().type != TileType.BASIC_ELEMENT) {
-						int rowicsIndex = UnityEngine.Random.Range (i + 1, matchedTiles.Count);
+						int index = UnityEngine.Random.Range (i + 1, matchedTiles.Count);
 
-						matchedTiles [rowicsIndex].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
-						SetTileData (matchedTiles [rowicsIndex]);
-						CheckLayers (matchedTiles [rowicsIndex]);
-						CheckAdjacentStones (matchedTiles [rowicsIndex]);
-						matchedTiles [rowicsIndex].GetComponent<Tile> ().createdTile = true;
-						special = matchedTiles [rowicsIndex];
+						matchedTiles [index].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
+						SetTileData (matchedTiles [index]);
+						CheckLayers (matchedTiles [index]);
+						CheckAdjacentStones (matchedTiles [index]);
+						matchedTiles [index].GetComponent<Tile> ().createdTile = true;
+						special = matchedTiles [index];
 					} else {
 						matchedTiles [i].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
 						SetTileData (matchedTiles [i]);

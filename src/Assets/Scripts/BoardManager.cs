@@ -387,7 +387,7 @@ public partial class BoardManager : MonoBehaviour {
         // Reset the pulling count.
         GUIManager.instance.PullingCount = 0;
         GUIManager.instance.CancelInvoke("Pulling");
-        bool nullst = false;
+        bool nullFound = false;
         bool special = false;
         bool mclFound = false;
         List<int> mclCounter = new List<int>();
@@ -398,7 +398,7 @@ public partial class BoardManager : MonoBehaviour {
             {
                 if (tiles[x, y].transform.GetComponent<Tile>().type == TileType.EMPTY_BLOCKER)
                 {
-                    nullst = true;
+                    nullFound = true;
                 }
                 else if (tiles[x, y].transform.GetComponent<Tile>().type == TileType.MOVING_CLOCK)
                 {
@@ -414,9 +414,9 @@ public partial class BoardManager : MonoBehaviour {
         mclCounter.Sort();
 
         // Tiles could get collapsed
-        if (nullst)
+        if (nullFound)
         {
-            int a = mclCounter.Count;
+            int clocksLeft = mclCounter.Count;
             int newpos = 0;
 
             for (int i = 0; i < xSize; i++ )
@@ -425,15 +425,15 @@ public partial class BoardManager : MonoBehaviour {
 
 #region MovingClock
                 // Check and add if we have a moving clock.
-                if (a > 0)
+                if (clocksLeft > 0)
                 {
-                    newpos = (ySize + 1) * column - mclCounter[a - 1];
+                    newpos = (ySize + 1) * column - mclCounter[clocksLeft - 1];
                     tiles[0, 0].transform.GetComponent<Tile>().newpos = newpos;
                 }
                 
                 if (newpos != column)
                 {
-                    a--;
+                    clocksLeft--;
                 }
 #endregion MovingClock
                 if (parallelFallCounter == 1)
@@ -654,13 +654,13 @@ public partial class BoardManager : MonoBehaviour {
     {
         int value = UnityEngine.Random.Range(1, probabilitySum);
         Sprite sprite = null;
-        float a = 0;
-        float b = 0;
+        float lower = 0;
+        float upper = 0;
         for (int i = 0; i < spriteTypes.Length; i++)
         {
-            a = b;
-            b += spriteTypes[i].probability;
-            if (value >= a && value < b)
+            lower = upper;
+            upper += spriteTypes[i].probability;
+            if (value >= lower && value < upper)
             {
                 sprite = spriteTypes[i].sprite;
                 break;
