@@ -254,7 +254,7 @@ public partial class BoardManager : MonoBehaviour
                     TileColor _color = butterflyTarget.GetComponent<Tile>().color;
 
                     //create animation to destroy butterflyTarget
-                    GameObject dummyAnimation = Instantiate(dummyTile, butterflyTarget.transform.position, Quaternion.identity) as GameObject;
+                    GameObject dummyAnimation = Instantiate(dummyTile, butterflyTarget.transform.position, Quaternion.identity);
                     dummyAnimation.GetComponent<SpriteRenderer>().sprite = tiles[targetX, targetY].transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
                     AnimationHandler.instance.MatchClearAnimation("CalculatedClear", dummyAnimation);
                     tiles[targetX, targetY].transform.Find("Element").GetComponent<SpriteRenderer>().sprite = null;
@@ -272,7 +272,7 @@ public partial class BoardManager : MonoBehaviour
                     if (tiles[targetX, targetY].GetComponent<Tile>().type == TileType.RABBIT && LevelManager.instance.curState == LevelState.LEVEL_COMPLETE_SEQUENCE)
                     {
                         // start rabbit carrot effect
-                        GameObject carrotEffect = (GameObject)Instantiate(Resources.Load("Effects/StarHigh", typeof(GameObject))) as GameObject;
+                        GameObject carrotEffect = (GameObject)Instantiate(Resources.Load("Effects/StarHigh", typeof(GameObject)));
                         carrotEffect.transform.parent = transform.Find("Effects");
                         carrotEffect.GetComponent<MeshRenderer>().sortingOrder = 10;
                         carrotEffect.transform.position = tiles[targetX, targetY].transform.position;
@@ -827,7 +827,7 @@ public partial class BoardManager : MonoBehaviour
             if (!matchedTile.GetComponent<Tile>().createdTile && !matchedTile.GetComponent<Tile>().hasIce)
             {
 
-                GameObject dummyAnimation = Instantiate(dummyTile, matchedTile.transform.position, Quaternion.identity) as GameObject;
+                GameObject dummyAnimation = Instantiate(dummyTile, matchedTile.transform.position, Quaternion.identity);
                 dummyAnimation.GetComponent<SpriteRenderer>().sprite = matchedTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
                 switch (aMatchType)
@@ -884,7 +884,7 @@ public partial class BoardManager : MonoBehaviour
 
         if (!_hasMatched)
         {
-            //proceed only if match, not all combinations, #populate4
+            //proceed only if match, not all combinations
             if (IsRowOrColumnsMatch(swappedTile) != null)
             {
                 List<GameObject> _match = IsRowOrColumnsMatch(swappedTile);
@@ -1461,7 +1461,7 @@ public partial class BoardManager : MonoBehaviour
         
         if (!string.IsNullOrEmpty(prefabName))
         {
-            GameObject animationEffect = (GameObject)Instantiate(Resources.Load("Effects/" + prefabName, typeof(GameObject))) as GameObject;
+            GameObject animationEffect = (GameObject)Instantiate(Resources.Load("Effects/" + prefabName, typeof(GameObject)));
             animationEffect.transform.parent = transform.Find("Effects");
             animationEffect.GetComponent<MeshRenderer>().sortingOrder = 10;
             animationEffect.transform.position = obj.transform.position;
