@@ -243,8 +243,7 @@ public partial class BoardManager : MonoBehaviour {
                     rabbitPathEnd = newtile;
                 }
 
-                Sprite sprite = GetTileSprite(LevelManager.instance.cells[x, y].tileType, LevelManager.instance.cells[x, y].tileColor);
-                newtile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = sprite;
+                newtile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(LevelManager.instance.cells[x, y].tileType, LevelManager.instance.cells[x, y].tileColor);
                 SetTileData(newtile);
 
                 if (newtile.GetComponent<Tile>().type == TileType.BASIC_ELEMENT)
@@ -448,9 +447,8 @@ public partial class BoardManager : MonoBehaviour {
             }
 
             // Check and add if we have a moving clock.
-            bool cascadingStatus = IsTileClockCascadeFalling();
             // Is tiles are cascading ? and do we have any clocks - repositioning
-            if (cascadingStatus)
+            if (IsTileClockCascadeFalling())
             {
                 StartCoroutine(MovingClockHandler.instance.PreProcessBoardCascade(mclCounter));
                 yield return new WaitForSeconds(0.1f);
@@ -822,8 +820,7 @@ public partial class BoardManager : MonoBehaviour {
 
     public IEnumerator EndTurnMethods()
     {
-        bool cascadingStatus = IsTileClockCascadeFalling();
-        if (cascadingStatus)
+        if (IsTileClockCascadeFalling())
         {
             yield return null;
             yield return new WaitUntil(() => IsTileClockCascadeFalling() == false);
