@@ -226,17 +226,17 @@ public partial class BoardManager : MonoBehaviour
         List<GameObject> matchedTileList = new List<GameObject>();
         TileColor clrId = TileColor.NIL;
         TileColor otherClrId = TileColor.NIL;
-        GameObject candyTile = null;
+        GameObject target = null;
 
         if (clickedTile.GetComponent<Tile>().type == TileType.CANDY)
         {
-            candyTile = swappedTile;
+            target = swappedTile;
             clrId = clickedTile.GetComponent<Tile>().color;
             otherClrId = swappedTile.GetComponent<Tile>().color;
         }
         else if (swappedTile.GetComponent<Tile>().type == TileType.CANDY)
         {
-            candyTile = clickedTile;
+            target = clickedTile;
             clrId = swappedTile.GetComponent<Tile>().color;
             otherClrId = clickedTile.GetComponent<Tile>().color;
         }
@@ -278,7 +278,7 @@ public partial class BoardManager : MonoBehaviour
             }
         }
 
-        yield return StartCoroutine(AnimationHandler.instance.CandyAnimation(clrId, candyTile, matchedTileList, true));
+        yield return StartCoroutine(AnimationHandler.instance.CandyAnimation(clrId, target, matchedTileList, true));
 
         clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
         swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
@@ -306,17 +306,17 @@ public partial class BoardManager : MonoBehaviour
         List<GameObject> matchedTileList = new List<GameObject>();
         TileColor clrId = TileColor.NIL;
         TileColor otherClrId = TileColor.NIL;
-        GameObject candyTile = null;
+        GameObject target = null;
 
         if (clickedTile.GetComponent<Tile>().type == TileType.CANDY)
         {
-            candyTile = swappedTile;
+            target = swappedTile;
             clrId = clickedTile.GetComponent<Tile>().color;
             otherClrId = swappedTile.GetComponent<Tile>().color;
         }
         else if (swappedTile.GetComponent<Tile>().type == TileType.CANDY)
         {
-            candyTile = clickedTile;
+            target = clickedTile;
             clrId = swappedTile.GetComponent<Tile>().color;
             otherClrId = clickedTile.GetComponent<Tile>().color;
         }
@@ -348,7 +348,7 @@ public partial class BoardManager : MonoBehaviour
                 }
             }
         }
-        yield return StartCoroutine(AnimationHandler.instance.CandyAnimation(clrId, candyTile, matchedTileList, false));
+        yield return StartCoroutine(AnimationHandler.instance.CandyAnimation(clrId, target, matchedTileList, false));
 
         clickedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
         swappedTile.GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
