@@ -72,7 +72,7 @@ public partial class BoardManager : MonoBehaviour {
     public GameObject largeGem;
 
     [HideInInspector]
-    public bool magicSwicthMode = false;
+    public bool magicSwitchMode = false;
     [HideInInspector]
     public int currentWaterCount = 0;
     public List<GameObject> hintTiles = new List<GameObject>();
@@ -243,8 +243,7 @@ public partial class BoardManager : MonoBehaviour {
                     rabbitPathEnd = newtile;
                 }
 
-                Sprite sprite = GetTileSprite(LevelManager.instance.cells[x, y].tileType, LevelManager.instance.cells[x, y].tileColor);
-                newtile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = sprite;
+                newtile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite = GetTileSprite(LevelManager.instance.cells[x, y].tileType, LevelManager.instance.cells[x, y].tileColor);
                 SetTileData(newtile);
 
                 if (newtile.GetComponent<Tile>().type == TileType.BASIC_ELEMENT)
@@ -387,7 +386,7 @@ public partial class BoardManager : MonoBehaviour {
         // Reset the pulling count.
         GUIManager.instance.PullingCount = 0;
         GUIManager.instance.CancelInvoke("Pulling");
-        bool nullst = false;
+        bool nullFound = false;
         bool special = false;
         bool mclFound = false;
         List<int> mclCounter = new List<int>();
@@ -398,7 +397,7 @@ public partial class BoardManager : MonoBehaviour {
             {
                 if (tiles[x, y].transform.GetComponent<Tile>().type == TileType.EMPTY_BLOCKER)
                 {
-                    nullst = true;
+                    nullFound = true;
                 }
                 else if (tiles[x, y].transform.GetComponent<Tile>().type == TileType.MOVING_CLOCK)
                 {
@@ -414,9 +413,9 @@ public partial class BoardManager : MonoBehaviour {
         mclCounter.Sort();
 
         // Tiles could get collapsed
-        if (nullst)
+        if (nullFound)
         {
-            int a = mclCounter.Count;
+            int clocksLeft = mclCounter.Count;
             int newpos = 0;
 
             for (int i = 0; i < xSize; i++ )
@@ -425,15 +424,15 @@ public partial class BoardManager : MonoBehaviour {
 
 #region MovingClock
                 // Check and add if we have a moving clock.
-                if (a > 0)
+                if (clocksLeft > 0)
                 {
-                    newpos = (ySize + 1) * column - mclCounter[a - 1];
+                    newpos = (ySize + 1) * column - mclCounter[clocksLeft - 1];
                     tiles[0, 0].transform.GetComponent<Tile>().newpos = newpos;
                 }
                 
                 if (newpos != column)
                 {
-                    a--;
+                    clocksLeft--;
                 }
 #endregion MovingClock
                 if (parallelFallCounter == 1)
@@ -448,9 +447,8 @@ public partial class BoardManager : MonoBehaviour {
             }
 
             // Check and add if we have a moving clock.
-            bool cascadingStatus = IsTileClockCascadeFalling();
             // Is tiles are cascading ? and do we have any clocks - repositioning
-            if (cascadingStatus)
+            if (IsTileClockCascadeFalling())
             {
                 StartCoroutine(MovingClockHandler.instance.PreProcessBoardCascade(mclCounter));
                 yield return new WaitForSeconds(0.1f);
@@ -654,13 +652,13 @@ public partial class BoardManager : MonoBehaviour {
     {
         int value = UnityEngine.Random.Range(1, probabilitySum);
         Sprite sprite = null;
-        float a = 0;
-        float b = 0;
+        float lower = 0;
+        float upper = 0;
         for (int i = 0; i < spriteTypes.Length; i++)
         {
-            a = b;
-            b += spriteTypes[i].probability;
-            if (value >= a && value < b)
+            lower = upper;
+            upper += spriteTypes[i].probability;
+            if (value >= lower && value < upper)
             {
                 sprite = spriteTypes[i].sprite;
                 break;
@@ -822,8 +820,7 @@ public partial class BoardManager : MonoBehaviour {
 
     public IEnumerator EndTurnMethods()
     {
-        bool cascadingStatus = IsTileClockCascadeFalling();
-        if (cascadingStatus)
+        if (IsTileClockCascadeFalling())
         {
             yield return null;
             yield return new WaitUntil(() => IsTileClockCascadeFalling() == false);

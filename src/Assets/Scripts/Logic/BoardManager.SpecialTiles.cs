@@ -18,7 +18,7 @@ public partial class BoardManager : MonoBehaviour
 
         if (clicked.bubbleTeaType == CellType.STICKY_HONEYPOT)
         {
-            if (CheckIfAdjecentHoneyPot(clicked) == true)
+            if (CheckIfAdjacentHoneyPot(clicked) == true)
             {
                 return true;
             }
@@ -28,10 +28,10 @@ public partial class BoardManager : MonoBehaviour
     }
 
     // True when a honeypot tile is next to the cell.
-    private bool CheckIfAdjecentHoneyPot(Cell cell)
+    private bool CheckIfAdjacentHoneyPot(Cell cell)
     {
         Tile tile = cell.GetComponent<Tile>();
-        foreach (GameObject neighbor in GetNeightbouringTiles(tile.coordX, tile.coordY))
+        foreach (GameObject neighbor in GetNeighbouringTiles(tile.coordX, tile.coordY))
         {
             if (neighbor != null && neighbor.GetComponent<Tile>().type == TileType.HONEYPOT)
             {
@@ -197,11 +197,11 @@ public partial class BoardManager : MonoBehaviour
         flyingButterfly.GetComponent<SpriteRenderer>().sprite = tiles[x, y].transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
 
         List<GameObject> explodingTiles = new List<GameObject>();
-        List<GameObject> bubleTeaMatch = new List<GameObject>();
+        List<GameObject> bubbleTeaMatch = new List<GameObject>();
 
         comboScore = 2;
         tiles[x, y].GetComponent<Tile>().type = TileType.BASIC_ELEMENT;
-        bubleTeaMatch.Add(tiles[x, y]);
+        bubbleTeaMatch.Add(tiles[x, y]);
         noOfMatches++;
         noOfElementsRemoved++;
 
@@ -226,9 +226,9 @@ public partial class BoardManager : MonoBehaviour
         noOfMatches = 0;
         comboScore = 0;
         specialSprite = null;
-        for (int i = 0; i < bubleTeaMatch.Count; i++)
+        for (int i = 0; i < bubbleTeaMatch.Count; i++)
         {
-            CheckMatchedTiles(bubleTeaMatch[i], AnimationMatchType.MATCH_THREE_CLEAR);
+            CheckMatchedTiles(bubbleTeaMatch[i], AnimationMatchType.MATCH_THREE_CLEAR);
         }
         yield return StartCoroutine(AnimationHandler.instance.FlyButterfly(flyingButterfly, explodingTiles));
         CheckMatchedTiles(chosenOne, AnimationMatchType.MATCH_THREE_CLEAR);

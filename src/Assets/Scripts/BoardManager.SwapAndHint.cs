@@ -8,13 +8,13 @@ public partial class BoardManager : MonoBehaviour {
     public IEnumerator StartTypeOfSwap(GameObject clickedTile, GameObject swappedTile){
         yield return StartCoroutine(NormalMatches(clickedTile , swappedTile));
 
-        if (matchCount == 0 && !cascading && !magicSwicthMode) {
+        if (matchCount == 0 && !cascading && !magicSwitchMode) {
 			yield return StartCoroutine (SwapHandler.instance.SwapBack ());
             SoundManager.instance.PlaySound("NoMatch");
 		}
         else
         {
-            if (matchCount > 0 && !cascading && !magicSwicthMode)
+            if (matchCount > 0 && !cascading && !magicSwitchMode)
             {
                 GUIManager.instance.MoveCounter--;
                 SoundManager.instance.PlaySound("Match");
@@ -22,8 +22,8 @@ public partial class BoardManager : MonoBehaviour {
             }
         }
 
-		if (magicSwicthMode) {
-			magicSwicthMode = false;
+		if (magicSwitchMode) {
+			magicSwitchMode = false;
 			IsShifting = false;
 		}
 		
@@ -132,14 +132,14 @@ public partial class BoardManager : MonoBehaviour {
 
 				if (i == 0) {
 					if (matchedTiles [i].GetComponent<Tile> ().type != TileType.BASIC_ELEMENT) {
-						int rowicsIndex = UnityEngine.Random.Range (i + 1, matchedTiles.Count);
+						int index = UnityEngine.Random.Range (i + 1, matchedTiles.Count);
 
-						matchedTiles [rowicsIndex].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
-						SetTileData (matchedTiles [rowicsIndex]);
-						CheckLayers (matchedTiles [rowicsIndex]);
-						CheckAdjacentStones (matchedTiles [rowicsIndex]);
-						matchedTiles [rowicsIndex].GetComponent<Tile> ().createdTile = true;
-						special = matchedTiles [rowicsIndex];
+						matchedTiles [index].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
+						SetTileData (matchedTiles [index]);
+						CheckLayers (matchedTiles [index]);
+						CheckAdjacentStones (matchedTiles [index]);
+						matchedTiles [index].GetComponent<Tile> ().createdTile = true;
+						special = matchedTiles [index];
 					} else {
 						matchedTiles [i].transform.Find ("Element").GetComponent<SpriteRenderer> ().sprite = specialSprite;
 						SetTileData (matchedTiles [i]);
