@@ -29,7 +29,7 @@ public class SwapHandler : MonoBehaviour {
         }
     }
 
-    public Vector2 DragPostion {
+    public Vector2 DragPosition {
         get {
             return dragPosition;
         }
@@ -45,18 +45,18 @@ public class SwapHandler : MonoBehaviour {
     public SwapDirection GetSwapDir() {
         SwapDirection swapDir = SwapDirection.NO_DIR;
 
-        if (Vector2.Distance(ClickPosition, DragPostion) > dragLength) {
+        if (Vector2.Distance(ClickPosition, DragPosition) > dragLength) {
             // Right or Left Swap
-            if (Mathf.Abs(DragPostion.x - ClickPosition.x) > Mathf.Abs(DragPostion.y - ClickPosition.y)) {
-                if (Mathf.Sign(DragPostion.x - ClickPosition.x) == 1) {
+            if (Mathf.Abs(DragPosition.x - ClickPosition.x) > Mathf.Abs(DragPosition.y - ClickPosition.y)) {
+                if (Mathf.Sign(DragPosition.x - ClickPosition.x) == 1) {
                     swapDir = SwapDirection.RIGHT;
-                } else if (Mathf.Sign(DragPostion.x - ClickPosition.x) == -1) {
+                } else if (Mathf.Sign(DragPosition.x - ClickPosition.x) == -1) {
                     swapDir = SwapDirection.LEFT;
                 }
-            } else if (Mathf.Abs(DragPostion.x - ClickPosition.x) < Mathf.Abs(DragPostion.y - ClickPosition.y)) {
-                if (Mathf.Sign(DragPostion.y - ClickPosition.y) == 1) {
+            } else if (Mathf.Abs(DragPosition.x - ClickPosition.x) < Mathf.Abs(DragPosition.y - ClickPosition.y)) {
+                if (Mathf.Sign(DragPosition.y - ClickPosition.y) == 1) {
                     swapDir = SwapDirection.UP;
-                } else if (Mathf.Sign(DragPostion.y - ClickPosition.y) == -1) {
+                } else if (Mathf.Sign(DragPosition.y - ClickPosition.y) == -1) {
                     swapDir = SwapDirection.DOWN;
                 }
             }

@@ -16,8 +16,8 @@ public class AnimationHandler : MonoBehaviour
     [Header("Click Animation Values Start")]
     public float clickScaleAmount = 0.5f;
     public float clickScaleSpeed = 10f;
-    Vector3 clickedInitalScale, clickedFinalScale;
-    Vector3 swappedInitalScale, swappedFinalScale;
+    Vector3 clickedInitialScale, clickedFinalScale;
+    Vector3 swappedInitialScale, swappedFinalScale;
 
     public GameObject clickedDummy, swappedDummy;
 
@@ -195,7 +195,7 @@ public class AnimationHandler : MonoBehaviour
             clickedDummy.GetComponent<SpriteRenderer>().sprite = clickedTile.GetComponent<Tile>().render.sprite;
         }
 
-        clickedInitalScale = clickedDummy.transform.localScale;
+        clickedInitialScale = clickedDummy.transform.localScale;
         clickedFinalScale = new Vector3(clickedDummy.transform.localScale.x + clickScaleAmount, clickedDummy.transform.localScale.y + clickScaleAmount, clickedDummy.transform.localScale.z + clickScaleAmount);
 
         StartCoroutine(ClickedScaleUp());
@@ -228,7 +228,7 @@ public class AnimationHandler : MonoBehaviour
             clickedTile.GetComponent<Tile>().render.sprite = null;
             
 
-            clickedInitalScale = clickedDummy.transform.localScale;
+            clickedInitialScale = clickedDummy.transform.localScale;
             clickedFinalScale = new Vector3(clickedDummy.transform.localScale.x + clickScaleAmount, clickedDummy.transform.localScale.y + clickScaleAmount, clickedDummy.transform.localScale.z + clickScaleAmount);
 
             yield return StartCoroutine(ClickedScaleUp());
@@ -293,11 +293,11 @@ public class AnimationHandler : MonoBehaviour
             yield break;
         }
 
-        while (clickedDummy != null && clickedDummy.transform.localScale != clickedInitalScale)
+        while (clickedDummy != null && clickedDummy.transform.localScale != clickedInitialScale)
         {
             //BoardManager startConvertCR may delete clicked tile during its animation like bubblebomb bomb
             //So this null check is being put here
-            clickedDummy.transform.localScale = Vector3.MoveTowards(clickedDummy.transform.localScale, clickedInitalScale, Time.deltaTime * clickScaleSpeed);
+            clickedDummy.transform.localScale = Vector3.MoveTowards(clickedDummy.transform.localScale, clickedInitialScale, Time.deltaTime * clickScaleSpeed);
 
             yield return new WaitForEndOfFrame();
         }
@@ -324,11 +324,11 @@ public class AnimationHandler : MonoBehaviour
             yield break;
         }
 
-        while (swappedDummy != null && swappedDummy.transform.localScale != swappedInitalScale)
+        while (swappedDummy != null && swappedDummy.transform.localScale != swappedInitialScale)
         {
             //BoardManager startConvertCR may delete clicked tile during its animation like bubblebomb bomb
             //So this null check is being put here
-            swappedDummy.transform.localScale = Vector3.MoveTowards(swappedDummy.transform.localScale, swappedInitalScale, Time.deltaTime * clickScaleSpeed);
+            swappedDummy.transform.localScale = Vector3.MoveTowards(swappedDummy.transform.localScale, swappedInitialScale, Time.deltaTime * clickScaleSpeed);
 
             yield return new WaitForEndOfFrame();
         }
@@ -376,7 +376,7 @@ public class AnimationHandler : MonoBehaviour
 
             swappedTile.GetComponent<Tile>().render.sprite = null;
 
-            swappedInitalScale = swappedDummy.transform.localScale;
+            swappedInitialScale = swappedDummy.transform.localScale;
             swappedFinalScale = new Vector3(swappedDummy.transform.localScale.x + clickScaleAmount, swappedDummy.transform.localScale.y + clickScaleAmount, swappedDummy.transform.localScale.z + clickScaleAmount);
 
             StartCoroutine(SwappedScaleUp());

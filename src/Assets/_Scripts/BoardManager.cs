@@ -130,7 +130,7 @@ public partial class BoardManager : MonoBehaviour
     {
         if (noOfElementsRemoved > 0)
         {
-            yield return StartCoroutine(ImpactTextManager.instance.DisplayImapactText(noOfElementsRemoved));
+            yield return StartCoroutine(ImpactTextManager.instance.DisplayImpactText(noOfElementsRemoved));
         }
         noOfElementsRemoved = 0;
 

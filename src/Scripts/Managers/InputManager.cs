@@ -52,7 +52,7 @@ public class InputManager : MonoBehaviour
         }
         else if (Input.GetMouseButtonUp(0) && touchedTile != null)
         {
-            SwapHandler.instance.DragPostion = Input.mousePosition;
+            SwapHandler.instance.DragPosition = Input.mousePosition;
             BoardManager.instance.IsShifting = true;
             StartCoroutine(Release(touchedTile));
             touchedTile = null;

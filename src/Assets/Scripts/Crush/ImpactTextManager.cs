@@ -16,7 +16,7 @@ public class ImpactTextManager : MonoBehaviour {
 		instance = GetComponent<ImpactTextManager> ();
 	}
 	
-	public IEnumerator DisplayImapactText(int tileCount) {
+	public IEnumerator DisplayImpactText(int tileCount) {
 		if (GetImpactText (tileCount) != null) {
 			impactObject.SetActive (true);
 			impactObject.GetComponent<SpriteRenderer> ().sprite = GetImpactText (tileCount);
