@@ -435,7 +435,7 @@ public partial class BoardManager : MonoBehaviour
                     // update score
                     AnimationHandler.instance.ShowScore(matchedTiles[i]);
                     AnimationHandler.instance.AdjustScore(TilePointValues.Instance.GemBig);
-                    StartCoroutine(matchedTiles[i].GetComponent<Tile>().BoardManageHiddenGem(AnimationHandler.instance.gemDestroyTime));
+                    StartCoroutine(matchedTiles[i].GetComponent<Tile>().DestroyHiddenGem(AnimationHandler.instance.gemDestroyTime));
                     bigGemTiles.RemoveAt(j);
                     // play sound by sending it off
                     if (SoundHandler.instance.gemSoundCounter == 0)
@@ -459,7 +459,7 @@ public partial class BoardManager : MonoBehaviour
                 else if (clickedTile.GetComponent<Tile>().type != TileType.COCONUT && clickedTile.GetComponent<Tile>().type != TileType.BUBBLE_BOMB_I)
                 {
                     // inst exploding gem prefab
-                    AnimationHandler.instance.DestroyDexPrefab(matchedTiles[i]);
+                    AnimationHandler.instance.CreateDustEffect(matchedTiles[i]);
 
                     // go to the next cascade state
                     AnimationHandler.instance.DecidePopOrShrink(matchedTiles[i]);

@@ -123,7 +123,7 @@ public class Tile : MonoBehaviour
     }
 
     // the hidden gem under the tile goes once its destroy animation has run
-    public IEnumerator BoardManageHiddenGem(float gemDestroyTime)
+    public IEnumerator DestroyHiddenGem(float gemDestroyTime)
     {
         yield return new WaitForSeconds(gemDestroyTime);
         transform.Find("HiddenGem").GetComponent<SpriteRenderer>().sprite = null;

@@ -1472,7 +1472,7 @@ public class AnimationHandler : MonoBehaviour
     }
 
     //exploding effect of a cleared tile
-    public void DestroyDexPrefab(GameObject tile)
+    public void CreateDustEffect(GameObject tile)
     {
         BoardManager.instance.CreateAnimEffect("DUST", tile, null);
     }
