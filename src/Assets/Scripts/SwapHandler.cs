@@ -69,48 +69,48 @@ public class SwapHandler : MonoBehaviour {
 
     public IEnumerator Swap(SwapDirection dir) {
         if (dir == SwapDirection.LEFT && clickedTile.GetComponent<Tile>().coordX - 1 >= 0) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX - 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX - 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.RIGHT && clickedTile.GetComponent<Tile>().coordX + 1 < BoardManager.instance.xSize) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX + 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX + 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.UP && clickedTile.GetComponent<Tile>().coordY + 1 < BoardManager.instance.ySize) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY + 1].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY + 1].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.DOWN && clickedTile.GetComponent<Tile>().coordY - 1 >= 0) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY - 1].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY - 1].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());

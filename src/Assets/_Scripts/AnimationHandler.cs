@@ -161,17 +161,17 @@ public class AnimationHandler : MonoBehaviour
 
     public Sprite GetGlowSprite(TileType tType, TileColor tColor)
     {
-        Sprite temp = null;
+        Sprite glowSprite = null;
 
         for (int i = 0; i < glowSprites.Length; i++)
         {
             if (tType == glowSprites[i].type && tColor == glowSprites[i].color)
             {
-                temp = glowSprites[i].sprite;
+                glowSprite = glowSprites[i].sprite;
             }
         }
 
-        return temp;
+        return glowSprite;
     }
 
     //It creates a duplicate tile of the clicked tile, so that no serialized data will be overwritten
@@ -723,10 +723,10 @@ public class AnimationHandler : MonoBehaviour
     //Rotates candy tile
     public IEnumerator RotateCandy(Transform candyTransform)
     {
-        bool rotStop = true;
+        bool rotating = true;
         float candyTimer = 0f;
 
-        while (rotStop)
+        while (rotating)
         {
             if (candyTransform.GetComponent<Tile>().type == TileType.CANDY)
             {
@@ -743,7 +743,7 @@ public class AnimationHandler : MonoBehaviour
             else
             {
                 candyTimer = 0f;
-                rotStop = false;
+                rotating = false;
                 rotatingCandies.Remove(candyTransform);
 
                 yield break;
@@ -754,10 +754,10 @@ public class AnimationHandler : MonoBehaviour
     //Scales and Rotates whirlpool tile
     public IEnumerator RotateWhirlpool(Transform whirlpoolTransform)
     {
-        bool rotStop = true;
+        bool rotating = true;
         float whirlpoolTimer = 0f;
 
-        while (rotStop)
+        while (rotating)
         {
             if (whirlpoolTransform.GetComponent<Tile>().type == TileType.WHIRLPOOL)
             {
@@ -774,7 +774,7 @@ public class AnimationHandler : MonoBehaviour
             else
             {
                 whirlpoolTimer = 0f;
-                rotStop = false;
+                rotating = false;
                 rotatingWhirlpools.Remove(whirlpoolTransform);
 
                 yield break;
@@ -1018,21 +1018,21 @@ public class AnimationHandler : MonoBehaviour
     {
         BoardManager.instance.coroutineCounter++;
 
-        List<GameObject> butterfly1 = new List<GameObject>();
-        List<GameObject> butterfly2 = new List<GameObject>();
-        List<GameObject> butterfly3 = new List<GameObject>();
+        List<GameObject> path1 = new List<GameObject>();
+        List<GameObject> path2 = new List<GameObject>();
+        List<GameObject> path3 = new List<GameObject>();
 
-        GameObject dummytemp = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
-        dummytemp.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        dummytemp.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
+        GameObject dummy1 = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
+        dummy1.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        dummy1.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
 
-        GameObject dummytemp1 = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
-        dummytemp1.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        dummytemp1.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
+        GameObject dummy2 = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
+        dummy2.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        dummy2.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
 
-        GameObject dummytemp2 = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
-        dummytemp2.GetComponent<SpriteRenderer>().sortingOrder = 10;
-        dummytemp2.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
+        GameObject dummy3 = Instantiate(BoardManager.instance.dummyTile, butterfly.transform.position, Quaternion.Euler(0f, 0f, 0f));
+        dummy3.GetComponent<SpriteRenderer>().sortingOrder = 10;
+        dummy3.GetComponent<SpriteRenderer>().sprite = BoardManager.instance.GetTileSprite(butterfly.GetComponent<Tile>().type, butterfly.GetComponent<Tile>().color);
 
 
         for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
@@ -1042,12 +1042,12 @@ public class AnimationHandler : MonoBehaviour
 
             if (tX != target1.GetComponent<Tile>().coordX && tY != target1.GetComponent<Tile>().coordY)
             {
-                butterfly1.Add(BoardManager.instance.tiles[tX, tY]);
+                path1.Add(BoardManager.instance.tiles[tX, tY]);
             }
 
         }
 
-        butterfly1.Add(target1);
+        path1.Add(target1);
 
         for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
         {
@@ -1056,12 +1056,12 @@ public class AnimationHandler : MonoBehaviour
 
             if (tX != target2.GetComponent<Tile>().coordX && tY != target2.GetComponent<Tile>().coordY)
             {
-                butterfly2.Add(BoardManager.instance.tiles[tX, tY]);
+                path2.Add(BoardManager.instance.tiles[tX, tY]);
             }
 
         }
 
-        butterfly2.Add(target2);
+        path2.Add(target2);
 
         for (int j = 0, n = UnityEngine.Random.Range(1, 4); j < n; j++)
         {
@@ -1070,25 +1070,25 @@ public class AnimationHandler : MonoBehaviour
 
             if (tX != target3.GetComponent<Tile>().coordX && tY != target3.GetComponent<Tile>().coordY)
             {
-                butterfly3.Add(BoardManager.instance.tiles[tX, tY]);
+                path3.Add(BoardManager.instance.tiles[tX, tY]);
             }
         }
 
-        butterfly3.Add(target3);
+        path3.Add(target3);
 
         bool stopMove = false;
 
         float butterflyMoveSpeedEffect = 2f;
 
-        Animator anim1 = dummytemp.GetComponent<Animator>();
+        Animator anim1 = dummy1.GetComponent<Animator>();
         anim1.enabled = true;
         anim1.SetBool("btrFly", true);
 
-        Animator anim2 = dummytemp1.GetComponent<Animator>();
+        Animator anim2 = dummy2.GetComponent<Animator>();
         anim2.enabled = true;
         anim2.SetBool("btrFly", true);
 
-        Animator anim3 = dummytemp2.GetComponent<Animator>();
+        Animator anim3 = dummy3.GetComponent<Animator>();
         anim3.enabled = true;
         anim3.SetBool("btrFly", true);
 
@@ -1098,69 +1098,69 @@ public class AnimationHandler : MonoBehaviour
 
         while (!stopMove)
         {
-            if (index1 < butterfly1.Count)
+            if (index1 < path1.Count)
             {
-                dummytemp.transform.position = Vector3.MoveTowards(dummytemp.transform.position, butterfly1[index1].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
+                dummy1.transform.position = Vector3.MoveTowards(dummy1.transform.position, path1[index1].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
 
-                if (dummytemp.transform.position == butterfly1[index1].transform.position)
+                if (dummy1.transform.position == path1[index1].transform.position)
                 {
                     index1 = index1 + 1;
                 }
 
-                if (index1 == butterfly1.Count)
+                if (index1 == path1.Count)
                 {
                     anim1.SetBool("btrFly", false);
                     anim1.SetBool("btrflyAtk", true);
 
 
-                    BoardManager.instance.CheckMatchedTiles(butterfly1[index1 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
-                    Destroy(dummytemp, 0.4f);
+                    BoardManager.instance.CheckMatchedTiles(path1[index1 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
+                    Destroy(dummy1, 0.4f);
                 }
             }
 
-            if (index2 < butterfly2.Count)
+            if (index2 < path2.Count)
             {
-                dummytemp1.transform.position = Vector3.MoveTowards(dummytemp1.transform.position, butterfly2[index2].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
+                dummy2.transform.position = Vector3.MoveTowards(dummy2.transform.position, path2[index2].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
 
-                if (dummytemp1.transform.position == butterfly2[index2].transform.position)
+                if (dummy2.transform.position == path2[index2].transform.position)
                 {
                     index2 = index2 + 1;
                 }
 
-                if (index2 == butterfly2.Count)
+                if (index2 == path2.Count)
                 {
                     anim2.SetBool("btrFly", false);
                     anim2.SetBool("btrflyAtk", true);
 
 
-                    BoardManager.instance.CheckMatchedTiles(butterfly2[index2 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
-                    Destroy(dummytemp1, 0.4f);
+                    BoardManager.instance.CheckMatchedTiles(path2[index2 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
+                    Destroy(dummy2, 0.4f);
                 }
             }
 
-            if (index3 < butterfly3.Count)
+            if (index3 < path3.Count)
             {
-                dummytemp2.transform.position = Vector3.MoveTowards(dummytemp2.transform.position, butterfly3[index3].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
+                dummy3.transform.position = Vector3.MoveTowards(dummy3.transform.position, path3[index3].transform.position, butterflyMoveSpeedEffect * Time.deltaTime);
 
-                if (dummytemp2.transform.position == butterfly3[index3].transform.position)
+                if (dummy3.transform.position == path3[index3].transform.position)
                 {
                     index3 = index3 + 1;
                 }
 
-                if (index3 == butterfly3.Count)
+                if (index3 == path3.Count)
                 {
                     anim3.SetBool("btrFly", false);
                     anim3.SetBool("btrflyAtk", true);
 
 
-                    BoardManager.instance.CheckMatchedTiles(butterfly3[index3 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
-                    Destroy(dummytemp2, 0.4f);
+                    BoardManager.instance.CheckMatchedTiles(path3[index3 - 1], AnimationMatchType.MATCH_THREE_CLEAR, null);
+                    Destroy(dummy3, 0.4f);
                 }
             }
 
             yield return new WaitForEndOfFrame();
 
-            if (index1 >= butterfly1.Count && index2 >= butterfly2.Count && index3 >= butterfly3.Count)
+            if (index1 >= path1.Count && index2 >= path2.Count && index3 >= path3.Count)
             {
                 stopMove = true;
                 BoardManager.instance.coroutineCounter--;
