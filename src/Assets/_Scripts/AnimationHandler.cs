@@ -213,8 +213,7 @@ public class AnimationHandler : MonoBehaviour
 
             clickedDummy = Instantiate(BoardManager.instance.dummyTile, clickedTile.transform.position, Quaternion.Euler(0f, 0f, 0f), BoardManager.instance.dummyParent);
 
-            Animator aniClicked = tile.transform.Find("Element").GetComponent<Animator>();
-            aniClicked.enabled = false;
+            tile.transform.Find("Element").GetComponent<Animator>().enabled = false;
 
             if (GetGlowSprite(tType, tColor) != null)
             {

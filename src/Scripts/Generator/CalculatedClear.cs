@@ -15,7 +15,7 @@ public class CalculatedClear : MonoBehaviour
     {
         GameObject tile = BoardManager.instance.tiles[x, y];
 
-        GameObject dummyAnimation = Instantiate(BoardManager.instance.dummyTile, tile.transform.position, Quaternion.identity) as GameObject;
+        GameObject dummyAnimation = Instantiate(BoardManager.instance.dummyTile, tile.transform.position, Quaternion.identity);
         dummyAnimation.GetComponent<SpriteRenderer>().sprite = tile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
         AnimationHandler.instance.MatchClearAnimation("CalculatedClear", dummyAnimation);
         dummyAnimation.transform.parent = BoardManager.instance.dummyParent;

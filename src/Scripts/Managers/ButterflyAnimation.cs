@@ -15,7 +15,7 @@ public class ButterflyAnimation : MonoBehaviour
     //(a whirlpool's target); a butterfly's target colour is cleared by the caller after the flight
     public IEnumerator ButterflyVSColor(GameObject flyingTile, GameObject landingTile, Vector3 target)
     {
-        GameObject flier = Instantiate(BoardManager.instance.dummyTile, flyingTile.transform.position, Quaternion.identity) as GameObject;
+        GameObject flier = Instantiate(BoardManager.instance.dummyTile, flyingTile.transform.position, Quaternion.identity);
         flier.GetComponent<SpriteRenderer>().sprite = flyingTile.transform.Find("Element").GetComponent<SpriteRenderer>().sprite;
         flier.GetComponent<SpriteRenderer>().sortingOrder = 10;
         flier.transform.parent = BoardManager.instance.dummyParent;
