@@ -29,7 +29,7 @@ public class SwapHandler : MonoBehaviour {
         }
     }
 
-    public Vector2 DragPostion {
+    public Vector2 DragPosition {
         get {
             return dragPosition;
         }
@@ -45,18 +45,18 @@ public class SwapHandler : MonoBehaviour {
     public SwapDirection GetSwapDir() {
         SwapDirection swapDir = SwapDirection.NO_DIR;
 
-        if (Vector2.Distance(ClickPosition, DragPostion) > dragLength) {
+        if (Vector2.Distance(ClickPosition, DragPosition) > dragLength) {
             // Right or Left Swap
-            if (Mathf.Abs(DragPostion.x - ClickPosition.x) > Mathf.Abs(DragPostion.y - ClickPosition.y)) {
-                if (Mathf.Sign(DragPostion.x - ClickPosition.x) == 1) {
+            if (Mathf.Abs(DragPosition.x - ClickPosition.x) > Mathf.Abs(DragPosition.y - ClickPosition.y)) {
+                if (Mathf.Sign(DragPosition.x - ClickPosition.x) == 1) {
                     swapDir = SwapDirection.RIGHT;
-                } else if (Mathf.Sign(DragPostion.x - ClickPosition.x) == -1) {
+                } else if (Mathf.Sign(DragPosition.x - ClickPosition.x) == -1) {
                     swapDir = SwapDirection.LEFT;
                 }
-            } else if (Mathf.Abs(DragPostion.x - ClickPosition.x) < Mathf.Abs(DragPostion.y - ClickPosition.y)) {
-                if (Mathf.Sign(DragPostion.y - ClickPosition.y) == 1) {
+            } else if (Mathf.Abs(DragPosition.x - ClickPosition.x) < Mathf.Abs(DragPosition.y - ClickPosition.y)) {
+                if (Mathf.Sign(DragPosition.y - ClickPosition.y) == 1) {
                     swapDir = SwapDirection.UP;
-                } else if (Mathf.Sign(DragPostion.y - ClickPosition.y) == -1) {
+                } else if (Mathf.Sign(DragPosition.y - ClickPosition.y) == -1) {
                     swapDir = SwapDirection.DOWN;
                 }
             }
@@ -69,48 +69,48 @@ public class SwapHandler : MonoBehaviour {
 
     public IEnumerator Swap(SwapDirection dir) {
         if (dir == SwapDirection.LEFT && clickedTile.GetComponent<Tile>().coordX - 1 >= 0) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX - 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX - 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.RIGHT && clickedTile.GetComponent<Tile>().coordX + 1 < BoardManager.instance.xSize) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX + 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX + 1, clickedTile.GetComponent<Tile>().coordY].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.UP && clickedTile.GetComponent<Tile>().coordY + 1 < BoardManager.instance.ySize) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY + 1].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY + 1].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
                 BoardManager.instance.IsShifting = false;
             }
         } else if (dir == SwapDirection.DOWN && clickedTile.GetComponent<Tile>().coordY - 1 >= 0) {
-            Tile tmpTile = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY - 1].GetComponent<Tile>();
+            Tile neighbor = BoardManager.instance.tiles[clickedTile.GetComponent<Tile>().coordX, clickedTile.GetComponent<Tile>().coordY - 1].GetComponent<Tile>();
 
-            if (tmpTile.type != TileType.STONE && !tmpTile.hasIce &&
-                tmpTile.type != TileType.EMPTY && tmpTile.type != TileType.EMPTY_BLOCKER &&
-                tmpTile.type != TileType.RABBIT && tmpTile.type != TileType.CARROT) {
-                tileToSwap = BoardManager.instance.tiles[tmpTile.coordX, tmpTile.coordY];
+            if (neighbor.type != TileType.STONE && !neighbor.hasIce &&
+                neighbor.type != TileType.EMPTY && neighbor.type != TileType.EMPTY_BLOCKER &&
+                neighbor.type != TileType.RABBIT && neighbor.type != TileType.CARROT) {
+                tileToSwap = BoardManager.instance.tiles[neighbor.coordX, neighbor.coordY];
                 yield return StartCoroutine(AnimationHandler.instance.SwapAnimation(tileToSwap));
             } else {
                 yield return StartCoroutine(AnimationHandler.instance.OnTileReleased());
