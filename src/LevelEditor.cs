@@ -13,7 +13,7 @@ public class LevelEditor : MonoBehaviour
 
    
 
-    public bool isStaginServer = true;
+    public bool isStagingServer = true;
 
     public Texture2D toolTipTextLeftBG, toolTipTextRightBG;
 
@@ -88,9 +88,9 @@ public class LevelEditor : MonoBehaviour
             GetComponent<SubmitLevelData>().levelNum.text = "" + LevelData.Instance.levelNo;
         }
         if (PlayerPrefs.GetString("Server").Equals("Staging")) {
-            isStaginServer = true;
+            isStagingServer = true;
         } else if(PlayerPrefs.GetString("Server").Equals("Production")) {
-            isStaginServer = false;
+            isStagingServer = false;
         }
 
         PlayerPrefs.SetString("Default", "True");
@@ -146,7 +146,7 @@ public class LevelEditor : MonoBehaviour
 
     public void inflateProductionLevelList() {
 
-        isStaginServer = false;
+        isStagingServer = false;
 
         PlayerPrefs.SetString("Server", "Production");
         
@@ -159,7 +159,7 @@ public class LevelEditor : MonoBehaviour
 
     public void inflateStagingLevelList() {
 
-        isStaginServer = true;
+        isStagingServer = true;
 
         PlayerPrefs.SetString("Server", "Staging");
 

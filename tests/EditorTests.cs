@@ -66,11 +66,11 @@ public class EditorTests
 
 		Do("press Server/Production");
 		Assert.Equal("Production", PlayerPrefs.GetString("Server"));
-		Assert.False(Editor.isStaginServer);
+		Assert.False(Editor.isStagingServer);
 		Do("press Cities/Jungle", "press LevelList/Content/1", "press Tools/Play", "press HUD/BackToEditor");
 		Assert.Equal(GameConstants.LEVEL_EDITOR_SCENE, Engine.activeSceneName);
 		Assert.Equal(new[] { "2", "Level - 2", "15", "CLEAR_ICE" }, new[] { "Form/LevelNum", "Form/LevelName", "Form/Moves", "Form/Objective" }.Select(Text));
-		Assert.False(Editor.isStaginServer);
+		Assert.False(Editor.isStagingServer);
 		Assert.Equal("True", PlayerPrefs.GetString("Default"));
 		Assert.Empty(World.Errors());
 	}

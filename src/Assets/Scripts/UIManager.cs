@@ -103,11 +103,11 @@ public class UIManager : MonoBehaviour
         switch (serverType)
         {
             case "Staging":
-                GameObject.Find("UICamera").GetComponent<LevelEditor>().isStaginServer = true;
+                GameObject.Find("UICamera").GetComponent<LevelEditor>().isStagingServer = true;
                 PlayerPrefs.SetString("Server", "Staging");
                 break;
             case "Production":
-                GameObject.Find("UICamera").GetComponent<LevelEditor>().isStaginServer = false;
+                GameObject.Find("UICamera").GetComponent<LevelEditor>().isStagingServer = false;
                 PlayerPrefs.SetString("Server", "Production");
                 break;
         }

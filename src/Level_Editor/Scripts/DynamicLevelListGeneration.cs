@@ -32,7 +32,7 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 		case Cities.Jungle:
 			LevelEditor.citySelected = Cities.Jungle.ToString();
 
-			if (levelEditor.isStaginServer) {
+			if (levelEditor.isStagingServer) {
 				foreach (LevelData item in levelManager.levelDataList) {
 					levelNumbers.Add (item.levelNo);
 				}
@@ -93,7 +93,7 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 	Sprite GetLevelObjectiveSprite(int levelNum, int numOfObjective){
 		Sprite spr;
 
-		foreach (LevelData item in (levelEditor.isStaginServer ? levelManager.levelDataList : levelEditor.productionServerLevelData)) {
+		foreach (LevelData item in (levelEditor.isStagingServer ? levelManager.levelDataList : levelEditor.productionServerLevelData)) {
 			if (item.levelNo == levelNum) {
 				if (item.objectiveType.Equals (ObjectiveType.TARGET_SCORE.ToString ())) {
 					if (numOfObjective == 1) {

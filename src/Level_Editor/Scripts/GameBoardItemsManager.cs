@@ -138,7 +138,7 @@ public class GameBoardItemsManager : MonoBehaviour
 
     public void fillRequestedLevelData(int levelSelected)
     {
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             foreach (var level in levelManager.levelDataList)
             {

@@ -19,7 +19,7 @@ public class LevelDataSelection : MonoBehaviour
     {
         string selectedLevel = gameObject.GetComponentInChildren<Text>().text;
             int levelNo = 0;
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             foreach (var level in levelManager.levelDataList)
             {

@@ -72,7 +72,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Add probability to at least one of the elements.";
             return;
         }
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             fnSendLevelDataToStagingServer();
         }
@@ -337,7 +337,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
             okBtn.interactable = true;
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Deleted successfully";
 
-            if (levelEditor.isStaginServer)
+            if (levelEditor.isStagingServer)
             {
                 StartCoroutine(fnFetchStagingServerLevelData());
             }

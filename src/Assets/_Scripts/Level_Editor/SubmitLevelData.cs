@@ -1038,7 +1038,7 @@ public class SubmitLevelData : MonoBehaviour
 
     void fnGenerateNewLevelNum()
     {
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             List<int> numOfLevels = new List<int>();
             foreach (var level in levelManager.levelDataList)
@@ -1117,7 +1117,7 @@ public class SubmitLevelData : MonoBehaviour
 
     public void fnDeleteLevelDataConfirmation()
     {
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             GameObject.Find("deleteLevelConfirmationPopup").SetActive(true);
             GameObject.Find("deletefromServerTxt").GetComponent<Text>().text = "Delete \"" + levelName.text + "\" from Staging Server.";
@@ -1153,7 +1153,7 @@ public class SubmitLevelData : MonoBehaviour
 
         StreamWriter sw = null;
 
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             sw = new StreamWriter("StagingLvlData.json", true);
             levelEditor.savedToServerPopup.SetActive(true);
