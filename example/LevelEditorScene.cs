@@ -58,7 +58,7 @@ public static class LevelEditorScene
 		form.numOfMoves = Field("Moves", f);
 		form.isRandomised = Tgl("Randomised", f, false);
 		form.isRandomised.onValueChanged.AddListener(on => form.setIsRandomised());
-		form.levelObjectveText = Txt("Objective", f, "TARGET_SCORE");
+		form.levelObjectiveText = Txt("Objective", f, "TARGET_SCORE");
 		GameObject p = Obj("Probabilities", canvas);
 		form.itemPineApple = Field("PineApple", p);
 		form.itemStrawBerry = Field("StrawBerry", p);
@@ -121,7 +121,7 @@ public static class LevelEditorScene
 		Field("Columns", create, "9");
 		Btn("Create", create, form.fnCreateNewLevel);
 		Btn("Cancel", create, () => create.SetActive(false));
-		Btn("Yes", saveAs, form.fnSaveaAsNewLevel);
+		Btn("Yes", saveAs, form.fnSaveAsNewLevel);
 		Btn("No", saveAs, () => saveAs.SetActive(false));
 		Txt("InfoText", prob);
 		Btn("OK", prob, () => prob.SetActive(false));

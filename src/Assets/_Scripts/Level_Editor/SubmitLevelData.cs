@@ -13,7 +13,7 @@ public class SubmitLevelData : MonoBehaviour
     public Toggle isRandomised;
     public InputField levelName;
     public InputField numOfMoves;
-    public Text levelObjectveText;
+    public Text levelObjectiveText;
 
     public InputField itemPineApple;
     public InputField itemStrawBerry;
@@ -323,7 +323,7 @@ public class SubmitLevelData : MonoBehaviour
         silverMasteryFactorPoints.text = "" + LevelData.Instance.twoStarScore;
         goldMasteryFactorPoints.text = "" + LevelData.Instance.threeStarScore;
 
-        levelObjectveText.text = "" + LevelData.Instance.objectiveType;
+        levelObjectiveText.text = "" + LevelData.Instance.objectiveType;
 
         numOfGold.text = "" + LevelData.Instance.rewards.gold;
         numOfGems.text = "" + LevelData.Instance.rewards.gems;
@@ -558,7 +558,7 @@ public class SubmitLevelData : MonoBehaviour
         LevelData.Instance.ySize = GameConstants.GAMEPLAY_MAX_TILE_ROW;
         LevelData.Instance.xSize = GameConstants.GAMEPLAY_MAX_TILE_COLUMN;
 
-        LevelData.Instance.objectiveType = levelObjectveText.text;
+        LevelData.Instance.objectiveType = levelObjectiveText.text;
 
         if (isRandomised.isOn)
         {
@@ -708,7 +708,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Clear();
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.TARGET_SCORE.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.TARGET_SCORE.ToString()))
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.TARGET_SCORE;
@@ -718,7 +718,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
         {
             if (Convert.ToInt32(pineAppleCount.text) > 0)
             {
@@ -791,7 +791,7 @@ public class SubmitLevelData : MonoBehaviour
             }
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.COLLECT_INGREDIENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.COLLECT_INGREDIENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
         {
             if (Convert.ToInt32(woodCount.text) > 0)
             {
@@ -824,8 +824,8 @@ public class SubmitLevelData : MonoBehaviour
             }
         }
 
-        if(levelObjectveText.text.Equals(ObjectiveType.CLEAR_ICE.ToString()) || 
-            levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
+        if(levelObjectiveText.text.Equals(ObjectiveType.CLEAR_ICE.ToString()) || 
+            levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
         {            
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.CLEAR_ICE;
@@ -835,9 +835,9 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTALS.ToString()) ||
-            levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString())
-            || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTALS.ToString()) ||
+            levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString())
+            || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.CLEAR_CRYSTALS;
@@ -847,7 +847,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.HIDDEN_OBJECTS.ToString()) && Convert.ToInt32(hiddenGemsField.text) > 0)
+        if (levelObjectiveText.text.Equals(ObjectiveType.HIDDEN_OBJECTS.ToString()) && Convert.ToInt32(hiddenGemsField.text) > 0)
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.HIDDEN_OBJECTS;
@@ -1028,7 +1028,7 @@ public class SubmitLevelData : MonoBehaviour
         waterMeter.text = "0";
     }
 
-    public void fnSaveaAsNewLevel()
+    public void fnSaveAsNewLevel()
     {
         fnGenerateNewLevelNum();
         LevelData.Instance.levelNo = Convert.ToInt16(levelNum.text);
