@@ -55,7 +55,7 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 		newItem 			= new GameObject[levelNumbers.Count];
 		if(container.activeSelf){
 			for (int i = 0; i < levelNumbers.Count; i++) {
-				newItem[i] = Instantiate(levelPrefab) as GameObject;
+				newItem[i] = Instantiate(levelPrefab);
 				newItem[i].GetComponentInChildren<UnityEngine.UI.Text>().text = levelNumbers[i].ToString();
 				//objective icon inflate
 				foreach (Transform item in newItem[i].transform) {

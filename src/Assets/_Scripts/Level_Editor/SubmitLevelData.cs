@@ -173,9 +173,7 @@ public class SubmitLevelData : MonoBehaviour
 
     public bool isValidSumOfProbabilities()
     {
-        bool isValid = true;
-
-        return isValid;
+        return true;
     }
 
     private void openPopup(string text)
@@ -918,8 +916,7 @@ public class SubmitLevelData : MonoBehaviour
     void fnGenerateJsonForLevelData()
     {
 
-        var output = JsonWriter.Serialize(LevelData.Instance);
-        Debug.Log("Output JSON in Play Mode: " + output);
+        Debug.Log("Output JSON in Play Mode: " + JsonWriter.Serialize(LevelData.Instance));
         Application.LoadLevel(GameConstants.GAME_SCENE);
     }
 

@@ -42,7 +42,6 @@ public class LevelGenerator : MonoBehaviour {
 
 		string json = JsonUtility.ToJson (levelData);
 		Debug.Log (json);
-		LevelData aLevel = JsonUtility.FromJson<LevelData>(json);
-		LevelManager.instance.SetLevelData (aLevel);
+		LevelManager.instance.SetLevelData (JsonUtility.FromJson<LevelData>(json));
 	}
 }
