@@ -118,7 +118,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Successfully saved to the Server...";
 
             int index = 0;
-            bool levelDataFounded = false;
+            bool levelDataFound = false;
             foreach (LevelData tempLevelData in levelManager.levelDataList)
             {
                 if (tempLevelData.levelNo == LevelData.Instance.levelNo)
@@ -131,10 +131,10 @@ public class LevelEditorServerSideManager : MonoBehaviour
                     {
                         case Cities.Jungle:                          
                             jungleLevelCounter = 0;
-                            foreach (LevelData tempTrainLevelData in levelManager.JungleLevelDataList.ToArray())
+                            foreach (LevelData tempJungleLevelData in levelManager.JungleLevelDataList.ToArray())
                             {
                                 
-                                if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
+                                if (tempJungleLevelData.levelNo == tempLevelData.levelNo)
                                 {
                                     levelManager.JungleLevelDataList[jungleLevelCounter] = LevelData.Instance;
                                 }
@@ -146,7 +146,7 @@ public class LevelEditorServerSideManager : MonoBehaviour
 
                     }
                     }
-                    levelDataFounded = true;
+                    levelDataFound = true;
                     break;
                 }
                 index += 1;
@@ -231,29 +231,29 @@ public class LevelEditorServerSideManager : MonoBehaviour
             GameObject.Find("savedToServerText").GetComponent<Text>().text = "Successfully saved to the Server...";
 
             int index = 0;
-            bool levelDataFounded = false;
+            bool levelDataFound = false;
             foreach (LevelData tempLevelData in levelEditor.productionServerLevelData)
             {
                 if (tempLevelData.levelNo == LevelData.Instance.levelNo)
                 {
                     levelEditor.productionServerLevelData[index] = LevelData.Instance;
-                    int trainLevelCounter = 0;
+                    int jungleLevelCounter = 0;
                     if (tempLevelData.cityName != null) { 
                         if (tempLevelData.cityName.Equals(Cities.Jungle.ToString()))
                     {
-                        trainLevelCounter = 0;
-                        foreach (LevelData tempTrainLevelData in levelEditor.prodJungleLevelDataList.ToArray())
+                        jungleLevelCounter = 0;
+                        foreach (LevelData tempJungleLevelData in levelEditor.prodJungleLevelDataList.ToArray())
                         {
-                            if (tempTrainLevelData.levelNo == tempLevelData.levelNo)
+                            if (tempJungleLevelData.levelNo == tempLevelData.levelNo)
                             {
-                                levelEditor.prodJungleLevelDataList[trainLevelCounter] = LevelData.Instance;
+                                levelEditor.prodJungleLevelDataList[jungleLevelCounter] = LevelData.Instance;
                             }
-                            trainLevelCounter = trainLevelCounter + 1;
+                            jungleLevelCounter = jungleLevelCounter + 1;
                         }
 
                     }
                     }
-                    levelDataFounded = true;
+                    levelDataFound = true;
                     break;
                 }
                 index += 1;
