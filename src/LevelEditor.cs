@@ -517,21 +517,21 @@ public class LevelEditor : MonoBehaviour
     Coordinates fnGetNearestIndex(Vector3 draggedObjPos, string tag)
     {
         Coordinates nearestIndex = new Coordinates();
-        Vector3 temp = new Vector3(-1000, -1000, -1000);
+        Vector3 nearestPosition = new Vector3(-1000, -1000, -1000);
         foreach (KeyValuePair<Vector3, Coordinates> o in gameBoardItems.GetCoordsUsingPosition)
         {
-            if (temp.Equals(new Vector3(-1000, -1000, -1000)))
+            if (nearestPosition.Equals(new Vector3(-1000, -1000, -1000)))
             {
-                temp = o.Key;
+                nearestPosition = o.Key;
             }
-            if (Vector3.Distance(draggedObjPos, o.Key) <= Vector3.Distance(draggedObjPos, temp))
+            if (Vector3.Distance(draggedObjPos, o.Key) <= Vector3.Distance(draggedObjPos, nearestPosition))
             {
-                temp = o.Key;
+                nearestPosition = o.Key;
             }
         }
 
-        nearestIndex.x = gameBoardItems.GetCoordsUsingPosition[temp].x;
-        nearestIndex.y = gameBoardItems.GetCoordsUsingPosition[temp].y;
+        nearestIndex.x = gameBoardItems.GetCoordsUsingPosition[nearestPosition].x;
+        nearestIndex.y = gameBoardItems.GetCoordsUsingPosition[nearestPosition].y;
 
         return nearestIndex;
     }

@@ -264,16 +264,16 @@ public class UIManager : MonoBehaviour
         button.GetComponent<Toggle>().interactable = false;
         if (button.GetComponent<Toggle>().isOn)
         {
-            StartCoroutine(EnableSettinsPanel(button));
+            StartCoroutine(EnableSettingsPanel(button));
         }
         else
         {
-            StartCoroutine(DisableSettinsPanel(button));
+            StartCoroutine(DisableSettingsPanel(button));
         }
 
     }
 
-    IEnumerator EnableSettinsPanel(GameObject btn)
+    IEnumerator EnableSettingsPanel(GameObject btn)
     {
         if (settingsPanel != null)
             settingsPanel.SetActive(true);
@@ -294,7 +294,7 @@ public class UIManager : MonoBehaviour
 
     }
 
-    IEnumerator DisableSettinsPanel(GameObject button)
+    IEnumerator DisableSettingsPanel(GameObject button)
     {
         int i;
         yield return new WaitForSeconds(0.0f);

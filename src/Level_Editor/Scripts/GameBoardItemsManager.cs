@@ -105,7 +105,7 @@ public class GameBoardItemsManager : MonoBehaviour
     public void fnGenerateDefaultCells()
     {
         Destroy(GameObject.Find("CellsBGParent"));
-        GameObject tempPARENT = new GameObject("CellsBGParent");
+        GameObject cellsBGParent = new GameObject("CellsBGParent");
         destroyParentsChild();
         boardItemsPlacedDict.Clear();
         Coordinates tempCOORDS = new Coordinates();
@@ -117,13 +117,13 @@ public class GameBoardItemsManager : MonoBehaviour
                 tempCOORDS.x = i;
                 tempCOORDS.y = j;
                 //adding cells with bg to the parent class
-                var celll = Instantiate(cellsBG, new Vector3(GetPositionUsingCoords[tempCOORDS].x, GetPositionUsingCoords[tempCOORDS].y, 1f), cellsBG.transform.rotation);
-                celll.transform.parent = tempPARENT.transform;
+                var cell = Instantiate(cellsBG, new Vector3(GetPositionUsingCoords[tempCOORDS].x, GetPositionUsingCoords[tempCOORDS].y, 1f), cellsBG.transform.rotation);
+                cell.transform.parent = cellsBGParent.transform;
                 //adding constant backgorund default
-                var itemm = Instantiate(tile, new Vector3(GetPositionUsingCoords[tempCOORDS].x, GetPositionUsingCoords[tempCOORDS].y, 1f), cellsBG.transform.rotation);
-                itemm.transform.parent = gameBoardElementsParent.transform;
-                itemm.name = "Tile - " + i + j;
-                boardItemsPlacedDict.Add(itemm);
+                var item = Instantiate(tile, new Vector3(GetPositionUsingCoords[tempCOORDS].x, GetPositionUsingCoords[tempCOORDS].y, 1f), cellsBG.transform.rotation);
+                item.transform.parent = gameBoardElementsParent.transform;
+                item.name = "Tile - " + i + j;
+                boardItemsPlacedDict.Add(item);
             }
         }
     }
