@@ -91,76 +91,60 @@ public class DynamicLevelListGeneration : MonoBehaviour {
 	}
 
 	Sprite GetLevelObjectiveSprite(int levelNum, int numOfObjective){
-		Sprite spr;
-
 		foreach (LevelData item in (levelEditor.isStagingServer ? levelManager.levelDataList : levelEditor.productionServerLevelData)) {
 			if (item.levelNo == levelNum) {
 				if (item.objectiveType.Equals (ObjectiveType.TARGET_SCORE.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = targetScore;
-						return spr;
+						return targetScore;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.CLEAR_CRYSTALS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = crystal;
-						return spr;
+						return crystal;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.CLEAR_ICE.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = ice;
-						return spr;
+						return ice;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.COLLECT_ELEMENTS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = fruit;
-						return spr;
+						return fruit;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.COLLECT_INGREDIENTS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = ingredients;
-						return spr;
+						return ingredients;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.RABBIT_CARROT.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = rabbit;
-						return spr;
+						return rabbit;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.HIDDEN_OBJECTS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = hiddenObj;
-						return spr;
+						return hiddenObj;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = crystal;
-						return spr;
+						return crystal;
 					}
 					if (numOfObjective == 2) {
-						spr = fruit;
-						return spr;
+						return fruit;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = crystal;
-						return spr;
+						return crystal;
 					}
 					if (numOfObjective == 2) {
-						spr = ingredients;
-						return spr;
+						return ingredients;
 					}
 				} else if (item.objectiveType.Equals (ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString ())) {
 					if (numOfObjective == 1) {
-						spr = ice;
-						return spr;
+						return ice;
 					}
 					if (numOfObjective == 2) {
-						spr = fruit;
-						return spr;
+						return fruit;
 					}
 				}
 			}
 		}
-		spr = null;
-		return spr;
+		return null;
 	}
 }
