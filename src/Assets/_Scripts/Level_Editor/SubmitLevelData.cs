@@ -907,9 +907,9 @@ public class SubmitLevelData : MonoBehaviour
 
         for (int index = 0; index < randomSwapMapping.Count; index++)
         {
-            int ran = UnityEngine.Random.Range(0, shuffledArray.Count);
-            randomSwapMapping[index + 1] = shuffledArray[ran];
-            shuffledArray.RemoveAt(ran);
+            int randomIndex = UnityEngine.Random.Range(0, shuffledArray.Count);
+            randomSwapMapping[index + 1] = shuffledArray[randomIndex];
+            shuffledArray.RemoveAt(randomIndex);
         }
     }
 
