@@ -13,7 +13,7 @@ public class SubmitLevelData : MonoBehaviour
     public Toggle isRandomised;
     public InputField levelName;
     public InputField numOfMoves;
-    public Text levelObjectveText;
+    public Text levelObjectiveText;
 
     public InputField itemPineApple;
     public InputField itemStrawBerry;
@@ -173,9 +173,7 @@ public class SubmitLevelData : MonoBehaviour
 
     public bool isValidSumOfProbabilities()
     {
-        bool isValid = true;
-
-        return isValid;
+        return true;
     }
 
     private void openPopup(string text)
@@ -323,7 +321,7 @@ public class SubmitLevelData : MonoBehaviour
         silverMasteryFactorPoints.text = "" + LevelData.Instance.twoStarScore;
         goldMasteryFactorPoints.text = "" + LevelData.Instance.threeStarScore;
 
-        levelObjectveText.text = "" + LevelData.Instance.objectiveType;
+        levelObjectiveText.text = "" + LevelData.Instance.objectiveType;
 
         numOfGold.text = "" + LevelData.Instance.rewards.gold;
         numOfGems.text = "" + LevelData.Instance.rewards.gems;
@@ -558,7 +556,7 @@ public class SubmitLevelData : MonoBehaviour
         LevelData.Instance.ySize = GameConstants.GAMEPLAY_MAX_TILE_ROW;
         LevelData.Instance.xSize = GameConstants.GAMEPLAY_MAX_TILE_COLUMN;
 
-        LevelData.Instance.objectiveType = levelObjectveText.text;
+        LevelData.Instance.objectiveType = levelObjectiveText.text;
 
         if (isRandomised.isOn)
         {
@@ -708,7 +706,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Clear();
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.TARGET_SCORE.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.TARGET_SCORE.ToString()))
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.TARGET_SCORE;
@@ -718,7 +716,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
         {
             if (Convert.ToInt32(pineAppleCount.text) > 0)
             {
@@ -791,7 +789,7 @@ public class SubmitLevelData : MonoBehaviour
             }
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.COLLECT_INGREDIENTS.ToString()) || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.COLLECT_INGREDIENTS.ToString()) || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
         {
             if (Convert.ToInt32(woodCount.text) > 0)
             {
@@ -824,8 +822,8 @@ public class SubmitLevelData : MonoBehaviour
             }
         }
 
-        if(levelObjectveText.text.Equals(ObjectiveType.CLEAR_ICE.ToString()) || 
-            levelObjectveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
+        if(levelObjectiveText.text.Equals(ObjectiveType.CLEAR_ICE.ToString()) || 
+            levelObjectiveText.text.Equals(ObjectiveType.COLLECT_ELEMENT_AND_CLEAR_ICE.ToString()))
         {            
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.CLEAR_ICE;
@@ -835,9 +833,9 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTALS.ToString()) ||
-            levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString())
-            || levelObjectveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
+        if (levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTALS.ToString()) ||
+            levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_ELEMENTS.ToString())
+            || levelObjectiveText.text.Equals(ObjectiveType.CLEAR_CRYSTAL_AND_INGREDIENTS.ToString()))
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.CLEAR_CRYSTALS;
@@ -847,7 +845,7 @@ public class SubmitLevelData : MonoBehaviour
             LevelData.Instance.objectiveList.Add(objective);
         }
 
-        if (levelObjectveText.text.Equals(ObjectiveType.HIDDEN_OBJECTS.ToString()) && Convert.ToInt32(hiddenGemsField.text) > 0)
+        if (levelObjectiveText.text.Equals(ObjectiveType.HIDDEN_OBJECTS.ToString()) && Convert.ToInt32(hiddenGemsField.text) > 0)
         {
             Objectives objective = new Objectives();
             objective.objType = ObjectiveType.HIDDEN_OBJECTS;
@@ -909,17 +907,16 @@ public class SubmitLevelData : MonoBehaviour
 
         for (int index = 0; index < randomSwapMapping.Count; index++)
         {
-            int ran = UnityEngine.Random.Range(0, shuffledArray.Count);
-            randomSwapMapping[index + 1] = shuffledArray[ran];
-            shuffledArray.RemoveAt(ran);
+            int randomIndex = UnityEngine.Random.Range(0, shuffledArray.Count);
+            randomSwapMapping[index + 1] = shuffledArray[randomIndex];
+            shuffledArray.RemoveAt(randomIndex);
         }
     }
 
     void fnGenerateJsonForLevelData()
     {
 
-        var output = JsonWriter.Serialize(LevelData.Instance);
-        Debug.Log("Output JSON in Play Mode: " + output);
+        Debug.Log("Output JSON in Play Mode: " + JsonWriter.Serialize(LevelData.Instance));
         Application.LoadLevel(GameConstants.GAME_SCENE);
     }
 
@@ -1028,7 +1025,7 @@ public class SubmitLevelData : MonoBehaviour
         waterMeter.text = "0";
     }
 
-    public void fnSaveaAsNewLevel()
+    public void fnSaveAsNewLevel()
     {
         fnGenerateNewLevelNum();
         LevelData.Instance.levelNo = Convert.ToInt16(levelNum.text);
@@ -1038,7 +1035,7 @@ public class SubmitLevelData : MonoBehaviour
 
     void fnGenerateNewLevelNum()
     {
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             List<int> numOfLevels = new List<int>();
             foreach (var level in levelManager.levelDataList)
@@ -1117,7 +1114,7 @@ public class SubmitLevelData : MonoBehaviour
 
     public void fnDeleteLevelDataConfirmation()
     {
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             GameObject.Find("deleteLevelConfirmationPopup").SetActive(true);
             GameObject.Find("deletefromServerTxt").GetComponent<Text>().text = "Delete \"" + levelName.text + "\" from Staging Server.";
@@ -1153,7 +1150,7 @@ public class SubmitLevelData : MonoBehaviour
 
         StreamWriter sw = null;
 
-        if (levelEditor.isStaginServer)
+        if (levelEditor.isStagingServer)
         {
             sw = new StreamWriter("StagingLvlData.json", true);
             levelEditor.savedToServerPopup.SetActive(true);
